@@ -1,0 +1,5 @@
+namespace JSD100MASetIP {
+
+    public partial class App : System.Windows.Application {
+    }
+}

@@ -1,0 +1,33 @@
+using System.IO;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
+
+namespace JSD100MALib
+{
+    public class ImageHelpers
+    {
+        /// <summary>
+        /// Returns only the first icon frame, ignoring any other sizes.
+        /// </summary>
+        public static BitmapFrame BmpFrameFromIco(Icon ico)
+        {
+            MemoryStream ms = new MemoryStream();
+            ico.Save(ms);
+            IconBitmapDecoder ib = new IconBitmapDecoder(ms, BitmapCreateOptions.None, BitmapCacheOption.Default);
+            return ib.Frames[0];
+        }
+
+        public static BitmapFrame BmpFrameFromBmp(Bitmap bmp)
+        {
+            MemoryStream ms = new MemoryStream();
+            // PNG is used so the WPF decoder can read the GDI+ bitmap with its transparency.
+            bmp.Save(ms, ImageFormat.Png); 
+            BitmapDecoder bd = BitmapDecoder.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.Default);
+            return bd.Frames[0];
+        }
+
+
+    }
+}

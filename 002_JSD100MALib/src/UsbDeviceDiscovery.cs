@@ -1,0 +1,157 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Interop;
+using System.Collections.Generic;
+using JSD100MALib.Model;
+using JSD100MALib.Properties;
+using System.Collections.ObjectModel;
+
+namespace JSD100MALib
+{
+    /// <summary>
+    /// Fills the shared UsbDevice collection with the paths WinUsbLib reports for the device
+    /// interface GUID held in resources.
+    /// </summary>
+    public class UsbDeviceDiscovery
+    {
+        public const int TORNEVIOVendorId = 0x04D8; // vendor ID
+        public const int JSDProductId = 0xFD3F;    // JSD 100/MA product ID for gray device
+
+        private string WinUsbLib_GUID_STRING;
+
+        WinUsbLib.DeviceManagement usbDeviceManagement;
+
+        /// <summary>
+        /// Adds to the caller's list without clearing it first, so entries already in it stay.
+        /// </summary>
+        public UsbDeviceDiscovery(ObservableCollection<UsbDevice> list)
+        {
+            this.WinUsbLib_GUID_STRING = Resources.WinUsbGUID;
+            this.usbDeviceManagement = new WinUsbLib.DeviceManagement();
+
+            this._detected = new List<UsbDevice>();
+
+            this._usbDeviceList = new List<string>();
+
+            this._list = list;
+
+            bool found;
+            Guid guid = new Guid(WinUsbLib_GUID_STRING);
+            found = usbDeviceManagement.FindDeviceFromGuid(guid, ref _usbDeviceList);
+            if (found)
+            {
+                for (int i = 0; i < _usbDeviceList.Count; i++)
+                {
+                    UsbDevice dev = new UsbDevice(_usbDeviceList[i].ToString());
+                    _list.Add(dev);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Matches devices to list entries by index, then also by path. Returns with no change when
+        /// the list is a different instance from JSDDataSource.Instance.UsbDeviceList.
+        /// </summary>
+        public void refreshUsbDeviceList()
+        {
+            this._list = JSD100MALib.Model.JSDDataSource.Instance.UsbDeviceList;
+            this._usbDeviceList.Clear();
+            bool found;
+            Guid guid = new Guid(WinUsbLib_GUID_STRING);
+            found = usbDeviceManagement.FindDeviceFromGuid(guid, ref _usbDeviceList);
+            if (found)
+            {
+                for (int i = 0; i < _usbDeviceList.Count; i++)
+                {
+                    UsbDevice dev = new UsbDevice(_usbDeviceList[i].ToString());
+                    // An index past the end of the list means a new device, which is appended.
+                    if (_list.Count < i + 1)
+                    {
+                        _list.Add(dev);
+                    }
+                    else
+                    {
+                        // Device is not already connected
+                        if (_list[i].Connected != true)
+                        {
+                            if (deviceInList(_list, _usbDeviceList[i].ToString()) == false)
+                                _list.Add(dev);
+                            // Marks the entry at index i, which is not necessarily the device
+                            // whose path was just checked.
+                            _list[i].Available = true;
+                        }
+                        else
+                        {
+                            _list[i].Available = false;
+                        }
+                    }
+                }
+                // When fewer paths are found than there are entries, entries whose path no longer
+                // appears are marked unavailable but kept in the list.
+                if (_usbDeviceList.Count < _list.Count)
+                {
+                    for (int k = 0; k < _list.Count; k++)
+                    {
+                        string pathName = _list[k].PathName;
+                        if (deviceInList(_usbDeviceList, pathName) == false)
+                            _list[k].Available = false;
+                    }
+                }
+            }
+            else
+            {
+                // No device found clears the list, including entries that are still connected.
+                _list.Clear();
+            }
+        }
+
+        private bool deviceInList(ObservableCollection<UsbDevice> _currentList, string devicePath)
+        {
+            string str;
+            for (int i = 0; i < _currentList.Count; i++)
+            {
+                str = _currentList[i].PathName;
+                if (str == devicePath)
+                    return true;
+            }
+            return false;
+        }
+
+        private bool deviceInList(List<string> _currentList, string devicePath)
+        {
+            string str;
+            for (int i = 0; i < _currentList.Count; i++)
+            {
+                str = _currentList[i].ToString();
+                if (str == devicePath)
+                    return true;
+            }
+            return false;
+        }
+    
+        IntPtr deviceNotificationHandle;
+        IntPtr frmMyHandle;
+        ObservableCollection<JSD100MALib.Model.UsbDevice> _list;
+
+        List<JSD100MALib.Model.UsbDevice> _detected;
+        List<string> _usbDeviceList;
+
+        internal void Destroy()
+        {
+        }
+
+        public void RegDevNotification(string devPath)
+        {
+            Guid guid = new Guid(WinUsbLib_GUID_STRING);
+            // frmMyHandle is never assigned a window handle in this class, so it is zero here
+            // unless it was set elsewhere.
+            bool success = usbDeviceManagement.RegisterForDeviceNotifications(devPath, frmMyHandle, guid, ref deviceNotificationHandle);
+            if (!success)
+            {
+                frmMyHandle = new IntPtr(0);
+            }
+        }
+        private void MergeDetectedDevices()
+        { }
+    }
+}

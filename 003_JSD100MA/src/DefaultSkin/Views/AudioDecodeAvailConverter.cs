@@ -1,0 +1,64 @@
+using System;
+using System.Windows.Data;
+using JSD100MA.Properties;
+using JSD100MALib.Model;
+using System.Windows;
+namespace JSD100MA.DefaultSkin.Views
+{
+    /// <summary>
+    /// Multi-binding converter that gives the visibility of a decode mode. values[0] is an
+    /// AudioDecodes value and values[1] the current Format.
+    /// </summary>
+    public class AudioDecodeAvailConverter : IMultiValueConverter
+    {
+
+        public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Determine Audio decode visibility
+            JSD100MALib.Model.Format.AudioDecodes decode = (JSD100MALib.Model.Format.AudioDecodes)values[0];
+            JSD100MALib.Model.Format currentFormat = values[1] as JSD100MALib.Model.Format;
+            switch (decode)
+            {
+                // LeftRight, LeftCenterRight and SimpleMatrix are always shown, whatever the
+                // format.
+                case JSD100MALib.Model.Format.AudioDecodes.LeftRight:
+                    return Visibility.Visible;
+
+                case JSD100MALib.Model.Format.AudioDecodes.LeftCenterRight:
+                    return Visibility.Visible;
+
+                case JSD100MALib.Model.Format.AudioDecodes.SimpleMatrix:
+                    return Visibility.Visible;
+
+                // ActiveMatrix needs the DI84 installed and either one of the four listed digital
+                // sources or an external or internal analog source. Any other decode value reaches
+                // the final Collapsed.
+                case JSD100MALib.Model.Format.AudioDecodes.ActiveMatrix:
+                    // currentFormat is dereferenced only in this case, so a null Format fails only
+                    // for ActiveMatrix.
+                    if (currentFormat.DI84Installed)
+                    {
+                        if (currentFormat.DigitalSource == Format.DigitalSources.ThirtyTwoLoad ||
+                            currentFormat.DigitalSource == Format.DigitalSources.ThirtyThreeLoad ||
+                            currentFormat.DigitalSource == Format.DigitalSources.DropZero ||
+                            currentFormat.DigitalSource == Format.DigitalSources.ThirtyFiveLoad ||
+                            currentFormat.AnalogSource == Format.AnalogSources.ExternalAnalog ||
+                            currentFormat.AnalogSource == Format.AnalogSources.InternalAnalog)
+                        {
+                            return Visibility.Visible;
+                        }
+
+                    }
+
+                    break;
+            }
+            return Visibility.Collapsed;
+        }
+
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new Exception("Unable to ConvertBack (AudioDecodeAvailConverter)");
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace JSD100MA.DefaultSkin.Views
+{
+    /// <summary>
+    /// Interaction logic for Toolbar.xaml
+    /// </summary>
+    public partial class Toolbar
+    {
+        public Toolbar()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Registered as ChnlConfigBtnText, so XAML and bindings must use that name, not the field
+        /// name.
+        /// </summary>
+        public static readonly DependencyProperty BtnConfigTextProperty =
+            DependencyProperty.Register("ChnlConfigBtnText", typeof(string), typeof(Toolbar));
+        /// <summary>
+        /// Keep these accessors as bare GetValue/SetValue: XAML and bindings set the property
+        /// directly, without calling them.
+        /// </summary>
+        public string ChnlConfigBtnText
+        {
+            get { return (string)GetValue(BtnConfigTextProperty); }
+            set { SetValue(BtnConfigTextProperty, value); }
+        }
+
+        public static readonly DependencyProperty BtnHeadroomTextProperty =
+            DependencyProperty.Register("HeadroomBtnText", typeof(string), typeof(Toolbar));
+        public string HeadroomBtnText
+        {
+            get { return (string)GetValue(BtnHeadroomTextProperty); }
+            set { SetValue(BtnHeadroomTextProperty, value); }
+        }
+    }
+}
