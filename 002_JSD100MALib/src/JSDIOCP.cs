@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using Sonic.Net;
-using JSD100MALib.Classes;
 using JSD100MALib.Model;
 
 namespace JSD100MALib

@@ -99,7 +99,8 @@ namespace JSD100MALib.Model
 			BSL_BSR,
 			C9_C10,
 			C13_14,
-			HI_VN
+			HI_VN,
+			USER_DEFINED
 		}
 
 		private ChannelPairs _channelPair;

@@ -126,6 +126,14 @@ namespace JSD100MALib.Model
             _connection.CommunicationLost += new Connection.CommunicationLostHandler(OnCommunicationLost);
         }
 
+        /// <summary>
+        /// An auditorium in no group.
+        /// </summary>
+        public Auditorium(string name)
+            : this(name, null)
+        {
+        }
+
         internal static Auditorium CreateOverview(Group overviewGroup)
         {
             // The initializer runs after the constructor, so the generated GUID is overwritten

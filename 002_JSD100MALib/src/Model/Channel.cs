@@ -55,7 +55,9 @@ namespace JSD100MALib.Model
             RSF = 13, 
             LSH = 14, 
             RSH = 15, 
-            NumChannels = 16 
+            NumChannels = 16,
+            /// <summary>Channels the unit has: the bound of the per-channel EQ rows.</summary>
+            UnitChannels = 16
         };
 
         private static class Const
@@ -544,9 +546,7 @@ namespace JSD100MALib.Model
                 if (value != _channelXoverAvail)
                 {
                     _channelXoverAvail = value;          
-                    // The raised name differs from the property name ChannelXoverAvail, so
-                    // bindings must listen for "CrossoverAvail".
-                    RaisePropertyChanged("CrossoverAvail");
+                    RaisePropertyChanged("ChannelXoverAvail");
                 }
             }
         }

@@ -114,7 +114,7 @@ namespace JSD100MALib.Model
         /// </summary>
         internal void UpdateDelta(Int64 delta)
         {
-            if ((delta & (Int64)Auditorium.DeviceUpdate.Generator) != 0)
+            if ((delta & (Int64)Connection.DeltaFlags.Generator) != 0)
             {
                 JSDCommand cmdGenerator = new JSDCommand(_auditorium.Connection, "jsd100.sys.generator");
                 JSDCommand cmdGenFreq = new JSDCommand(_auditorium.Connection, "jsd100.sys.generator_frequency");

@@ -136,7 +136,9 @@ namespace JSD100MALib.Model
 			Chnls13_1Biamp,
 			Chnls13_1Triamp,
 			Chnls15_1,
-			INVALID = -1
+			INVALID = -1,
+			/// <summary>Not in the name table, so it takes the value after the last named one.</summary>
+			Chnls1_0 = 13
 		}
 
 		static Config()

@@ -407,7 +407,7 @@ namespace JSD100MALib.Model
         /// The snapshot holds only the option flags, type and port. Device selections are not
         /// restored on cancel.
         /// </summary>
-        void IEditableObject.BeginEdit()
+        public void BeginEdit()
         {
             _cachedCopy = new Connection(_auditorium);
             _cachedCopy._autoDetectTcpIP = AutoDetectTcpIP;
@@ -419,7 +419,7 @@ namespace JSD100MALib.Model
             IsInEditMode = true;
         }
 
-        void IEditableObject.CancelEdit()
+        public void CancelEdit()
         {
             if (null != _cachedCopy)
             {
@@ -436,7 +436,7 @@ namespace JSD100MALib.Model
             IsInEditMode = false;
         }
 
-        void IEditableObject.EndEdit()
+        public void EndEdit()
         {
             _cachedCopy = null;
             IsInEditMode = false;

@@ -22,7 +22,8 @@ namespace JSD100MALib.Model
             NoXoverAndFilter,       // 0
             NoXover,                // 1
             Biamp,                  // 2
-            Triamp                  // 3
+            Triamp,                 // 3
+            Invalid                 // 4
         }
 
         [NonSerialized]

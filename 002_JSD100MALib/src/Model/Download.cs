@@ -159,7 +159,7 @@ namespace JSD100MALib.Model
 
             if (_downloadMutex.WaitOne(100))
             {
-                if (_auditorium.Connection.Type == HostType.NET)
+                if (_auditorium.Connection.Type == Connection.ConnectionType.TcpIP)
                 {
                     _hostUri = new Uri("http://" + _auditorium.Connection.NetDevice.Address);
                     _downloadThread = new Thread(doUploadWebClient);

@@ -28,7 +28,11 @@ namespace JSD100MALib.Model {
 			EQSet1 = 0,
 			EQSet2 = 1,
 			EQSet3 = 2,
-			EQSet4 = 3
+			EQSet4 = 3,
+			/// <summary>The last set, whose name is exchanged with the numbered sets.</summary>
+			ParametricEQ = 3,
+			/// <summary>End marker of the set loops.</summary>
+			Invalid = 4
 		}
 
 		public enum ParameterType {

@@ -23,6 +23,8 @@ namespace JSD100MALib.Model
             _3150, _4000, _5000, _6300, _8000,
             _10000, _12500, _16000,
             _Treble,
+            /// <summary>Last graphic band of the data file's per-channel block (27 values from _40).</summary>
+            _32K = _16000,
         }
         /// <summary>
         /// The shelves take the unit indices right after the last graphic band: 27 for bass and 28

@@ -25,6 +25,11 @@ namespace JSD100MALib.Model
             /// by FormatAnalog4 never reach it.
             /// </summary>
             LastSelected = 0xFF,     //Special value.
+            /// <summary>
+            /// Lower bound of the coax input range FormatAnalog..FormatDig2; placed below FormatDig1
+            /// so that it names no format of its own.
+            /// </summary>
+            FormatAnalog = -1,
         };
 
         /// <summary>
@@ -126,7 +131,8 @@ namespace JSD100MALib.Model
         public enum MicChannels
         {
             Stage,
-            Surrounds
+            Surrounds,
+            Both
         }
         #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using JSD100MALib.Properties;
 using JSD100MALib.Model;
-using JSD100MALib.Classes;
 
 namespace JSD100MALib.Model
 {

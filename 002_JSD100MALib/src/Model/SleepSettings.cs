@@ -53,7 +53,7 @@ namespace JSD100MALib.Model
         /// </summary>
         public void UpdateDelta(Int64 delta)
         {
-            if ((delta & (Int64)Auditorium.DeviceUpdate.SleepTime) != 0)
+            if ((delta & (Int64)Connection.DeltaFlags.Sleep) != 0)
             {
                 if ((_sleepTime <= 1) && (!Sleep))
                 {

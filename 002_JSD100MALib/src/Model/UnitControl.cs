@@ -728,7 +728,7 @@ namespace JSD100MALib.Model
         {
             JSDCommand verCmd;
             
-            if ((delta & (Int64)JSDStatusFlagList.FaderValue) != 0)
+            if ((delta & (Int64)Connection.DeltaFlags.FaderLevel) != 0)
             {
                 verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.fader");
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
@@ -737,7 +737,7 @@ namespace JSD100MALib.Model
                 GetFaderResp(verCmd);
             }
             
-            if ((delta & (Int64)JSDStatusFlagList.MuteState) != 0)
+            if ((delta & (Int64)Connection.DeltaFlags.Mute) != 0)
             {
                 verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.mute");
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
