@@ -94,70 +94,70 @@ namespace JSD100MA.Controllers
 
         public void ChangeFormat1_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format1);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatDig1);
         }
 
         public bool ChangeFormat2_CanExecute { get { return ValidAuditoriumSelected; } }
         
         public void ChangeFormat2_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format2);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatDig2);
         }
 
         public bool ChangeFormat3_CanExecute { get { return ValidAuditoriumSelected; } }
 
         public void ChangeFormat3_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format3);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatDig3);
         }
 
         public bool ChangeFormat4_CanExecute { get { return ValidAuditoriumSelected; } }
         
         public void ChangeFormat4_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format4);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatDig4);
         }
 
         public bool ChangeFormat5_CanExecute { get { return ValidAuditoriumSelected; } }
 
         public void ChangeFormat5_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format5);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatUser1);
         }
 
         public bool ChangeFormat6_CanExecute { get { return ValidAuditoriumSelected; } }
 
         public void ChangeFormat6_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format6);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatUser2);
         }
 
         public bool ChangeFormat7_CanExecute { get { return ValidAuditoriumSelected; } }
 
         public void ChangeFormat7_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format7);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatAnalog1);
         }
 
         public bool ChangeFormat8_CanExecute { get { return ValidAuditoriumSelected; } }
 
         public void ChangeFormat8_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format8);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatAnalog2);
         }
 
         public bool ChangeFormat9_CanExecute { get { return ValidAuditoriumSelected; } }
 
         public void ChangeFormat9_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format9);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatAnalog3);
         }
 
         public bool ChangeFormat10_CanExecute { get { return ValidAuditoriumSelected; } }
 
         public void ChangeFormat10_Executed()
         {
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format10);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatAnalog4);
         }
 
         #endregion
@@ -524,14 +524,14 @@ namespace JSD100MA.Controllers
         {
             get
             {
-                // Channel14 has no equalizer curve to flatten; the current channel must be
-                // non-null or the ChannelId check throws.
+                // NumChannels is no real channel, so every channel has a curve to flatten; the
+                // current channel must be non-null or the ChannelId check throws.
                 if (_auditorium == null || _auditorium.Config.Channels == null)
                     return false;
 
                 var channel = _auditorium.Config.Channels.CurrentItem as Channel;
 
-                return channel.ChannelId != Channel.Channels.Channel14;
+                return channel.ChannelId != Channel.Channels.NumChannels;
             }
         }
 
@@ -545,7 +545,7 @@ namespace JSD100MA.Controllers
 
             if (result == MessageBoxResult.Yes)
             {
-                _auditorium.Config.SelectedEQ.ApplyPattern(EQ.EQPattern.Flattened);
+                _auditorium.Config.SelectedEQ.ApplyPattern(EQ.EQPattern.PatternFlat);
             }
         }
 
@@ -568,7 +568,7 @@ namespace JSD100MA.Controllers
         {
             // Calibration switches the auditorium to Format4 before the dialog opens; the current
             // format is not restored afterwards.
-            _auditorium.Config.SetCurrentFormat(Format.Formats.Format4);
+            _auditorium.Config.SetCurrentFormat(Format.Formats.FormatDig4);
 
             var dlg = new MicrophoneCalDialog
                           {
@@ -658,7 +658,7 @@ DataContext = _auditorium.UnitControl
             {
                 case false:
                     //make sure we have the format that allows AEQ mode
-                    _auditorium.Config.SetCurrentFormat(Format.Formats.Format4);
+                    _auditorium.Config.SetCurrentFormat(Format.Formats.FormatDig4);
 
                     var dlg = new AutoEqDialog
                                   {
@@ -687,8 +687,8 @@ DataContext = _auditorium.UnitControl
 
                 var channel = _auditorium.Config.Channels.CurrentItem as Channel;
 
-                // Response curves follow the same Channel14 exclusion as FlattenEQ.
-                return channel.ChannelId != Channel.Channels.Channel14;
+                // Response curves follow the same NumChannels exclusion as FlattenEQ.
+                return channel.ChannelId != Channel.Channels.NumChannels;
             }
         }
 

@@ -5,9 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
 using JSD100MALib;
-using JSD100MALib.Control;
 using JSD100MALib.Model;
-using JSD100MALib.Model.Config;
+using static JSD100MALib.Model.Config;
 
 namespace JSD100MA.UI
 {
@@ -44,12 +43,12 @@ namespace JSD100MA.UI
 		/// </summary>
 		public Boolean Channels5_1
 		{
-			get { return _channelConfig == ChannelConfiguration.Channel5_1; }
+			get { return _channelConfig == ChannelConfiguration.Chnls5_1; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channel5_1;
+					_channelConfig = ChannelConfiguration.Chnls5_1;
 					UpdateMenuSelection();
 				}
 			}
@@ -57,12 +56,12 @@ namespace JSD100MA.UI
 
 		public Boolean StageChannels
 		{
-			get { return _channelConfig == ChannelConfiguration.StageChannel; }
+			get { return _channelConfig == ChannelConfiguration.Chnls7_1Stage; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.StageChannel;
+					_channelConfig = ChannelConfiguration.Chnls7_1Stage;
 					UpdateMenuSelection();
 				}
 			}
@@ -70,12 +69,12 @@ namespace JSD100MA.UI
 
 		public Boolean ExChannels
 		{
-			get { return _channelConfig == ChannelConfiguration.ExChannels; }
+			get { return _channelConfig == ChannelConfiguration.Chnls7_1Ex; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.ExChannels;
+					_channelConfig = ChannelConfiguration.Chnls7_1Ex;
 					UpdateMenuSelection();
 				}
 			}
@@ -83,12 +82,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels5_1Biamp
 		{
-			get { return _channelConfig == ChannelConfiguration.Channel5_1_1Biamp; }
+			get { return _channelConfig == ChannelConfiguration.Chnls5_1Biamp; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channel5_1_1Biamp;
+					_channelConfig = ChannelConfiguration.Chnls5_1Biamp;
 					UpdateMenuSelection();
 				}
 			}
@@ -96,12 +95,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels5_1Triamp
 		{
-			get { return _channelConfig == ChannelConfiguration.Channel5_1_1Triamp; }
+			get { return _channelConfig == ChannelConfiguration.Chnls5_1Triamp; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channel5_1_1Triamp;
+					_channelConfig = ChannelConfiguration.Chnls5_1Triamp;
 					UpdateMenuSelection();
 				}
 			}
@@ -109,12 +108,12 @@ namespace JSD100MA.UI
 		
 		public Boolean Channels7_1BiampStage
 		{
-			get { return _channelConfig == ChannelConfiguration.Channels7_1BiampStage; }
+			get { return _channelConfig == ChannelConfiguration.Chnls7_1BiampStage; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channels7_1BiampStage;
+					_channelConfig = ChannelConfiguration.Chnls7_1BiampStage;
 					UpdateMenuSelection();
 				}
 			}
@@ -122,12 +121,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels7_1TriampStage
 		{
-			get { return _channelConfig == ChannelConfiguration.Channels7_1TriampStage; }
+			get { return _channelConfig == ChannelConfiguration.Chnls7_1TriampStage; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channels7_1TriampStage;
+					_channelConfig = ChannelConfiguration.Chnls7_1TriampStage;
 					UpdateMenuSelection();
 				}
 			}
@@ -135,12 +134,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels17_1BiampEx
 		{
-			get { return _channelConfig == ChannelConfiguration.Channels17_1BiampEx; }
+			get { return _channelConfig == ChannelConfiguration.Chnls7_1BiampEx; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channels17_1BiampEx;
+					_channelConfig = ChannelConfiguration.Chnls7_1BiampEx;
 					UpdateMenuSelection();
 				}
 			}
@@ -148,12 +147,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels17_1TriampEx
 		{
-			get { return _channelConfig == ChannelConfiguration.Channels17_1TriampEx; }
+			get { return _channelConfig == ChannelConfiguration.Chnls7_1TriampEx; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channels17_1TriampEx;
+					_channelConfig = ChannelConfiguration.Chnls7_1TriampEx;
 					UpdateMenuSelection();
 				}
 			}
@@ -161,12 +160,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels13_1
 		{
-			get { return _channelConfig == ChannelConfiguration.Channels13_1; }
+			get { return _channelConfig == ChannelConfiguration.Chnls13_1; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channels13_1;
+					_channelConfig = ChannelConfiguration.Chnls13_1;
 					UpdateMenuSelection();
 				}
 			}
@@ -174,12 +173,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels13_1Biamp
 		{
-			get { return _channelConfig == ChannelConfiguration.Channels13_1Biamp; }
+			get { return _channelConfig == ChannelConfiguration.Chnls13_1Biamp; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channels13_1Biamp;
+					_channelConfig = ChannelConfiguration.Chnls13_1Biamp;
 					UpdateMenuSelection();
 				}
 			}
@@ -187,12 +186,12 @@ namespace JSD100MA.UI
 
 		public Boolean Channels13_1Triamp
 		{
-			get { return _channelConfig == ChannelConfiguration.Channels13_1Triamp; }
+			get { return _channelConfig == ChannelConfiguration.Chnls13_1Triamp; }
 			set
 			{
 				if (value)
 				{
-					_channelConfig = ChannelConfiguration.Channels13_1Triamp;
+					_channelConfig = ChannelConfiguration.Chnls13_1Triamp;
 					UpdateMenuSelection();
 				}
 			}
@@ -230,8 +229,8 @@ namespace JSD100MA.UI
 			get
 			{
 				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Analog8 ||
-					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCross ||
-					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCrossBiamp)
+					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Analog16 ||
+					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AES_EBU32)
 					return Visibility.Visible;
 				return Visibility.Collapsed;
 			}
@@ -241,8 +240,8 @@ namespace JSD100MA.UI
 		{
 			get
 			{
-				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCross ||
-					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCrossBiamp)
+				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Analog16 ||
+					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AES_EBU32)
 					return Visibility.Visible;
 				return Visibility.Collapsed;
 			}
@@ -252,8 +251,8 @@ namespace JSD100MA.UI
 		{
 			get
 			{
-				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCross ||
-					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCrossBiamp)
+				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Analog16 ||
+					_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AES_EBU32)
 					return Visibility.Visible;
 				return Visibility.Collapsed;
 			}
@@ -263,7 +262,7 @@ namespace JSD100MA.UI
 		{
 			get
 			{
-				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCrossBiamp)
+				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AES_EBU32)
 					return Visibility.Visible;
 				return Visibility.Collapsed;
 			}
@@ -273,7 +272,7 @@ namespace JSD100MA.UI
 		{
 			get
 			{
-				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AnalogXCrossBiamp)
+				if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.AES_EBU32)
 					return Visibility.Visible;
 				return Visibility.Collapsed;
 			}

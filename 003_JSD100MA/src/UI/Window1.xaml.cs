@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using JSD100MA.Controllers;
-using JSD100MA.JSD100MALib;
 
 
 namespace JSD100MA.UI

@@ -9,14 +9,8 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Media;
-using JSD100MA.JSD100Lib;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using JSD100MA.Lib.Events;
-using JSD100MA.Lib.Dictionaries;
-using JSD100MA.Lib.SettingKeeper;
-using JSD100MA.Lib.Enums.res;
-using JSD100MA.Lib.Enums;
 
 
 namespace JSD100MA.DefaultSkin.Adoners

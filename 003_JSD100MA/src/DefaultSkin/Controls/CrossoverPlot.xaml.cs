@@ -109,7 +109,7 @@ namespace JSD100MA.DefaultSkin.Controls {
                     // Unlike the low band, which is scaled for every channel, the mid curve is
                     // scaled by 1.8 only on the left channel; every other channel plots the raw
                     // value.
-                    if (BandChannel == Channel.Channels.ChannelLeft) {
+                    if (BandChannel == Channel.Channels.Left) {
                         y = mid[i] * 1.8;
                     }
                     else {
@@ -130,7 +130,7 @@ namespace JSD100MA.DefaultSkin.Controls {
                     double y;
                     // As with the mid band, the 1.8 scaling applies only to the left channel;
                     // other channels plot the value returned by GetPlotData unchanged.
-                    if (BandChannel == Channel.Channels.ChannelLeft) {
+                    if (BandChannel == Channel.Channels.Left) {
                         y = high[i] * 1.8;
                     }
                     else {
@@ -152,7 +152,7 @@ namespace JSD100MA.DefaultSkin.Controls {
                     // The extra band is scaled by 1.8 for the left, left surround and right
                     // surround channels, a wider set than the mid and high bands use; changing one
                     // list does not change the others.
-                    if (BandChannel == Channel.Channels.ChannelLeft || BandChannel == Channel.Channels.ChannelLeftSurround || BandChannel == Channel.Channels.ChannelRightSurround) {
+                    if (BandChannel == Channel.Channels.Left || BandChannel == Channel.Channels.LSS || BandChannel == Channel.Channels.RSS) {
                         y = extra[i] * 1.8;
                     }
                     else {

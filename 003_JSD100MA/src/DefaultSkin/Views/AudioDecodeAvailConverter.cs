@@ -21,29 +21,29 @@ namespace JSD100MA.DefaultSkin.Views
             {
                 // LeftRight, LeftCenterRight and SimpleMatrix are always shown, whatever the
                 // format.
-                case JSD100MALib.Model.Format.AudioDecodes.LeftRight:
+                case JSD100MALib.Model.Format.AudioDecodes.L_R:
                     return Visibility.Visible;
 
-                case JSD100MALib.Model.Format.AudioDecodes.LeftCenterRight:
+                case JSD100MALib.Model.Format.AudioDecodes.L_C_R:
                     return Visibility.Visible;
 
-                case JSD100MALib.Model.Format.AudioDecodes.SimpleMatrix:
+                case JSD100MALib.Model.Format.AudioDecodes.SIMPLE_MATRIX:
                     return Visibility.Visible;
 
                 // ActiveMatrix needs the DI84 installed and either one of the four listed digital
                 // sources or an external or internal analog source. Any other decode value reaches
                 // the final Collapsed.
-                case JSD100MALib.Model.Format.AudioDecodes.ActiveMatrix:
+                case JSD100MALib.Model.Format.AudioDecodes.ACTIVE_MATRIX:
                     // currentFormat is dereferenced only in this case, so a null Format fails only
                     // for ActiveMatrix.
                     if (currentFormat.DI84Installed)
                     {
-                        if (currentFormat.DigitalSource == Format.DigitalSources.ThirtyTwoLoad ||
-                            currentFormat.DigitalSource == Format.DigitalSources.ThirtyThreeLoad ||
-                            currentFormat.DigitalSource == Format.DigitalSources.DropZero ||
-                            currentFormat.DigitalSource == Format.DigitalSources.ThirtyFiveLoad ||
-                            currentFormat.AnalogSource == Format.AnalogSources.ExternalAnalog ||
-                            currentFormat.AnalogSource == Format.AnalogSources.InternalAnalog)
+                        if (currentFormat.DigitalSource == Format.DigitalSources.Digital ||
+                            currentFormat.DigitalSource == Format.DigitalSources.COAX1 ||
+                            currentFormat.DigitalSource == Format.DigitalSources.COAX2 ||
+                            currentFormat.DigitalSource == Format.DigitalSources.TOSLINK ||
+                            currentFormat.AnalogSource == Format.AnalogSources.NonSync ||
+                            currentFormat.AnalogSource == Format.AnalogSources.Auxiliary)
                         {
                             return Visibility.Visible;
                         }

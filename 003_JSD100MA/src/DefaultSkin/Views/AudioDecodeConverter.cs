@@ -22,16 +22,16 @@ namespace JSD100MA.DefaultSkin.Views
 
             switch((JSD100MALib.Model.Format.AudioDecodes )value)
             {
-                case JSD100MALib.Model.Format.AudioDecodes.LeftRight:
+                case JSD100MALib.Model.Format.AudioDecodes.L_R:
                     return "Left-Right";
 
-                case JSD100MALib.Model.Format.AudioDecodes.LeftCenterRight:
+                case JSD100MALib.Model.Format.AudioDecodes.L_C_R:
                     return "Left-Center-Right";
                 
-                case JSD100MALib.Model.Format.AudioDecodes.SimpleMatrix:
+                case JSD100MALib.Model.Format.AudioDecodes.SIMPLE_MATRIX:
                     return "Simple Matrix";
                 
-                case JSD100MALib.Model.Format.AudioDecodes.ActiveMatrix:
+                case JSD100MALib.Model.Format.AudioDecodes.ACTIVE_MATRIX:
                     return "Active Matrix";
                 
                 // Any undefined enum value throws, so a new decode mode needs a case here.

@@ -18,94 +18,94 @@ namespace JSD100MA.DefaultSkin.Views
             switch((EQBand.Bands )value)
             {
                 // Bass and Treble are named shelf bands. The bands between them are labelled by
-                // centre frequency in Hz, for example Low63 gives "63".
-                case EQBand.Bands.Bass:
+                // centre frequency in Hz, for example _63 gives "63".
+                case EQBand.Bands._Bass:
                     return "Bass";
 
-                case EQBand.Bands.WideBass:
+                case EQBand.Bands._40:
                     return "40";
 
-                case EQBand.Bands.SlimBass:
+                case EQBand.Bands._50:
                     return "50";
 
-                case EQBand.Bands.Low63:
+                case EQBand.Bands._63:
                     return "63";
 
-                case EQBand.Bands.Low80:
+                case EQBand.Bands._80:
                     return "80";
 
-                case EQBand.Bands.Low100:
+                case EQBand.Bands._100:
                     return "100";
 
-                case EQBand.Bands.Low125:
+                case EQBand.Bands._125:
                     return "125";
 
-                case EQBand.Bands.Low160:
+                case EQBand.Bands._160:
                     return "160";
 
-                case EQBand.Bands.Mid200:
+                case EQBand.Bands._200:
                     return "200";
 
-                case EQBand.Bands.Mid250:
+                case EQBand.Bands._250:
                     return "250";
 
-                case EQBand.Bands.Mid315:
+                case EQBand.Bands._315:
                     return "315";
 
-                case EQBand.Bands.Mid400:
+                case EQBand.Bands._400:
                     return "400";
 
-                case EQBand.Bands.Mid500:
+                case EQBand.Bands._500:
                     return "500";
 
-                case EQBand.Bands.Mid630:
+                case EQBand.Bands._630:
                     return "630";
 
-                case EQBand.Bands.Mid800:
+                case EQBand.Bands._800:
                     return "800";
 
-                case EQBand.Bands.High1k:
+                case EQBand.Bands._1000:
                     return "1k";
 
-                // High1k25, High3k15 and Tone12k5 return "1.25", "3.15" and "12.5" with no "k".
+                // _1250, _3150 and _12500 return "1.25", "3.15" and "12.5" with no "k".
                 // Any code that parses these labels must allow for that.
-                case EQBand.Bands.High1k25:
+                case EQBand.Bands._1250:
                     return "1.25";
 
-                case EQBand.Bands.High1k6:
+                case EQBand.Bands._1600:
                     return "1.6k";
 
-                case EQBand.Bands.High2k:
+                case EQBand.Bands._2000:
                     return "2k";
 
-                case EQBand.Bands.High2k5:
+                case EQBand.Bands._2500:
                     return "2.5k";
 
-                case EQBand.Bands.High3k15:
+                case EQBand.Bands._3150:
                     return "3.15";
 
-                case EQBand.Bands.High4k:
+                case EQBand.Bands._4000:
                     return "4k";
 
-                case EQBand.Bands.High5k:
+                case EQBand.Bands._5000:
                     return "5k";
 
-                case EQBand.Bands.High6k3:
+                case EQBand.Bands._6300:
                     return "6.3k";
 
-                case EQBand.Bands.High8k:
+                case EQBand.Bands._8000:
                     return "8k";
 
-                case EQBand.Bands.Tone10k:
+                case EQBand.Bands._10000:
                     return "10k";
 
-                case EQBand.Bands.Tone12k5:
+                case EQBand.Bands._12500:
                     return "12.5";
 
-                case EQBand.Bands.Tone16k:
+                case EQBand.Bands._16000:
                     return "16k";
 
-                case EQBand.Bands.Treble:
+                case EQBand.Bands._Treble:
                     return "Treble";
                 default:
                     throw new Exception("Failed to Convert (BandLabelConverter)");

@@ -65,11 +65,11 @@ namespace JSD100MA.DefaultSkin.Views
         {
             // The run itself is left to the shared command; this view only picks the destination
             // slot.
-            Commands.AutoEqRun.Execute(null);
+            Commands.AutoEqRun.Execute(null, this);
         }
 
         #region EVENTS
-        private void OnCloseBtn(object sender, RoutedEventArgs e) { Commands.CloseDialog.Execute(null); }
+        private void OnCloseBtn(object sender, RoutedEventArgs e) { Commands.CloseDialog.Execute(null, this); }
         #endregion
 
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -8,7 +9,6 @@ using JSD100MA.Properties;
 using System.Net;
 using JSD100MALib.Model;
 using JSD100MA.UI;
-using JSD100MALib.Common;
 using System.Threading;
 
 namespace JSD100MA.DefaultSkin.Views
@@ -273,7 +273,7 @@ namespace JSD100MA.DefaultSkin.Views
         /// </summary>
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
             UpdateCommSettings();
         }
 
@@ -282,7 +282,7 @@ namespace JSD100MA.DefaultSkin.Views
         /// </summary>
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
             CancelUpdate();
         }
 

@@ -3,10 +3,8 @@ using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using JSD100MALib.Model;
-using JSD100MALib.Common;
 using JSD100MA.Properties;
 using JSD100MA.UI;
-using JSD100MALib.Device;
 
 namespace JSD100MA.DefaultSkin.Views
 {
@@ -46,12 +44,12 @@ namespace JSD100MA.DefaultSkin.Views
             Channel.Channels currentChannelId = currentChannel.ChannelId;
 
             DestinationChnlList.ItemsSource = _config.CrossoverCol;
-            // A channel id below 8 other than Mono selects list index id - 1, for example id 3
-            // selects row 2. Any other channel starts with nothing selected and OK disabled.
-            if (currentChannelId != Channel.Channels.Mono 
-                && (int)currentChannelId < 8)
+            // A channel id below 8 selects its own row, as the crossover list holds one row per
+            // channel in enum order. Any other channel starts with nothing selected and OK
+            // disabled.
+            if ((int)currentChannelId < 8)
             {
-                DestinationChnlList.SelectedIndex = (int)currentChannelId - 1;
+                DestinationChnlList.SelectedIndex = (int)currentChannelId;
                 OkBtn.IsEnabled = true;
             }
             else
@@ -90,7 +88,7 @@ namespace JSD100MA.DefaultSkin.Views
                     _config.CrossoverCol.SpeakerLibReadFile(filename, crossover.ChannelName);
                 }
             }
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
         }
 
         /// <summary>
@@ -100,12 +98,12 @@ namespace JSD100MA.DefaultSkin.Views
         {
             // This opens the speaker library through the shared command instead of the fixed
             // default file.
-            Commands.SpeakerLibrary.Execute(null);
+            Commands.SpeakerLibrary.Execute(null, this);
         }
 
         private void OnCloseBtn(object sender, RoutedEventArgs e)
         {
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
         }
 
     }

@@ -2,7 +2,6 @@ using JSD100MA.UI;
 using JSD100MALib.Model;
 using System.Windows;
 using System.Windows.Controls;
-using JSD100MALib.Common;
 using JSD100MA.Properties;
 
 namespace JSD100MA.DefaultSkin.Views
@@ -45,7 +44,7 @@ namespace JSD100MA.DefaultSkin.Views
             else
                 aem.Config.SaveUnitSettings(true, false);
 
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace JSD100MA.DefaultSkin.Views
             aem.UnitControl.Bypass = false;
             aem.Connection.PollStatus = false;
             aem.Connection.Disconnect();
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
         }
 
         /// <summary>
@@ -66,7 +65,7 @@ namespace JSD100MA.DefaultSkin.Views
         /// </summary>
         private void remain_Click(object sender, RoutedEventArgs e)
         {
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
         }
     }
 }

@@ -49,39 +49,25 @@ namespace JSD100MA.DefaultSkin.Views
 //          Setup the ListBox's list for the source eq set list
             sourceChannelSelectList.DataContext = this;
             _eqCopySourceChannels = new ChannelCollection();
-            for (Channel.Channels chnl = Channel.Channels.IN1; chnl < Channel.Channels.MAX; chnl++)
+            for (Channel.Channels chnl = Channel.Channels.Left; chnl < Channel.Channels.NumChannels; chnl++)
             {
                 Channel newchnl = new Channel(chnl);
-                // The stereo entry is always inactive; stereo is covered by copying left and
-                // right.
-                if( chnl == Channel.Channels.STR )
-                {
-                    newchnl.Active = false;                         //Stearo handled in left and right
-                } else {
-                    newchnl.Active = _config.ChannelsCol[(int)chnl].Active;    //Match the channel's active flag
-                }
+                newchnl.Active = _config.ChannelsCol[(int)chnl].Active;    //Match the channel's active flag
                 _eqCopySourceChannels.Add(newchnl);
             }
             _eqCopySourceChannelsView = System.Windows.Data.CollectionViewSource.GetDefaultView(_eqCopySourceChannels) as System.Windows.Data.ListCollectionView;
             // This index matches the list position because the list is filled in enum order
-            // starting from IN1, one entry per channel; this raises the source selection handler.
+            // starting from Left, one entry per channel; this raises the source selection handler.
             sourceChannelSelectList.SelectedIndex = (int) _channel.ChannelId;
            
 
 //          Setup the ListBox's list for the destination eq set list
             destChannelSelectList.DataContext = this;
             _eqCopyDestChannels = new ChannelCollection();
-            for (Channel.Channels chnl = Channel.Channels.IN1; chnl < Channel.Channels.MAX; chnl++)
+            for (Channel.Channels chnl = Channel.Channels.Left; chnl < Channel.Channels.NumChannels; chnl++)
             {
                 Channel newchnl = new Channel(chnl);
-                if (chnl == Channel.Channels.STR)
-                {
-                    newchnl.Active = false;                         //Stearo handled in left and right
-                }
-                else
-                {
-                    newchnl.Active = _config.ChannelsCol[(int)chnl].Active;    //Match the channel's active flag
-                }
+                newchnl.Active = _config.ChannelsCol[(int)chnl].Active;    //Match the channel's active flag
                 _eqCopyDestChannels.Add(newchnl);
             }
             _eqCopyDestChannelsView = System.Windows.Data.CollectionViewSource.GetDefaultView(_eqCopyDestChannels) as System.Windows.Data.ListCollectionView;
@@ -110,21 +96,14 @@ namespace JSD100MA.DefaultSkin.Views
         }
 
         /// <summary>
-        /// Refreshes which destination channels may be chosen: it follows the config, stereo is
-        /// always off, and within the same set the source channel cannot be its own target.
+        /// Refreshes which destination channels may be chosen: it follows the config, and within
+        /// the same set the source channel cannot be its own target.
         /// </summary>
         private void UpdateDestChannelList()
         {
-            for (Channel.Channels chnl = Channel.Channels.IN1; chnl < Channel.Channels.MAX; chnl++)
+            for (Channel.Channels chnl = Channel.Channels.Left; chnl < Channel.Channels.NumChannels; chnl++)
             {
-                if (chnl != Channel.Channels.STR)
-                {
-                    _eqCopyDestChannels[(int)chnl].Active = _config.ChannelsCol[(int)chnl].Active;
-                }
-                else
-                {
-                    _eqCopyDestChannels[(int)chnl].Active = false;
-                }
+                _eqCopyDestChannels[(int)chnl].Active = _config.ChannelsCol[(int)chnl].Active;
             }
             // SelectedIndex is -1 when nothing is selected, so that case is skipped.
             if( (sourceChannelSelectList.SelectedIndex >=0) && (nSelSourceSet == nSelDestSet)) _eqCopyDestChannels[sourceChannelSelectList.SelectedIndex].Active = false;

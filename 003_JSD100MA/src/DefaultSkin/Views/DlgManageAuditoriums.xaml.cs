@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using JSD100MA.Properties;
 using JSD100MA.UI;
-using JSD100MALib.Common;
 using JSD100MALib.Model;
 using System.Collections.ObjectModel;
 

@@ -171,7 +171,7 @@ namespace JSD100MA.DefaultSkin.Views
         {
             // Dialog closes before the update runs; the wait cursor covers the copy back to the
             // data source.
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
 
             // Set hourglass cursor while the groups are updated
             Cursor cur = Application.Current.MainWindow.Cursor;
@@ -182,7 +182,7 @@ namespace JSD100MA.DefaultSkin.Views
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            Commands.CloseDialog.Execute(null);
+            Commands.CloseDialog.Execute(null, this);
         }
     }
 }

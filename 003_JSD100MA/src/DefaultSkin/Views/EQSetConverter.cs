@@ -22,19 +22,19 @@ namespace JSD100MA.DefaultSkin.Views
 
             switch((EQ.EQSetType )value)
             {
-                case EQ.EQSetType.Set1:
+                case EQ.EQSetType.EQSet1:
                     return Resources.EQSet1;
 
-                case EQ.EQSetType.Set2:
+                case EQ.EQSetType.EQSet2:
                     return Resources.EQSet2;
                 
-                case EQ.EQSetType.Set3:
+                case EQ.EQSetType.EQSet3:
                     return Resources.EQSet3;
                 
-                case EQ.EQSetType.Set4:
+                case EQ.EQSetType.EQSet4:
                     return Resources.EQSet4;
                 
-                // Values outside Set1 to Set4 throw instead of showing a blank label.
+                // Values outside EQSet1 to EQSet4 throw instead of showing a blank label.
                 default:
                     throw new Exception("Failed to Convert (EQSetConverter)");
             }

@@ -24,7 +24,7 @@ namespace JSD100MA.DefaultSkin.Views
             Format format = values[1] as Format;
             switch((EQ.EQSetType )values[0])
             {
-                case EQ.EQSetType.Set1:
+                case EQ.EQSetType.EQSet1:
                     // When names are present, EQSetNames must have at least four entries, with
                     // Set1 to Set4 mapped to indices 0 to 3. A shorter array throws at the index.
                     if (format.EQSetNames == null)
@@ -33,21 +33,21 @@ namespace JSD100MA.DefaultSkin.Views
                     }
                     return format.EQSetNames[0];
 
-                case EQ.EQSetType.Set2:
+                case EQ.EQSetType.EQSet2:
                     if (format.EQSetNames == null)
                     {
                         return "SET 2";
                     }
                     return format.EQSetNames[1];
 
-                case EQ.EQSetType.Set3:
+                case EQ.EQSetType.EQSet3:
                     if (format.EQSetNames == null)
                     {
                         return "SET 3";
                     }
                     return format.EQSetNames[2];
 
-                case EQ.EQSetType.Set4:
+                case EQ.EQSetType.EQSet4:
                     if (format.EQSetNames == null)
                     {
                         return "SET 4";

@@ -21,78 +21,78 @@ namespace JSD100MA.DefaultSkin.Views
             JSD100MALib.Model.Format format = values[1] as JSD100MALib.Model.Format;
             switch (hivi)
             {
-                // BonusDecode is the exact complement of RightOneChannel. It is shown only when
-                // the format is neither ProLogic2x nor DTS, and is not a 5.1Ex/7.1 format fed from
-                // either of those inputs.
-                case Format.HIVISources.BonusDecode:
-                    if (format.FormatType != Format.Formats.DolbyProLogic2x &&
-                        format.FormatType != Format.Formats.DTS &&
-                       !(format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DolbyProLogic2x) &&
-                       !(format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DolbyProLogic2x) &&
-                       !(format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DTS) &&
-                       !(format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DTS))
+                // LRC_R is the exact complement of LRC_CH_8. It is shown only when the format is
+                // neither Dig4 nor Analog1, and is not a user format fed from either of those
+                // inputs.
+                case Format.HIVISources.LRC_R:
+                    if (format.FormatType != Format.Formats.FormatDig4 &&
+                        format.FormatType != Format.Formats.FormatAnalog1 &&
+                       !(format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatDig4) &&
+                       !(format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatDig4) &&
+                       !(format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatAnalog1) &&
+                       !(format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatAnalog1))
 
                     {
                         return Visibility.Visible;
                     }
                     break;
 
-                // ProLogic2x, DTS, or a 5.1Ex/7.1 format whose input is ProLogic2x or DTS.
-                // RightOneChannel, LRCLfe and FifteenSixteen share this same test, so changing one
+                // Dig4, Analog1, or a user format whose input is Dig4 or Analog1.
+                // LRC_CH_8, CH_7_8 and LRC_LFE share this same test, so changing one
                 // set of formats means changing all three.
-                case Format.HIVISources.RightOneChannel:
-                    if (format.FormatType == Format.Formats.DolbyProLogic2x ||
-                        format.FormatType == Format.Formats.DTS ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DTS) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DTS))
+                case Format.HIVISources.LRC_CH_8:
+                    if (format.FormatType == Format.Formats.FormatDig4 ||
+                        format.FormatType == Format.Formats.FormatAnalog1 ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatAnalog1) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatAnalog1))
                     {
                         return Visibility.Visible;
                     }
                     break;
 
-                // LRC and SevenEight share a narrower test: ProLogic2x only, directly or as the
-                // input to 5.1Ex/7.1. DTS-based formats hide these two.
-                case Format.HIVISources.LRC:
-                    if (format.FormatType == Format.Formats.DolbyProLogic2x ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DolbyProLogic2x))
+                // LRC_AES_16 and AES_15_16 share a narrower test: Dig4 only, directly or as the
+                // input to a user format. Analog1-based formats hide these two.
+                case Format.HIVISources.LRC_AES_16:
+                    if (format.FormatType == Format.Formats.FormatDig4 ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatDig4))
                     {
                         return Visibility.Visible;
                     }
                     break;
 
-                case Format.HIVISources.LRCLfe:
-                    if (format.FormatType == Format.Formats.DolbyProLogic2x ||
-                        format.FormatType == Format.Formats.DTS ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DTS) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DTS))
-
-                    {
-                        return Visibility.Visible;
-                    }
-                    break;
-
-                case Format.HIVISources.SevenEight:
-                    if (format.FormatType == Format.Formats.DolbyProLogic2x ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DolbyProLogic2x))
+                case Format.HIVISources.CH_7_8:
+                    if (format.FormatType == Format.Formats.FormatDig4 ||
+                        format.FormatType == Format.Formats.FormatAnalog1 ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatAnalog1) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatAnalog1))
 
                     {
                         return Visibility.Visible;
                     }
                     break;
 
-                case Format.HIVISources.FifteenSixteen:
-                    if (format.FormatType == Format.Formats.DolbyProLogic2x ||
-                        format.FormatType == Format.Formats.DTS ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DolbyProLogic2x) ||
-                       (format.FormatType == Format.Formats.DolbyDigital5_1Ex && format.InputType == Format.Formats.DTS) ||
-                       (format.FormatType == Format.Formats.DolbyDigital7_1 && format.InputType == Format.Formats.DTS))
+                case Format.HIVISources.AES_15_16:
+                    if (format.FormatType == Format.Formats.FormatDig4 ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatDig4))
+
+                    {
+                        return Visibility.Visible;
+                    }
+                    break;
+
+                case Format.HIVISources.LRC_LFE:
+                    if (format.FormatType == Format.Formats.FormatDig4 ||
+                        format.FormatType == Format.Formats.FormatAnalog1 ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatDig4) ||
+                       (format.FormatType == Format.Formats.FormatUser1 && format.InputType == Format.Formats.FormatAnalog1) ||
+                       (format.FormatType == Format.Formats.FormatUser2 && format.InputType == Format.Formats.FormatAnalog1))
 
                     {
                         return Visibility.Visible;

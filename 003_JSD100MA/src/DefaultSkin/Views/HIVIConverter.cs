@@ -20,15 +20,14 @@ namespace JSD100MA.DefaultSkin.Views
             }
             
             Format format = values[1] as Format;
-            // anAlog8 is true for DTS, SPDIF, ADAT and TDIF inputs, and false for every other
-            // input type.
+            // anAlog8 is true for the four analog inputs, and false for every other input type.
             bool anAlog8 = false;
             switch (format.InputType)
             {
-                case JSD100MALib.Model.Format.Formats.DTS:
-                case JSD100MALib.Model.Format.Formats.SPDIF:
-                case JSD100MALib.Model.Format.Formats.ADAT:
-                case JSD100MALib.Model.Format.Formats.TDIF:
+                case JSD100MALib.Model.Format.Formats.FormatAnalog1:
+                case JSD100MALib.Model.Format.Formats.FormatAnalog2:
+                case JSD100MALib.Model.Format.Formats.FormatAnalog3:
+                case JSD100MALib.Model.Format.Formats.FormatAnalog4:
                     anAlog8 = true;
                     break;
                 default:
@@ -36,37 +35,35 @@ namespace JSD100MA.DefaultSkin.Views
                     break;
             }
 
-            // The enum names and the label strings do not line up one to one. For example,
-            // FifteenSixteen shows "LRC / LFE" and SevenEight shows "AES 15/16". Match by the enum
-            // value when editing, not by the name.
+            // Each label follows the library's comment on its HIVISources value.
             switch ((JSD100MALib.Model.Format.HIVISources)values[0])
             {
-                case JSD100MALib.Model.Format.HIVISources.BonusDecode:
+                case JSD100MALib.Model.Format.HIVISources.LRC_R:
                     return "LRC / R";
 
-                // With a DTS input this reads "LRC / Analog 8"; other inputs outside the four
-                // listed read "LRC / AES 8".
-                case JSD100MALib.Model.Format.HIVISources.RightOneChannel:
+                // With an analog input this reads "LRC / Analog 8"; every other input reads
+                // "LRC / AES 8".
+                case JSD100MALib.Model.Format.HIVISources.LRC_CH_8:
                     if (anAlog8)
                     {
                         return "LRC / Analog 8";
                     }
                     return "LRC / AES 8";
 
-                case JSD100MALib.Model.Format.HIVISources.LRC:
+                case JSD100MALib.Model.Format.HIVISources.LRC_AES_16:
                     return "LRC / AES 16";
 
-                case JSD100MALib.Model.Format.HIVISources.LRCLfe:
+                case JSD100MALib.Model.Format.HIVISources.CH_7_8:
                     if (anAlog8)
                     {
                         return "Analog 7/8";
                     }
                     return "AES 7/8";
 
-                case JSD100MALib.Model.Format.HIVISources.SevenEight:
+                case JSD100MALib.Model.Format.HIVISources.AES_15_16:
                     return "AES 15/16";
 
-                case JSD100MALib.Model.Format.HIVISources.FifteenSixteen:
+                case JSD100MALib.Model.Format.HIVISources.LRC_LFE:
                     return "LRC / LFE";
 
                 default:
