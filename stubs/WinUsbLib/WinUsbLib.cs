@@ -127,10 +127,11 @@ namespace WinUsbLib
             { "jsd100.sys.di84", new[] { "0" } },
         };
 
-        // Commands that only report that they ran.
+        // Commands that only report that they ran. A save answers a positive result, which is
+        // the library's success (Config.saveSettings_ResponseReceived); the SD backup answers 0.
         private static readonly Dictionary<string, string> _fixed = new Dictionary<string, string>
         {
-            { "jsd100.sys.save_settings", "0" },
+            { "jsd100.sys.save_settings", "1" },
             { "jsd100.sys.save_settings_sd", "0" },
             { "CopyPicCodeToRestoreFlash", "0" },
             { "checkextflash", "Flash0 ok\tFlash1 ok\tFlash2 ok" },

@@ -162,12 +162,12 @@ namespace JSD100MALib.Model
 				"15.1 Channels"
 			};
 
-			// Entry 0 is LastSelected, followed by every format from FormatDig1 to FormatAnalog3.
+			// Entry 0 is LastSelected, followed by every format from FormatDig1 to FormatAnalog4.
 			// The import relies on index 0 meaning LastSelected.
 			Config._powerOnFormats = new ObservableCollection<Format.Formats>();
 			Config._powerOnFormats.Add(Format.Formats.LastSelected);
 			for (Format.Formats formats = Format.Formats.FormatDig1;
-				formats <= Format.Formats.FormatAnalog3;
+				formats <= Format.Formats.FormatAnalog4;
 				formats = (Format.Formats)((int)formats + 1))
 			{
 				Config._powerOnFormats.Add(formats);
@@ -180,7 +180,7 @@ namespace JSD100MALib.Model
 			this._powerOnFormat = Format.Formats.FormatAnalog2;
 			this._formats = new FormatCollection();
 			for (Format.Formats formats = Format.Formats.FormatDig1;
-				formats <= Format.Formats.FormatAnalog3;
+				formats <= Format.Formats.FormatAnalog4;
 				formats = (Format.Formats)((int)formats + 1))
 			{
 				Format value = new Format(formats);

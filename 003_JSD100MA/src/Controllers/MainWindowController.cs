@@ -226,11 +226,17 @@ namespace JSD100MA.Controllers
             var result = dlg.ShowSave(_mainWindow);
             if (result)
             {
-                // Nothing is assigned or saved when Config.New returns null.
+                // Nothing is assigned or saved when Config.New returns null. Save writes the
+                // auditorium's configuration, so the new one is handed to it first.
                 var config = Config.New(dlg.FileName, _auditorium);
                 if (config != null)
                 {
                     config.AssignAuditorium(_auditorium);
+                    _auditorium.Config = config;
+                    if (_auditorium.Connection.Connected)
+                    {
+                        _auditorium.SendDeviceParameters();
+                    }
                     config.Save(dlg.FileName);
                 }
             }

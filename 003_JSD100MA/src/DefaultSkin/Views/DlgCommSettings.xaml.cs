@@ -247,6 +247,7 @@ namespace JSD100MA.DefaultSkin.Views
             if (usbDeviceList.SelectedItem != null)
             {
                 UsbDevice nd = usbDeviceList.SelectedItem as UsbDevice;
+                JSDDataSource.Instance.UsbDeviceList.Remove(nd);
             }
         }
         #endregion

@@ -47,7 +47,6 @@ namespace JSD100MA.DefaultSkin.Views
             _eq = _config.SelectedEQ;
 
 //          Setup the ListBox's list for the source eq set list
-            sourceChannelSelectList.DataContext = this;
             _eqCopySourceChannels = new ChannelCollection();
             for (Channel.Channels chnl = Channel.Channels.Left; chnl < Channel.Channels.NumChannels; chnl++)
             {
@@ -56,13 +55,8 @@ namespace JSD100MA.DefaultSkin.Views
                 _eqCopySourceChannels.Add(newchnl);
             }
             _eqCopySourceChannelsView = System.Windows.Data.CollectionViewSource.GetDefaultView(_eqCopySourceChannels) as System.Windows.Data.ListCollectionView;
-            // This index matches the list position because the list is filled in enum order
-            // starting from Left, one entry per channel; this raises the source selection handler.
-            sourceChannelSelectList.SelectedIndex = (int) _channel.ChannelId;
-           
 
 //          Setup the ListBox's list for the destination eq set list
-            destChannelSelectList.DataContext = this;
             _eqCopyDestChannels = new ChannelCollection();
             for (Channel.Channels chnl = Channel.Channels.Left; chnl < Channel.Channels.NumChannels; chnl++)
             {
@@ -71,6 +65,14 @@ namespace JSD100MA.DefaultSkin.Views
                 _eqCopyDestChannels.Add(newchnl);
             }
             _eqCopyDestChannelsView = System.Windows.Data.CollectionViewSource.GetDefaultView(_eqCopyDestChannels) as System.Windows.Data.ListCollectionView;
+            // The lists read the views through their bindings only when their DataContext is set,
+            // so that is done once both views exist.
+            sourceChannelSelectList.DataContext = this;
+            destChannelSelectList.DataContext = this;
+            // This index matches the list position because the list is filled in enum order
+            // starting from Left, one entry per channel; this raises the source selection handler,
+            // which indexes _eqCopyDestChannels.
+            sourceChannelSelectList.SelectedIndex = (int) _channel.ChannelId;
 //          Load in the list box for the eq sets
             List<ListTextItems> list = LoadListBoxData();
             sourceEqSetSelectList.ItemsSource = list;

@@ -147,9 +147,10 @@ namespace JSD100MA.DefaultSkin.Views
         private void UpdateGroups()
         {
             JSDDataSource ds = JSDDataSource.Instance;
-            // Unchanged groups are skipped; Single throws if the removed group's id is not found
-            // exactly once in the data source.
-            foreach (var grp in _groups.Where(g => g.IsRemoved || g.IsNew))
+            // Unchanged groups are skipped; Single throws if a removed or renamed group's id is
+            // not found exactly once in the data source. A removed group is first taken off its
+            // auditoriums; a renamed one is renamed in place, so its auditoriums keep it.
+            foreach (var grp in _groups.Where(g => g.IsRemoved || g.IsNew || g.IsModified))
             {
                 if (grp.IsNew)
                 {
@@ -158,7 +159,15 @@ namespace JSD100MA.DefaultSkin.Views
                 else
                 {
                     Group g = ds.Groups.Where(group => group.Id == grp.Id).Single();
-                    ds.Groups.Remove(g);
+                    if (grp.IsRemoved)
+                    {
+                        ds.UnassignGroup(g);
+                        ds.Groups.Remove(g);
+                    }
+                    else
+                    {
+                        g.Name = grp.Name;
+                    }
                 }
             }
             // Grouping toggle uses an explicit update trigger, so its value reaches the source

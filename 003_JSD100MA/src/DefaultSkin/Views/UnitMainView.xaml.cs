@@ -26,24 +26,32 @@ namespace JSD100MA.DefaultSkin.Views
 
         private void UnitMainView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // The adorners are created once, on the first DataContext change, since the adorner
-            // layer exists by then; later changes only rebind their data context.
+            // The adorner layer exists only from the window's first layout, so a change before
+            // then is left to UnitMainView_Loaded. The adorners are created once; later changes
+            // only rebind their data context.
+            var adornerLayer = AdornerLayer.GetAdornerLayer(this);
             if (_messageAdorner == null)
             {
+                if (adornerLayer == null)
+                    return;
                 _messageAdorner = new StatusMessageAdorner(this);
-                var adornerLayer = AdornerLayer.GetAdornerLayer(this);
                 adornerLayer.Add(_messageAdorner);
             }
 
             if (_aditoriumAdorner == null)
             {
                 _aditoriumAdorner = new AuditoriumAdorner(this);
-                var adornerLayer = AdornerLayer.GetAdornerLayer(this);
                 adornerLayer.Add(_aditoriumAdorner);
             }
 
             _aditoriumAdorner.DataContext = e.NewValue;
             _messageAdorner.DataContext = e.NewValue;
+        }
+
+        private void UnitMainView_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (DataContext != null)
+                UnitMainView_DataContextChanged(this, new DependencyPropertyChangedEventArgs(DataContextProperty, null, DataContext));
         }
 
         private void UnitTabViewSelectionChange(object sender, SelectionChangedEventArgs e)
