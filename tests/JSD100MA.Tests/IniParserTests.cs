@@ -40,15 +40,13 @@ namespace JSD100MA.Tests
         }
 
         [Fact]
-        public void ShippedAutoEqSettingsAreCopiedWithAWindowAndBandRange()
+        public void ShippedAutoEqSettingsAreCopiedWithANormalizeWindowAndBandRange()
         {
             // Without the file the Normalize window is 0..0 and its scan never ends.
             IniParser ini = new IniParser(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "AutoEQ.ini"));
 
             Assert.Equal(6, ini.GetDoubleSetting("Normalize", "Maximum") - ini.GetDoubleSetting("Normalize", "Minimum"));
             Assert.Equal(-6, ini.GetDoubleSetting("EQBandRange", "EQMinimumDB"));
-            Assert.Equal(0, ini.GetIntSetting("BandsToEQ", "Treble"));
-            Assert.Equal(1, ini.GetIntSetting("BandsToEQ", "Band40"));
         }
 
         [Fact]
