@@ -2076,13 +2076,12 @@ namespace JSD100MALib.Model
 		}
 
 		/// <summary>
-		/// Copies channels 0 to 14 between two sets and leaves out channel 3. Channel 15 is not
-		/// copied either.
+		/// Copies every channel between two sets and leaves out channel 3 (LFE).
 		/// </summary>
 		public void CopyEqSet(int EqSetDest, int EqSetSource)
 		{
 			Array eqs = this._auditorium.Config.EQs;
-			for (int i = 0; i < 15; i++)
+			for (int i = 0; i < (int)Channel.Channels.NumChannels; i++)
 			{
 				if (i != 3)
 				{

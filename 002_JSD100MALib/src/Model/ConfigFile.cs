@@ -853,9 +853,12 @@ namespace JSD100MALib.Model
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
                 int bandIdx = (int)this.cmdParams[2].FromIntString();
+                // Each crossover has three bands, indexes 0 to 2, from low to high. The file holds
+                // the unit's band number, which on LFE (channel 3) runs from high to low (see
+                // CrossoverBand's constructor).
+                bandIdx = (chnl_idx == 3) ? 2 - bandIdx : bandIdx;
                 long longDelay;
-                // Each crossover has three bands, indexes 0 to 2, from low to high. The band delay
-                // has no range check, unlike the channel delay.
+                // The band delay has no range check, unlike the channel delay.
                 if (Int64.TryParse(this.cmdParams[3], out longDelay) && (bandIdx >= 0) && (bandIdx < 3))
                 {
                     this._config.CrossoverCol[chnl_idx].BandCol[bandIdx].Delay = (double)longDelay.FromUnitLong();
@@ -872,6 +875,7 @@ namespace JSD100MALib.Model
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
                 int bandIdx = (int)this.cmdParams[2].FromIntString();
+                bandIdx = (chnl_idx == 3) ? 2 - bandIdx : bandIdx;
                 long longGain;
                 if (Int64.TryParse(this.cmdParams[3], out longGain) && (bandIdx >= 0) && (bandIdx < 3))
                 {
@@ -889,6 +893,7 @@ namespace JSD100MALib.Model
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
                 int bandIdx = (int)this.cmdParams[2].FromIntString();
+                bandIdx = (chnl_idx == 3) ? 2 - bandIdx : bandIdx;
                 if (bandIdx >= 0 && bandIdx < 3)
                 {
                     this._config.CrossoverCol[chnl_idx].BandCol[bandIdx].Mute = this.cmdParams[3].FromBoolString();
@@ -905,6 +910,7 @@ namespace JSD100MALib.Model
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
                 int bandIdx = (int)this.cmdParams[2].FromIntString();
+                bandIdx = (chnl_idx == 3) ? 2 - bandIdx : bandIdx;
                 if (bandIdx >= 0 && bandIdx < 3)
                 {
                     long val = this.cmdParams[3].FromIntString();
