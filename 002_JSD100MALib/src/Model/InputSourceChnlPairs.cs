@@ -455,9 +455,8 @@ namespace JSD100MALib.Model
 		}
 
 		/// <summary>
-		/// With send false the command carries no value and acts as a query. In both cases the
-		/// device's reply overwrites the local Source, so after a send the model reflects what the
-		/// unit accepted.
+		/// With send false the command carries no value and acts as a query, and the device's
+		/// reply overwrites the local Source once it has come. A send waits for the unit's reply too.
 		/// </summary>
 		public void ExchangeDeviceParams(bool send)
 		{
@@ -472,12 +471,13 @@ namespace JSD100MALib.Model
 				}
 				JSDCommand cmd = new JSDCommand(_auditorium.Connection, command);
 				JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
-				GetInputSourceResp(cmd, s);
+				if (cmd.WaitForResponse() && !send)
+					GetInputSourceResp(cmd, s);
 			}
 		}
 
 		/// <summary>
-		/// The response is not waited on here, and an empty result leaves Source unchanged.
+		/// An empty result leaves Source unchanged.
 		/// </summary>
 		private void GetInputSourceResp(JSDCommand cmd, InputSource inSrc)
 		{
