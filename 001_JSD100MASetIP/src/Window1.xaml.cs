@@ -274,11 +274,21 @@ namespace JSD100MASetIP
         /// </summary>
         private void usbDeviceListSelChng(object sender, SelectionChangedEventArgs e)
         {
-            // When the selection is cleared, the notice is shown but the controls stay enabled,
-            // and later handlers dereference SelectedItem.
+            // When the selection is cleared, the notice is shown and the controls that act on the
+            // selected unit are disabled again, since their handlers dereference SelectedItem.
             if (usbDeviceList.SelectedItem == null)
             {
                 UsbDeviceNotFoundTxtBlk.Visibility = Visibility.Visible;
+                UsbDeviceFoundTxtBlk.Visibility = Visibility.Collapsed;
+                SetIpBtn.IsEnabled = false;
+                IpSettingsGroup.IsEnabled = false;
+                HostNameBox.IsEnabled = false;
+                UnitSerialNumberBox.IsEnabled = false;
+                SetHostName.IsEnabled = false;
+                SetSerialNumber.IsEnabled = false;
+                RefreshBtn.IsEnabled = false;
+                SetDefaultIpBtn.IsEnabled = false;
+                TestGroup.IsEnabled = false;
                 return;
             }
 
@@ -906,11 +916,11 @@ namespace JSD100MASetIP
             try
             {
                 // This only checks that the text parses as a whole number; the parsed value is
-                // discarded and the raw text is what gets sent. Values out of Int32 range throw
-                // OverflowException, which this catch does not handle.
+                // discarded and the raw text is what gets sent. Values out of Int32 range are
+                // refused with the same message.
                 Convert.ToInt32(AesEntryBox.Text);
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 TestResultTxtBlk.Foreground = Brushes.Red;
                 TestResultTxtBlk.Text = "Value must be numerical.";
