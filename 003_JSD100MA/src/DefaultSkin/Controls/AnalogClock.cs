@@ -7,8 +7,8 @@ using System.Windows.Shapes;
 namespace JSD100MA.DefaultSkin.Controls
 {
     /// <summary>
-    /// The template must supply all three hand rectangles; the size and time handlers use them
-    /// without null checks.
+    /// The template must supply all three hand rectangles; the size handler uses them without
+    /// null checks. A time set before the template is applied is shown when it is applied.
     /// </summary>
     [TemplatePart(Name = "PART_Image", Type = typeof(Image))]
     [TemplatePart(Name = "PART_SecondHand", Type = typeof(Rectangle))]
@@ -70,6 +70,7 @@ namespace JSD100MA.DefaultSkin.Controls
             // The hour hand starts with a pivot at (0, 70); the first size change replaces CenterY
             // with the hand's height.
             _hourHand.RenderTransform = new RotateTransform(0, 0, 70);
+            OnTimeChanged(this, new DependencyPropertyChangedEventArgs());
         }
 
         public TimeSpan Time
@@ -91,6 +92,8 @@ namespace JSD100MA.DefaultSkin.Controls
         private static void OnTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var uc = d as AnalogClock;
+            if (uc._hourHand == null)
+                return;
             var time = uc.Time;
             ((RotateTransform)uc._secondHand.RenderTransform).Angle = time.Seconds * 6;
             ((RotateTransform)uc._minuteHand.RenderTransform).Angle = time.Minutes * 6;
