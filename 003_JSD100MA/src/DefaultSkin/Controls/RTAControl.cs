@@ -152,8 +152,8 @@ namespace JSD100MA.DefaultSkin.Controls
                 _plotGrid.Children.Add(columnSelector);
                 columnSelector.Background = Brushes.Red;
                 columnSelector.Opacity = 0.1;
-                // columnIndex is 0-based here, while SelectedColumnChanged compares against
-                // SelectedColumn + 1. Both paths must agree if either is changed.
+                // columnIndex is 0-based here and in SelectedColumnChanged. Both paths must agree
+                // if either is changed.
                 columnSelector.Visibility = SelectedColumn == columnIndex++ ? Visibility.Visible : Visibility.Hidden;
                 _columnSelectors.Add(columnSelector);
                 Grid.SetColumn(columnSelector, _plotGrid.ColumnDefinitions.IndexOf(plotColumn));
@@ -289,7 +289,7 @@ namespace JSD100MA.DefaultSkin.Controls
             _plotGrid.RowDefinitions.Add(overloadRow);
 
             // Bar rows are bound only if items exist when the grid is built. Setting ItemsSource
-            // later does not rebind until the next rebuild.
+            // later rebuilds the grid, which binds them.
             if (_items != null)
             {
                 // Items are matched to bands by position. If there are fewer items than bands,
@@ -345,11 +345,14 @@ namespace JSD100MA.DefaultSkin.Controls
 
         /// <summary>
         /// Change callback for DBStep only; DBRange is registered without it, so changing the range
-        /// alone does not rebuild the grid.
+        /// alone does not rebuild the grid. Before the template is applied there is no grid yet;
+        /// OnApplyTemplate builds it with the new step.
         /// </summary>
         private static void RangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RTAControl control = d as RTAControl;
+            if (control._plotGrid == null)
+                return;
             control.UpdateRanges();
             control.BringPeakIndicatorIntoView();
         }
@@ -437,12 +440,15 @@ namespace JSD100MA.DefaultSkin.Controls
         #region ItemsSource
 
         /// <summary>
-        /// Only caches the new collection; no rebuild happens here.
+        /// Caches the new collection and, once the template has built the grid, rebuilds it so the
+        /// bars are bound to the new items.
         /// </summary>
         public static void ItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RTAControl control = d as RTAControl;
             control._items = e.NewValue as ObservableCollection<RTAData>;
+            if (control._plotGrid != null)
+                control.UpdateRanges();
         }
 
         public ObservableCollection<RTAData> ItemsSource
@@ -498,9 +504,6 @@ namespace JSD100MA.DefaultSkin.Controls
                 return;
 
             int columnToSelect = (int)e.NewValue;
-            // Shifted by one, so SelectedColumn n highlights selector n+1. The default -1
-            // highlights the first selector here, while UpdateRanges shows none for -1.
-            columnToSelect++;
 
             foreach(Border columnSelector in control._columnSelectors)
             {
