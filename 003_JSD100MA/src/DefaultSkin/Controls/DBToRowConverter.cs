@@ -25,9 +25,9 @@ namespace JSD100MA.DefaultSkin.Controls
                 return 1000;
 
             // Rows count down from the top: range -60..0 with step 6 puts -18 dB in row 3. Halves
-            // round to even, so 2.5 gives 2.
+            // round to even, so 2.5 gives 2. Grid.Row takes an int.
             var r = new decimal((yRange.Y - dbVal) / rta.DBStep);
-            return decimal.Round(r);
+            return (int)decimal.Round(r);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
