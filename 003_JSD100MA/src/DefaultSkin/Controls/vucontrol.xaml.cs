@@ -39,12 +39,12 @@ namespace JSD100MA.DefaultSkin.Controls
         public double CenterX
         {
             get { return (double)GetValue(CenterXProperty); }
-            set { SetValue(CenterXProperty, value / 2); }
+            set { SetValue(CenterXProperty, value); }
         }
         public double CenterY
         {
             get { return (double)GetValue(CenterYProperty); }
-            set { SetValue(CenterYProperty, value / 2); }
+            set { SetValue(CenterYProperty, value); }
         }
 
         private void vuReflect_LayoutUpdated(object sender, EventArgs e)
