@@ -180,14 +180,16 @@ namespace JSD100MA.DefaultSkin.Controls {
             ));
 
         /// <summary>
-        /// Updates the chart's lower y limit, then redraws. This runs even while disabled, so
-        /// changing Y_MIN while disabled draws the curves again.
+        /// Updates the chart's lower y limit, then redraws while enabled. A disabled panel stays
+        /// empty; enabling it draws with the new limit.
         /// </summary>
         private static void OnYMINPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e) {
             var xoverPlot = source as CrossoverPlot;
             xoverPlot.myLineChart.Ymin = xoverPlot.Y_MIN;
 
-            xoverPlot.RefreshPlotData();
+            if (xoverPlot.Enable == true) {
+                xoverPlot.RefreshPlotData();
+            }
         }
 
         public bool Enable {
@@ -201,9 +203,9 @@ namespace JSD100MA.DefaultSkin.Controls {
             ));
 
         /// <summary>
-        /// Disabling only clears the chart. Enabling rebuilds all four filters before drawing,
-        /// because the band callbacks skip filter builds while disabled and xoPlot may hold old
-        /// data.
+        /// Disabling only clears the chart. Enabling copies the high pass, HEQ and SEQ values into
+        /// xoPlot and rebuilds all four filters before drawing, because their callbacks skip both
+        /// while disabled and xoPlot may hold old data.
         /// </summary>
         private static void OnEnablePropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e) {
             var xoverPlot = source as CrossoverPlot;
@@ -211,6 +213,13 @@ namespace JSD100MA.DefaultSkin.Controls {
                 xoverPlot.ClearPlotData();
             }
             else {
+                xoverPlot.xoPlot.HPF = xoverPlot.HPFreq;
+                xoverPlot.xoPlot.HPQ = xoverPlot.HP_Q;
+                xoverPlot.xoPlot.HEQ_Freq = xoverPlot.HighBandHEQFreq;
+                xoverPlot.xoPlot.HEQ_Gain = xoverPlot.HighBandHEQGain;
+                xoverPlot.xoPlot.SEQ_Freq = xoverPlot.HighBandSEQFreq;
+                xoverPlot.xoPlot.SEQ_Gain = xoverPlot.HighBandSEQGain;
+
                 // The builds must come before RefreshPlotData, since GetPlotData reads the filters
                 // they produce.
                 xoverPlot.xoPlot.BuildLowBandFilter(xoverPlot.LowBandData);
