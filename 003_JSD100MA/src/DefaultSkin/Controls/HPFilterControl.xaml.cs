@@ -96,8 +96,13 @@ namespace JSD100MA.DefaultSkin.Controls
             else
             {
                 // Values above the maximum are clamped to it, for example "55" becomes "40". Only
-                // values below zero are replaced by the minimum.
-                Int32 num = Convert.ToInt32(this.InputText.Text);
+                // values below zero are replaced by the minimum. Pasted digits too many for an int
+                // give the maximum, other pasted text that is not a number the minimum.
+                Int32 num;
+                if (!Int32.TryParse(this.InputText.Text, out num))
+                {
+                    num = NumericCharChecker(this.InputText.Text) ? _maxValue : _minValue;
+                }
                 if (num > _maxValue)
                 {
                     num = _maxValue;
