@@ -15,6 +15,10 @@ namespace JSD100MA.DefaultSkin.Controls
 		private const int UpdateInterval = 250;
 		private SynchronizationContext _syncContext;
 		private Timer _updateTimer;
+		/// <summary>
+		/// True from a press to its release; read and written only on the UI thread.
+		/// </summary>
+		private bool _held;
 
 		public MainFader()
 		{
@@ -35,11 +39,13 @@ namespace JSD100MA.DefaultSkin.Controls
 			// Captured on the UI thread so the timer callback, which runs on a pool thread, can
 			// marshal the binding update back to it.
 			_syncContext = SynchronizationContext.Current;
+			_held = true;
 			_updateTimer.Change(0, Timeout.Infinite);
 		}
 
 		private void mainFader_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
+			_held = false;
 			_updateTimer.Change(Timeout.Infinite, Timeout.Infinite);
 			// Final push so the value at release reaches the source even if it fell between timer
 			// ticks.
@@ -52,12 +58,14 @@ namespace JSD100MA.DefaultSkin.Controls
 			if (!e.IsRepeat)
 			{
 				_syncContext = SynchronizationContext.Current;
+				_held = true;
 				_updateTimer.Change(0, Timeout.Infinite);
 			}
 		}
 
 		private void mainFader_PreviewKeyUp(object sender, KeyEventArgs e)
 		{
+			_held = false;
 			_updateTimer.Change(Timeout.Infinite, Timeout.Infinite);
 			UpdateFaderSource();
 		}
@@ -65,9 +73,14 @@ namespace JSD100MA.DefaultSkin.Controls
 		private void UpdateTimer()
 		{
 			// Send blocks until the UI thread has updated the source, and only then is the next
-			// tick scheduled, so ticks never overlap.
-			_syncContext.Send((a) => UpdateFaderSource(), null);
-			_updateTimer.Change(UpdateInterval, Timeout.Infinite);
+			// tick scheduled, so ticks never overlap. The next tick is scheduled on the UI thread
+			// and only while still held, so a release that came first is not undone.
+			_syncContext.Send((a) =>
+			{
+				UpdateFaderSource();
+				if (_held)
+					_updateTimer.Change(UpdateInterval, Timeout.Infinite);
+			}, null);
 		}
 
 		private void UpdateFaderSource()
