@@ -52,10 +52,9 @@ namespace JSD100MA.DefaultSkin.Controls
     public partial class TimeZonePicker : UserControl
     {
         /// <summary>
-        /// Static, so every TimeZonePicker shares one flag: focusing the minute box of one picker
-        /// makes the +/- buttons of all pickers step minutes.
+        /// Per picker: focusing its minute box makes its own +/- buttons step minutes.
         /// </summary>
-        private static bool _minuteSelected = false;
+        private bool _minuteSelected = false;
 
         public TimeZonePicker()
         {
