@@ -100,10 +100,10 @@ namespace JSD100MA.DefaultSkin.Controls
             double val;
             if (Double.TryParse(InputText.Text, out val))
             {
-                // Values equal to MinValue or MaxValue change neither branch, so they keep
-                // whatever colour they had.
+                // Values equal to MinValue or MaxValue keep the blue a clamp gives them, but lose
+                // the red of an out-of-range entry.
                 if (val < MinValue || val > MaxValue) InputText.Foreground = Brushes.Red;
-                else if (val > MinValue && val < MaxValue) InputText.Foreground = Brushes.Black;
+                else if ((val > MinValue && val < MaxValue) || InputText.Foreground == Brushes.Red) InputText.Foreground = Brushes.Black;
             }
             else
                 InputText.Foreground = Brushes.Red;

@@ -91,7 +91,7 @@ namespace JSD100MA.DefaultSkin.Controls
             {
                InputText.Foreground = Brushes.Red;
             }
-            else if (val > MinValue && val < MaxValue)
+            else if ((val > MinValue && val < MaxValue) || InputText.Foreground == Brushes.Red)
             {
                InputText.Foreground = Brushes.Black;
             }
