@@ -13,9 +13,9 @@ namespace JSD100MA.Tests
         }
 
         [Fact]
-        public void TextThatDoesNotParseGivesZeroEvenOutsideTheRange()
+        public void TextThatDoesNotParseIsClampedIntoTheRange()
         {
-            Assert.Equal(0, MathUtil.ValidateNumber("4a", 20, 40));
+            Assert.Equal(20, MathUtil.ValidateNumber("4a", 20, 40));
         }
     }
 }

@@ -25,11 +25,10 @@ namespace JSD100MA.DefaultSkin.Controls
         public static int ValidateNumber(string newNum, int minValue, int maxValue)
         {
             int ival;
-            // Text that does not parse returns 0 without clamping, so the result can fall outside
-            // minValue..maxValue.
+            // Text that does not parse counts as 0, clamped like any other value.
             if (!Int32.TryParse(newNum, out ival))
             {
-                return 0;
+                return ValidateNumber(0, minValue, maxValue);
             }
             return ValidateNumber(ival, minValue, maxValue);
         }
