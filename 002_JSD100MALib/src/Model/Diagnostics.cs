@@ -95,9 +95,10 @@ namespace JSD100MALib.Model {
 
 		public void StopLogging() {
 			try {
-				// stop the logging
-				_logFile.Close();
+				// stop the logging, then write out what the listener still holds before the file closes
 				Trace.Listeners.Remove(_traceListener);
+				_traceListener.Flush();
+				_logFile.Close();
 			    _traceListener = null;
 			    _logFile = null;
 				LoggingEnabled = false;
