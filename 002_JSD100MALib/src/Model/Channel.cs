@@ -552,8 +552,8 @@ namespace JSD100MALib.Model
         }
 
         /// <summary>
-        /// Replaces the name and crossover flag using a separate CHn table indexed by channel minus
-        /// one. This table is not in the same order as the constructor defaults.
+        /// Replaces the name and crossover flag using a separate CHn table indexed by the channel
+        /// value. This table is not in the same order as the constructor defaults.
         /// </summary>
         public void SetDefault(Channels channel)
         {
@@ -562,7 +562,7 @@ namespace JSD100MALib.Model
            
             this._channel = channel;
             _active = true;
-            _name = DefaultName[(int)channel - 1];          
+            _name = DefaultName[(int)channel];          
             _advanceEqSettingsAvail = false;
             // Here crossover availability depends on the numeric channel value: 8 or below has it.
             // This is a different split from the constructor's.
