@@ -130,7 +130,7 @@ namespace JSD100MALib.Model
         }
 
         /// <summary>
-        /// Returns false if any format reply has fewer than 7 fields or an empty first field. That
+        /// Returns false if any format reply has fewer than 6 fields or an empty first field. That
         /// format is then rewritten from the local copy. A missing channel config is restored too,
         /// but it does not affect the return value. Restore commands are not awaited.
         /// </summary>
@@ -146,10 +146,9 @@ namespace JSD100MALib.Model
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
                 if (cmd.WaitForResponse())
                 {
-                    // A complete reply has seven fields, the index plus six values, while
-                    // GetFormatUnitConfigResp accepts six. A six-field reply therefore counts as
-                    // missing here but is parsed on read.
-                    if ((cmd.Result.Count < 7) || (cmd.Result[0] == null) || (cmd.Result[0].Length == 0))
+                    // A complete reply has the six values after the echoed index, as
+                    // GetFormatUnitConfigResp reads them.
+                    if ((cmd.Result.Count < 6) || (cmd.Result[0] == null) || (cmd.Result[0].Length == 0))
                     {
                         // Restore the format
                         Format fmt = _config.FormatsCol[ii];
