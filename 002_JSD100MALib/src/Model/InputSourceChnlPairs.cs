@@ -583,8 +583,14 @@ namespace JSD100MALib.Model
 					SetChnlSource(InputSource.ChannelPairs.LS_RS, 10);
 					SetChnlSource(InputSource.ChannelPairs.BSL_BSR, 8);
 					break;
-				// Both and any unknown value produce the same routing as Stage.
+				// Both routes the stage and the surround pairs as each mode alone does.
 				case Format.MicChannels.Both:
+					SetChnlSource(InputSource.ChannelPairs.L_R, InputSource.Sources.AXR03);
+					SetChnlSource(InputSource.ChannelPairs.C_SW, 8);
+					SetChnlSource(InputSource.ChannelPairs.LS_RS, 10);
+					SetChnlSource(InputSource.ChannelPairs.BSL_BSR, 8);
+					break;
+				// Any unknown value produces the same routing as Stage.
 				default:
 					SetChnlSource(InputSource.ChannelPairs.L_R, InputSource.Sources.AXR03);
 					SetChnlSource(InputSource.ChannelPairs.C_SW, 8);
