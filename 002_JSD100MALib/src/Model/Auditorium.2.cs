@@ -54,8 +54,8 @@ namespace JSD100MALib.Model
 			{
 				target.Add(unit.Clone() as Auditorium);
 			}
-			// The clone shares the source's view object, not a view built over the cloned items.
-			target.DefaultView = source.DefaultView;
+			// The clone keeps its own view, built over the cloned items.
+			target.DefaultView = CollectionViewSource.GetDefaultView(target) as ListCollectionView;
 			return target;
 		}
 
