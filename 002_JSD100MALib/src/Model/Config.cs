@@ -663,16 +663,16 @@ namespace JSD100MALib.Model
 
 		/// <summary>
 		/// Only when the format actually changes is the old selection cleared and the new one
-		/// marked. The set name is raised every time. An fmt with no matching format gives null
-		/// from FindFormat.
+		/// marked. The set name is raised every time. An fmt with no matching format, such as
+		/// LastSelected (255) from the unit, leaves the selection as it is.
 		/// </summary>
 		public void SetCurrentFormat(Format.Formats fmt)
 		{
 			Format format = this._formatsView.CurrentItem as Format;
-			if (fmt != format.FormatType)
+			Format format2 = this.FindFormat(fmt);
+			if (fmt != format.FormatType && format2 != null)
 			{
 				format.FormatSelected = false;
-				Format format2 = this.FindFormat(fmt);
 				format2.FormatSelected = true;
 				this._formatsView.MoveCurrentTo(format2);
 			}
@@ -1042,6 +1042,9 @@ namespace JSD100MALib.Model
 			{
 				throw new JSDIOException(Resources.OperationAlreadyInProgress);
 			}
+			// A completion left by an earlier backup that nobody waited for must not end the wait
+			// for this one.
+			this._backupComplete.Reset();
 			new Thread(new ThreadStart(this.doBackupToSDCard))
 			{
 				Name = "Backup To SD Card"
@@ -1054,15 +1057,14 @@ namespace JSD100MALib.Model
 		}
 
 		/// <summary>
-		/// Returns once 3 seconds pass with no new start signal. It does not wait on
-		/// _backupComplete.
+		/// Returns once the backup started by BackupToSDCard signals _backupComplete.
 		/// </summary>
 		public void BackupWaitToComplete()
 		{
 			do
 			{
 			}
-			while (this._backupStart.WaitOne(3000));
+			while (!this._backupComplete.WaitOne(3000));
 		}
 
 		/// <summary>
