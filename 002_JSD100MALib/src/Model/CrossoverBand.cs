@@ -1006,7 +1006,8 @@ namespace JSD100MALib.Model
         }
 
         /// <summary>
-        /// A reading is written straight into _mute, and the method returns _mute in every case.
+        /// Returns the reading, or _mute when nothing was read, so the caller's Mute setter sees the
+        /// change.
         /// </summary>
         public bool BandMuteValue(bool send)
         {
@@ -1023,7 +1024,7 @@ namespace JSD100MALib.Model
 
             if (jsdc.WaitForResponse() && !send && jsdc.Result.Count == 1)
             {
-                _mute = MyExtensions.FromBoolString(jsdc.Result[0].Trim());
+                return MyExtensions.FromBoolString(jsdc.Result[0].Trim());
             }
             return _mute;
         }
