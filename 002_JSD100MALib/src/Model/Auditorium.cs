@@ -91,6 +91,8 @@ namespace JSD100MALib.Model
         [NonSerialized]
         Timer _hideTimer;
         [NonSerialized]
+        Timer _auditoriumHideTimer;
+        [NonSerialized]
         bool _userCancel;
         [NonSerialized]
         Mutex _queryMutex;
@@ -289,15 +291,17 @@ namespace JSD100MALib.Model
         #region StatusMessage
 
         /// <summary>
-        /// A timeout of -1 still hides after 60000 ms. Each call replaces _hideTimer without
-        /// disposing the previous one, so an earlier timer can still fire and hide the newer
-        /// message.
+        /// A timeout of -1 still hides after 60000 ms. Each call disposes the previous _hideTimer,
+        /// so an earlier timer cannot hide the newer message.
         /// </summary>
         public void ShowStatusMessage(string message, Icon icon, long timeout)
         {
             this.StatusMessage = message;
             this.StatusIcon = ImageHelpers.BmpFrameFromIco(icon);
             this.DisplayStatusMessage = true;
+            Timer previous = Interlocked.Exchange(ref _hideTimer, null);
+            if (previous != null)
+                previous.Dispose();
             if (timeout != -1)
             {
                 _hideTimer = new Timer(delegate(object state)
@@ -324,6 +328,9 @@ namespace JSD100MALib.Model
             this.StatusMessage = message;
             this.StatusIcon = ImageHelpers.BmpFrameFromBmp(image);
             this.DisplayStatusMessage = true;
+            Timer previous = Interlocked.Exchange(ref _hideTimer, null);
+            if (previous != null)
+                previous.Dispose();
             if (timeout != -1)
             {
                 _hideTimer = new Timer(delegate(object state)
@@ -348,10 +355,10 @@ namespace JSD100MALib.Model
         public void HideStatusMessage()
         {
             this.DisplayStatusMessage = false;
-            if (_hideTimer != null)
+            Timer timer = Interlocked.Exchange(ref _hideTimer, null);
+            if (timer != null)
             {
-                _hideTimer.Dispose();
-                _hideTimer = null;
+                timer.Dispose();
             }
         }
 
@@ -470,7 +477,7 @@ namespace JSD100MALib.Model
                 this.DisplayButtonText = "";
                 if (timeout != -1)
                 {
-                    _hideTimer = new Timer(delegate(object state)
+                    _auditoriumHideTimer = new Timer(delegate(object state)
                     {
                         this.HideAuditoriumMessage();
                     }, null, timeout, Timeout.Infinite);
@@ -478,7 +485,7 @@ namespace JSD100MALib.Model
                 }
                 else
                 {
-                    _hideTimer = new Timer(delegate(object state)
+                    _auditoriumHideTimer = new Timer(delegate(object state)
                     {
                         this.HideAuditoriumMessage();
                     }, null, -1, -1);
@@ -503,7 +510,7 @@ namespace JSD100MALib.Model
                 this.DisplayButtonText = btnText;
                 if (timeout != -1)
                 {
-                    _hideTimer = new Timer(delegate(object state)
+                    _auditoriumHideTimer = new Timer(delegate(object state)
                     {
                         this.HideAuditoriumMessage();
                     }, null, timeout, Timeout.Infinite);
@@ -511,7 +518,7 @@ namespace JSD100MALib.Model
                 }
                 else
                 {
-                    _hideTimer = new Timer(delegate(object state)
+                    _auditoriumHideTimer = new Timer(delegate(object state)
                     {
                         this.HideAuditoriumMessage();
                     }, null, -1, -1);
@@ -527,15 +534,15 @@ namespace JSD100MALib.Model
             this.DisplayAuditoriumMessage = false;
             try
             {
-                if (_hideTimer != null)
+                if (_auditoriumHideTimer != null)
                 {
-                    _hideTimer.Dispose();
-                    _hideTimer = null;
+                    _auditoriumHideTimer.Dispose();
+                    _auditoriumHideTimer = null;
                 }
             }
             catch (Exception)
             {
-                _hideTimer = null;
+                _auditoriumHideTimer = null;
             }
         }
 
