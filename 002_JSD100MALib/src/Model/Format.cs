@@ -778,7 +778,7 @@ namespace JSD100MALib.Model
             int decodeMode;
             //Check result from command sent to device.
             if (!Int32.TryParse(cmd.Result[0].Trim(), out decodeMode) ||
-                (decodeMode < (int)AudioDecodes.L_R || decodeMode > (int)AudioDecodes.SIMPLE_MATRIX))
+                (decodeMode < (int)AudioDecodes.L_R || decodeMode > (int)AudioDecodes.ACTIVE_MATRIX))
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Properties.Resources.ParseResultFailed,
                     cmd.Result[0], cmd.ToCommandString().TrimEnd(new Char[] { '\x0d' })));
