@@ -208,6 +208,7 @@ namespace JSD100MALib.Model
             string alertmsgLFE = Resources.GeneratorOnChannels;
             Icon alertIcmsgLFE = new Icon(SystemIcons.Exclamation, 40, 40);
             Bitmap bitmapLFE = alertIcmsgLFE.ToBitmap();
+            alertIcmsgLFE.Dispose();
 
             // Changing the Active Generator -- turn OFF all the other generators.  Allow the LFE if this is targetted at the subwoofer.
             
