@@ -601,7 +601,7 @@ namespace JSD100MALib.Model
                     this.Invert =       this.BandInvertValue(send);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex) { JSDDataSource.Instance.LogException(ex); }
         }
         
         /// <summary>
