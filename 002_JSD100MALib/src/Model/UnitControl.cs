@@ -315,7 +315,7 @@ namespace JSD100MALib.Model
                     }, null, 1000, 1000);
 
             _jsdDate = _dateTime.ToString("MM/dd/yyyy");
-            _jsdTime = _dateTime.ToString("hh:mm:ss");
+            _jsdTime = _dateTime.ToString("HH:mm:ss");
 
             _timezone = new UnitTimeZone();
             _remoteDisplayTimeout = 10;
