@@ -591,7 +591,13 @@ DataContext = _auditorium.UnitControl
 
         public bool MicLibraryOpen_CanExecute
         {
-            get { return true; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return true;
+            }
         }
 
         public void MicLibraryOpen_Executed()
@@ -627,7 +633,13 @@ DataContext = _auditorium.UnitControl
 
         public bool CopyEQ_CanExecute
         {
-            get { return true; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return true;
+            }
         }
 
         public void CopyEQ_Executed()
@@ -722,7 +734,13 @@ DataContext = _auditorium.UnitControl
 
         public bool SpeakerLibrary_CanExecute
         {
-            get { return true; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return true;
+            }
         }
 
         public void SpeakerLibrary_Executed()
@@ -742,7 +760,13 @@ DataContext = _auditorium.UnitControl
 
         public bool CopyXover_CanExecute
         {
-            get { return true; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return true;
+            }
         }
 
         public void CopyXover_Executed()
@@ -758,13 +782,15 @@ DataContext = _auditorium.UnitControl
 
         #endregion
 
-        /// <summary>
-        /// Unlike the commands above, these Connected-only checks do not test _auditorium for null,
-        /// so they throw when nothing is selected.
-        /// </summary>
         public bool SWUpdateDownload_CanExecute
         {
-            get { return _auditorium.Connection.Connected; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return _auditorium.Connection.Connected;
+            }
         }
 
         public void SWUpdateDownload_Execute()
@@ -800,7 +826,13 @@ DataContext = _auditorium.UnitControl
 
         public bool UnitLogGetLatest_CanExecute
         {
-            get { return _auditorium.Connection.Connected; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return _auditorium.Connection.Connected;
+            }
         }
 
         public void UnitLogGetLatest_Executed()
@@ -814,7 +846,13 @@ DataContext = _auditorium.UnitControl
 
         public bool UnitLogGetAll_CanExecute
         {
-            get { return _auditorium.Connection.Connected; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return _auditorium.Connection.Connected;
+            }
         }
 
         public void UnitLogGetAll_Executed()
@@ -828,7 +866,13 @@ DataContext = _auditorium.UnitControl
 
         public bool UnitLogSave_CanExecute
         {
-            get { return _auditorium.Connection.Connected; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return _auditorium.Connection.Connected;
+            }
         }
 
         public void UnitLogSave_Executed()
@@ -852,7 +896,13 @@ DataContext = _auditorium.UnitControl
 
         public bool UnitLogClear_CanExecute
         {
-            get { return true; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return true;
+            }
         }
 
         public void UnitLogClear_Executed()
@@ -866,7 +916,13 @@ DataContext = _auditorium.UnitControl
 
         public bool UnitLogCancel_CanExecute
         {
-            get { return true; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return true;
+            }
         }
 
         public void UnitLogCancel_Executed()
@@ -880,7 +936,13 @@ DataContext = _auditorium.UnitControl
 
         public bool SetNtpAddress_CanExecute
         {
-            get { return _auditorium.Connection.Connected; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return _auditorium.Connection.Connected;
+            }
         }
 
         public void SetNtpAddress_Executed()
@@ -898,6 +960,9 @@ DataContext = _auditorium.UnitControl
         {
             get 
             {
+                if (_auditorium == null)
+                    return false;
+
                 var disable = _auditorium.SleepSettings.SleepTimerDisable;
                 // A null SleepTimerDisable means the state is not known yet, so the command stays
                 // disabled until the unit reports it.
@@ -918,6 +983,9 @@ DataContext = _auditorium.UnitControl
         {
             get
             {
+                if (_auditorium == null)
+                    return false;
+
                 var disable = _auditorium.SleepSettings.SleepTimerDisable;
                 return disable != null && (!(bool)disable && _auditorium.Connection.Connected);
             }
@@ -936,6 +1004,9 @@ DataContext = _auditorium.UnitControl
         {
             get
             {
+                if (_auditorium == null)
+                    return false;
+
                 var disable = _auditorium.SleepSettings.SleepTimerDisable;
                 return disable != null && (!(bool)disable && _auditorium.Connection.Connected);
             }
@@ -954,6 +1025,9 @@ DataContext = _auditorium.UnitControl
         {
             get
             {
+                if (_auditorium == null)
+                    return false;
+
                 var disable = _auditorium.SleepSettings.SleepTimerDisable;
                 return disable != null && (!(bool)disable && _auditorium.Connection.Connected);
             }
@@ -972,7 +1046,13 @@ DataContext = _auditorium.UnitControl
 
         public bool AESStatus_CanExecute
         {
-            get { return _auditorium.Connection.Connected; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return _auditorium.Connection.Connected;
+            }
         }
 
         public void AESStatus_Executed()
@@ -986,7 +1066,13 @@ DataContext = _auditorium.UnitControl
 
         public bool AdonerCommand_CanExecute
         {
-            get { return true; }
+            get
+            {
+                if (_auditorium == null)
+                    return false;
+
+                return true;
+            }
         }
 
         public void AdonerCommand_Executed()
