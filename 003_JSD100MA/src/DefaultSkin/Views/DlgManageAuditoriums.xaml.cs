@@ -124,8 +124,8 @@ namespace JSD100MA.DefaultSkin.Views
         private void UpdateGroups()
         {
             JSDDataSource ds = JSDDataSource.Instance;
-            // Groups that are both new and removed are added, because IsNew is checked first.
-            IEnumerable<Group> modifiedGroups = from g in _groups where g.IsRemoved || g.IsNew select g;
+            // A group that is both new and removed never reached ds.Groups, so it is skipped.
+            IEnumerable<Group> modifiedGroups = from g in _groups where g.IsRemoved != g.IsNew select g;
 
             foreach (var grp in modifiedGroups)
             {
@@ -188,10 +188,11 @@ namespace JSD100MA.DefaultSkin.Views
                 // Clear the selected auditorium.  This is simple...
                 current.Group = null;
 
-                // Clear ALL the existing groups and any auditorims that have been assigned to a group.
+                // Clear ALL the existing groups but the overview group and any auditorims that have been assigned to a group.
                 foreach (Group g in _groups)
                 {
-                     g.IsRemoved = true;     
+                    if (g.Id != Group.OverviewGroupId)
+                        g.IsRemoved = true;
                 }
                 foreach (Auditorium a in _auditoriums)
                 {
@@ -405,13 +406,11 @@ namespace JSD100MA.DefaultSkin.Views
                 {
                     // remove it from the underlying array list
 
-                    int j = 0;
-                    // Walks the list by index, removing or flagging items, until the selection
-                    // runs off the end and becomes null; removing an item shifts later ones down,
-                    // and the increasing index skips them.
-                    while (auditoriumsList.SelectedItem != null)
+                    // Always takes the first listed item: removing or flagging it drops it from
+                    // the filtered view, so the next one moves up until the list is empty.
+                    while (auditoriumsList.Items.Count > 0)
                     {
-                        auditoriumsList.SelectedIndex = j++; //Added to avoid selecting the instruct screen
+                        auditoriumsList.SelectedIndex = 0; //Added to avoid selecting the instruct screen
                         rmA = auditoriumsList.SelectedItem as Auditorium; 
                         if (rmA.IsNew)
                             this._auditoriums.Remove(rmA);
