@@ -34,9 +34,9 @@ namespace JSD100MA.DefaultSkin.Views
                 // sources or an external or internal analog source. Any other decode value reaches
                 // the final Collapsed.
                 case JSD100MALib.Model.Format.AudioDecodes.ACTIVE_MATRIX:
-                    // currentFormat is dereferenced only in this case, so a null Format fails only
-                    // for ActiveMatrix.
-                    if (currentFormat.DI84Installed)
+                    // Until the list's Format is known (unset or not a Format) ActiveMatrix stays
+                    // collapsed.
+                    if (currentFormat != null && currentFormat.DI84Installed)
                     {
                         if (currentFormat.DigitalSource == Format.DigitalSources.Digital ||
                             currentFormat.DigitalSource == Format.DigitalSources.COAX1 ||

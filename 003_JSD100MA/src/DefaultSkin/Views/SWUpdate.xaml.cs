@@ -103,10 +103,13 @@ namespace JSD100MA.DefaultSkin.Views {
                 _dlFile = cd.FileName;
                 this.DownFileName.Text = _dlFile;
                 dw.Load(_dlFile);
-                // Download is enabled only after Load reports success through
-                // DownloadConnectionStatus. A failed load leaves the button as it was.
+                // Download is enabled only while DownloadConnectionStatus holds after the load;
+                // otherwise it is disabled, even when an earlier file had enabled it.
                 if( dw.DownloadConnectionStatus ) {     // if dw.Load is not successful then keep the DownloadBtn disabled
                     this.DownloadBtn.IsEnabled = true;
+                }
+                else {
+                    this.DownloadBtn.IsEnabled = false;
                 }
             }
             else {
