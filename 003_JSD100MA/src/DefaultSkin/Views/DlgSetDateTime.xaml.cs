@@ -54,16 +54,25 @@ namespace JSD100MA.DefaultSkin.Views
             TimeZoneNameStd = unit.TimeZone.StdNameTimeZone;
             TimeZoneNameDst = unit.TimeZone.DstNameTimeZone;
             DaylightSavingsObserved = unit.TimeZone.DaylightSavingsObserved;
-            // Ticks every 1000 ms on a thread-pool thread, so Time and its PropertyChanged event
-            // run off the UI thread.
+            // Ticks every 1000 ms on a thread-pool thread; the step is handed to the UI thread, so
+            // it cannot race the user's edits of Time. A clock from an earlier DataContext stops.
+            if (_timer != null)
+                _timer.Dispose();
             _timer = new Timer(
                   new TimerCallback((a) =>
                   {
                       // Adding one second past 23:59:59 gives a TimeSpan of a day or more, while
                       // Date does not change.
-                      Time += new TimeSpan(0, 0, 1);
+                      Dispatcher.BeginInvoke(new Action(() => Time += new TimeSpan(0, 0, 1)));
                   }),
                   null, 1000, 1000);
+        }
+
+        private void DSDT_Unloaded(object sender, RoutedEventArgs e)
+        {
+            // The dialog is closed: its clock stops.
+            if (_timer != null)
+                _timer.Dispose();
         }
 
         void RaisePropertyChanged(string info)
