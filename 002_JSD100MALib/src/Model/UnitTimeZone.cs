@@ -12,6 +12,7 @@ namespace JSD100MALib.Model
 		{
 			// The default constructor takes the offset and names from the PC's current time zone.
 			GetTimeZoneHere();
+			GetTimeZoneSeconds();
 		}
 		public UnitTimeZone(string  tzHours,string  tzMinutes, string tzNameStd, string tzNameDst, bool tzDsObserved)
 		{
@@ -29,8 +30,6 @@ namespace JSD100MALib.Model
 			{
 				_TimeZoneName = tzNameStd;
 			}
-			// Offset seconds are computed only here, so the hours/minutes setters and
-			// SetTimeZoneSeconds leave GetTimeZoneCmdArgs with the old value.
 			GetTimeZoneSeconds();
 		}
 		private void GetTimeZoneHere()
@@ -40,28 +39,30 @@ namespace JSD100MALib.Model
 			jtzh.ToUniversalTime(jdth);
 			System.TimeSpan jtsdt = jtzh.GetUtcOffset(jdth);
 			_TimeZoneHours = jtsdt.Hours.ToString();
-			// Minutes are absolute at this point only when the hours are non-zero; an offset like
-			// -00:30 keeps the minus on the minutes.
-			_TimeZoneMinutes = jtsdt.Minutes.ToString("D2");
+			// Minutes are made absolute when the hours are non-zero, as the hours carry the sign;
+			// an offset like -00:30 keeps the minus on the minutes.
+			_TimeZoneMinutes = (jtsdt.Hours != 0 ? Math.Abs(jtsdt.Minutes) : jtsdt.Minutes).ToString("D2");
 			_TimeZoneNameStd = ShortTimeZoneFormat(jtzh.StandardName);
 			_TimeZoneNameDst = ShortTimeZoneFormat(jtzh.DaylightName);
 			if (jtzh.IsDaylightSavingTime(jdth))
 			{
 				_daylightSavingsObserved = true;
+				_daylightSavingsObservedString = "1";
 				_TimeZoneName = _TimeZoneNameDst;
 			}
 			else
 			{
 				_daylightSavingsObserved = false;
+				_daylightSavingsObservedString = "0";
 				_TimeZoneName = _TimeZoneNameStd;
 			}
 		}
 		private string ShortTimeZoneFormat(string timeZoneName)
 		{
 			// Builds an abbreviation from the first letter of each word, skipping words that start
-			// with '('; e.g. "Central European Standard Time" gives "CEST". Two adjacent spaces
-			// give an empty word and words[0] throws.
-			string[] wordsStd = timeZoneName.Split(' ');
+			// with '('; e.g. "Central European Standard Time" gives "CEST". Empty words, from
+			// doubled spaces or an empty name, are skipped.
+			string[] wordsStd = timeZoneName.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			string stripped = string.Empty;
 			foreach (string words in wordsStd)
 			{
@@ -78,7 +79,7 @@ namespace JSD100MALib.Model
 			int tz_min = System.Convert.ToInt32(_TimeZoneMinutes);
 			long tz_total_secs = tz_hrs * 60 * 60;
 			// The minutes take the sign of the hours: "-3" and "30" give -10800 - 1800 = -12600.
-			// With zero hours the minutes count as positive.
+			// With zero hours the minutes keep their own sign: "0" and "-30" give -1800.
 			if (tz_total_secs >= 0)
 			{
 				tz_total_secs += tz_min * 60;
@@ -105,6 +106,7 @@ namespace JSD100MALib.Model
 				tz_min *= -1;
 				_TimeZoneMinutes = tz_min.ToString("D2");
 			}
+			_TimeZoneSeconds = tzSecs.ToString();
 		}
 		public string GetTimeZoneCmdArgs()
 		{
@@ -123,6 +125,7 @@ namespace JSD100MALib.Model
 				if(value != _TimeZoneHours)
 				{
 					_TimeZoneHours = value;
+					GetTimeZoneSeconds();
 				}
 			}
 		}
@@ -137,6 +140,7 @@ namespace JSD100MALib.Model
 				if(value != _TimeZoneMinutes)
 				{
 					_TimeZoneMinutes = value;
+					GetTimeZoneSeconds();
 				}
 			}
 		}
