@@ -430,7 +430,8 @@ namespace JSD100MALib.Model
 
         /// <summary>
         /// One record must start with ':' and end with CR LF, and this includes the last one. A
-        /// file with LF-only line endings or a record without a terminator fails. On success,
+        /// file with LF-only line endings, a record without a terminator or a record longer than
+        /// the 1024-byte command buffer fails. On success,
         /// _szCmdData holds the record without CR LF, and _rdIndx points at the next record.
         /// </summary>
         bool ParseHexFileData()
@@ -442,6 +443,10 @@ namespace JSD100MALib.Model
 			{
 				while(_fdata[_rdIndx] != 0x0D)
 				{
+					if(idx >= CmdBufSize)
+					{
+						return false;
+					}
 					_CmdData[idx++] = _fdata[_rdIndx++];
 					if(_rdIndx >= _datalen)
 					{
@@ -449,7 +454,7 @@ namespace JSD100MALib.Model
 					}
 				}
 
-				if(_fdata[++_rdIndx] == 0x0A)
+				if(++_rdIndx < _datalen && _fdata[_rdIndx] == 0x0A)
 				{
 					_szCmdData += Encoding.ASCII.GetString(_CmdData, 0, idx);
                     ++_rdIndx;
