@@ -75,10 +75,11 @@ namespace JSD100MALib.Model
             {
                 long val;
                 // Accepted gain range is -600 to 600 unit steps. Values outside it, or text that
-                // does not parse, are logged.
+                // does not parse, are logged and the gain is kept.
                 if (!long.TryParse(cmd.Result[0].Trim(), out val) || val < -600 || val > 600)
                 {
                     JSDDataSource.Instance.LogSystemMessage(String.Format(Properties.Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd(new char[] { '\r' })));
+                    return;
                 }
                 // Assigning through Value clamps the gain and, when not deferred, writes it
                 // straight back to the unit.
@@ -122,12 +123,13 @@ namespace JSD100MALib.Model
                     if (!long.TryParse(cmd.Result[0].Trim(), out val) || val < -600 || val > 600)
                     {
                         JSDDataSource.Instance.LogSystemMessage(String.Format(Properties.Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd(new char[] { '\r' })));
+                        return;
                     }
 
                     // The backing fields are set directly so a received value is not echoed back
                     // to the unit.
                     _value = val.FromUnitLong();
-                    _unitValue = MyExtensions.ToUnitLong(val, 1);
+                    _unitValue = val;
                     RaisePropertyChanged("Value");
                 }
             }
