@@ -248,6 +248,13 @@ namespace JSD100MALib.Model
             }
             _normMinLimit = inifile.GetDoubleSetting("Normalize", "Minimum");
             _normMaxLimit = inifile.GetDoubleSetting("Normalize", "Maximum");
+            // An empty or reversed window would never slide in UpdateNormalizeData; it falls back
+            // to ±3 dB.
+            if (_normMinLimit >= _normMaxLimit)
+            {
+                _normMaxLimit = 3;
+                _normMinLimit = -3;
+            }
             _normSamples = inifile.GetIntSetting("Normalize", "Samples");
             _normSettling = inifile.GetDoubleSetting("Normalize", "Settling") * 1000;
 
@@ -458,6 +465,11 @@ namespace JSD100MALib.Model
                 _auditorium.Config.SelectedEQ.ApplyPattern(EQ.EQPattern.PatternFlat);
                 _rtaXcurveOffset = 0;
                 _rtaDataOffset = 0;
+                // Bands marked out of range by an earlier run count in the average again.
+                foreach (AutoEQData band in _NormalizeData)
+                {
+                    band.SampleStatus = true;
+                }
 
                 _channelId = _channel.ChannelId;
                 _channel.Gain = _channelGain;
@@ -1107,8 +1119,8 @@ namespace JSD100MALib.Model
                         Value = RtaData[BandNum].Value;
                         diff = Value - avgValue;
                         // Marks the band invalid if it lies outside Min..Max of the reference.
-                        // Nothing here sets the flag back to true, so a band stays excluded for
-                        // the rest of the object's life.
+                        // The band stays excluded for the rest of the run; AutoEqStart clears the
+                        // mark.
                         if (diff > _normMaxLimit || diff < _normMinLimit )
                         {
                             _NormalizeData[BandNum].SampleStatus = false;
@@ -1332,9 +1344,9 @@ namespace JSD100MALib.Model
 								_eq.Bands[bandIndex].Value = eqValue;
 							}
 							// With the defaults, a band counts as settled when it moved less than
-							// 0.8 dB since the previous pass, e.g. 2.0 then 2.4. The result is set
-							// by the last enabled band checked, and a forced true comes 10 passes
-							// after the completion count.
+							// 0.8 dB since the previous pass, e.g. 2.0 then 2.4. The result is true
+							// only when every enabled band checked has settled, and a forced true
+							// comes 10 passes after the completion count.
 							if (_sampleCount >= _completionCount)
 							{
 								// The names are swapped: minLimit is the upper bound (previous
@@ -1356,6 +1368,7 @@ namespace JSD100MALib.Model
 								}
 								else
 								{
+									updateOnce = false;
 									result = false;
 								}
 							}
