@@ -57,7 +57,7 @@ namespace JSD100MALib.Model
 			// toward _dlEnd, wrapping from 0 to _dlLogSize - 1.
 			this._dlStart = this._dlNumRec = GetCurrentRecordNumber();
 			if ( this._dlStart >= _numOfLatest ) {
-				this._dlEnd = this._dlStart - _numOfLatest -1;
+				this._dlEnd = this._dlStart - _numOfLatest;
 				this._isLogWrapped = false;
 			} else {
 				this._dlEnd = _numOfLatest - this._dlStart;
@@ -89,7 +89,7 @@ namespace JSD100MALib.Model
 				// all 32768 slots are read.
 				dummyRec = this.GetRecord(_dlLogSize-1);
 				if ( dummyRec.RecordNum > -1){
-					this._dlEnd = this._dlStart + 1;
+					this._dlEnd = (this._dlStart + 1) % _dlLogSize;
 					this._progRate = 100.0 / _dlLogSize;
 				} else {
 					// The log has not wrapped, so only records down to index 1 are read; stopping
@@ -100,7 +100,7 @@ namespace JSD100MALib.Model
 					this._progRate = 100.0 / this._dlStart;
 				}
 			} else {
-				this._dlEnd = this._dlStart + 1;
+				this._dlEnd = (this._dlStart + 1) % _dlLogSize;
 				this._progRate = 100.0 / _dlLogSize;
 			}
 
