@@ -94,6 +94,7 @@ namespace JSD100MALib.Model
                             this.cmdParams.Add(cmdParts[2]);
 
                             int indexOffset = 0;
+                            int fieldCount = int.MaxValue;
                             char[] separator = new char[] { '\t', '\t' };
                             // SNMP lines carry their sub-command after a dot, for example
                             // "jsd100.sys.snmp.community.read<TAB>value". Splitting on '.' as well
@@ -101,11 +102,13 @@ namespace JSD100MALib.Model
                             // "jsd100", "sys", "snmp" and the sub-command, so cmdParams ends up as
                             // ["snmp", sub-command, ...] with the values after the sub-command.
                             // The SNMP handlers read their value from index 2 or 3 for this
-                            // reason.
+                            // reason. Only the command is split at dots: the field count stops the
+                            // split there, so a value holding dots stays in one piece.
                             if (cmdParts[2] == "snmp")
                             {
                                 indexOffset = -2;
                                 separator[1] = '.';
+                                fieldCount = tmpStr.Split('\t')[0].Split('.').Length + 1;
                             }
 
                             // Splits the raw line again rather than reusing cmdParts, so a value
@@ -113,7 +116,7 @@ namespace JSD100MALib.Model
                             // in one piece. The first two fields, "jsd100.sys.command" split on
                             // tab, are skipped because the post-increment only admits fields once
                             // indexOffset has passed zero.
-                            string[] parsedValues = this._strLine.Trim(new char[] { '\r', '\n' }).Split(separator);
+                            string[] parsedValues = this._strLine.Trim(new char[] { '\r', '\n' }).Split(separator, fieldCount);
                             foreach (string subStr in parsedValues)
                             {
                                 // Fields that are empty or only whitespace are dropped, so
@@ -143,6 +146,10 @@ namespace JSD100MALib.Model
             catch (Exception)
             {
                 JSDDataSource.Instance.LogSystemMessage(string.Format("Load configuration file error, command '{0}'", this.cmdParams.Count > 0 ? this.cmdParams[0] : string.Empty));
+                if (this._configFile != null)
+                {
+                    this._configFile.Close();
+                }
             }
 
             return this._config;
@@ -668,7 +675,7 @@ namespace JSD100MALib.Model
             int val = this.cmdParams[1].FromIntString("format_name");
             if (val >= 0 && val <= 9)
             {
-                this._config.FormatsCol[val].InputName = this.cmdParams[2];
+                this._config.FormatsCol[val].InputName = this.cmdParams.Count >= 3 ? this.cmdParams[2] : string.Empty;
             }
         }
 
@@ -717,7 +724,7 @@ namespace JSD100MALib.Model
             fmt_idx = this.cmdParams[1].FromIntString("eq_set_name");
             if (fmt_idx >= 0 && fmt_idx <= 9)
             {
-                this._config.FormatsCol[fmt_idx].EQSetInputName = this.cmdParams[2];
+                this._config.FormatsCol[fmt_idx].EQSetInputName = this.cmdParams.Count >= 3 ? this.cmdParams[2] : string.Empty;
             }
         }
 
@@ -766,7 +773,7 @@ namespace JSD100MALib.Model
             int chnl_idx = (int)this.cmdParams[1].FromIntString("channel_name");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                this._config.ChannelsCol[chnl_idx].Name = this.cmdParams[2];
+                this._config.ChannelsCol[chnl_idx].Name = this.cmdParams.Count >= 3 ? this.cmdParams[2] : string.Empty;
             }
         }
 
