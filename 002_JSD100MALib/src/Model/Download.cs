@@ -108,10 +108,11 @@ namespace JSD100MALib.Model
         }
 
         /// <summary>
-        /// Reads the whole file into memory and resets progress. A missing file is ignored without
-        /// a message and leaves any earlier data in place. Read or open errors are only logged.
+        /// Reads the whole file into memory and resets progress, and returns whether it did. A
+        /// missing file is ignored without a message and leaves any earlier data in place. Read or
+        /// open errors are logged.
         /// </summary>
-        public void Load(string filepath)
+        public bool Load(string filepath)
         {
             try
             {
@@ -126,6 +127,7 @@ namespace JSD100MALib.Model
                         LogDownloadMessage(JSD100MALib.Properties.Resources.DownloadMsg_HexFileRead);
                         DownloadProgress = 0.0;
                         fstream.Close();
+                        return true;
                     }
                 }
             }
@@ -133,6 +135,7 @@ namespace JSD100MALib.Model
             {
                 LogDownloadMessage("Can not open file");
             }
+            return false;
         }
 
         Thread _downloadThread = null;

@@ -102,10 +102,9 @@ namespace JSD100MA.DefaultSkin.Views {
             if( cd.ShowOpen(Application.Current.MainWindow) ) {
                 _dlFile = cd.FileName;
                 this.DownFileName.Text = _dlFile;
-                dw.Load(_dlFile);
-                // Download is enabled only while DownloadConnectionStatus holds after the load;
-                // otherwise it is disabled, even when an earlier file had enabled it.
-                if( dw.DownloadConnectionStatus ) {     // if dw.Load is not successful then keep the DownloadBtn disabled
+                // Download is enabled only when the load succeeds and DownloadConnectionStatus
+                // holds; otherwise it is disabled, even when an earlier file had enabled it.
+                if( dw.Load(_dlFile) && dw.DownloadConnectionStatus ) {     // if dw.Load is not successful then keep the DownloadBtn disabled
                     this.DownloadBtn.IsEnabled = true;
                 }
                 else {
