@@ -138,6 +138,11 @@ namespace JSD100MALib
                     _result.Add(hit.Current);
                 }
             }
+            catch (JSD100MALib.Model.JSDResponseException)
+            {
+                // The bad-command and parameter-mismatch errors built above keep their own message.
+                throw;
+            }
             catch
             {
                 string err = String.Format(JSD100MALib.Properties.Resources.MalformedDeviceResponse, _command);
@@ -159,8 +164,13 @@ namespace JSD100MALib
                 // is connected to device...
                 try
                 {
+                    // The event is set so a thread blocked in WaitForResponse wakes and sees failure.
                     if (!_connection.Connected)
+                    {
+                        _success = false;
+                        _ev.Set();
                         return;
+                    }
 
                     // Only the first pass sends; after a retry the loop only reads again, so the
                     // command is never sent twice.

@@ -1,3 +1,6 @@
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using JSD100MALib;
 using JSD100MALib.Model;
 using Xunit;
@@ -34,6 +37,20 @@ namespace JSD100MA.Tests
             JSDCommand cmd = new JSDCommand(null, "jsd100.sys.fader\t1");
 
             Assert.Throws<JSDResponseException>(() => cmd.GetResponseParams(reply));
+        }
+
+        [Fact]
+        public async Task WaiterSeesFailureWhenTheConnectionIsDown()
+        {
+            // A connection that is not connected; its constructor needs an Auditorium (WPF).
+            Connection connection = (Connection)FormatterServices.GetUninitializedObject(typeof(Connection));
+            JSDCommand cmd = new JSDCommand(connection, "jsd100.sys.fader");
+
+            typeof(JSDCommand).GetMethod("SendCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, null);
+            Task<bool> wait = Task.Run(() => cmd.WaitForResponse());
+
+            Assert.Same(wait, await Task.WhenAny(wait, Task.Delay(2000)));
+            Assert.False(await wait);
         }
     }
 }
