@@ -483,7 +483,10 @@ namespace JSD100MALib.Model
                     NetDevice.Disconnect(this);
                     break;
                 case ConnectionType.Usb:
-                    UsbDevice.Disconnect(this);
+                    // With ConnectToFirstUsb and an empty device list (the unit was unplugged) there
+                    // is no device left to close, so only the flag is cleared.
+                    if (null == UsbDevice) Connected = false;
+                    else UsbDevice.Disconnect(this);
                     break;
                 case ConnectionType.RS232:
                     SerialDevice.Disconnect(this);
@@ -592,7 +595,8 @@ namespace JSD100MALib.Model
             // is signalled.
             while (!_statusThreadTerminate.WaitOne(Math.Min(StatusPollInterval, LevelPollInterval)))
             {
-                if (DateTime.Now.Ticks - LastStatusPoll >= StatusPollInterval)
+                // The intervals are in milliseconds and the timestamps in 100 ns ticks.
+                if (DateTime.Now.Ticks - LastStatusPoll >= StatusPollInterval * TimeSpan.TicksPerMillisecond)
                 {
                     // Polls are skipped while the IOCP queue holds 5 or more commands, so user
                     // traffic is not delayed. WaitOne(1) re-checks for a stop request before
@@ -617,7 +621,7 @@ namespace JSD100MALib.Model
                     // delays the next attempt by a full interval.
                     LastStatusPoll = DateTime.Now.Ticks;
                 }
-                if (DateTime.Now.Ticks - LastLevelPoll >= LevelPollInterval)
+                if (DateTime.Now.Ticks - LastLevelPoll >= LevelPollInterval * TimeSpan.TicksPerMillisecond)
                 {
                     if (JSDDataSource.Instance.IOCP.IOBacklog < _iocpPollingThreshold)
                     {
