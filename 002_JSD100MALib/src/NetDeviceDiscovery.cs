@@ -67,11 +67,10 @@ namespace JSD100MALib
                     {
                         _udpClient.Send(_discoverMsg, _discoverMsg.Length, new IPEndPoint(IPAddress.Parse(d.Address), 30303));
                     }
-                    if(d.AddressType == UriHostNameType.Dns)
+                    if(d.AddressType == UriHostNameType.Dns && null != d.ResolvedAddress)
                     {
-                        // A DNS entry is sent to its ResolvedAddress, so that value must already
-                        // hold an IP literal or Parse throws and the remaining devices are skipped
-                        // this round.
+                        // A DNS entry is sent to its ResolvedAddress; one not resolved yet is
+                        // skipped, so the remaining devices are still probed this round.
                         _udpClient.Send(_discoverMsg, _discoverMsg.Length, new IPEndPoint(IPAddress.Parse(d.ResolvedAddress), 30303));
                     }
                 }
@@ -128,23 +127,38 @@ namespace JSD100MALib
                         {
                             // The sender's IP comes from the packet, not from the message; fields
                             // 3 and 4 are optional and default to empty strings.
-                            _detected.Add(new NetDevice(recvIp.Address.ToString(), words[1], words[0], words[2], words[3], words[4], true,true));
+                            lock (_detected) _detected.Add(new NetDevice(recvIp.Address.ToString(), words[1], words[0], words[2], words[3], words[4], true,true));
                         }
                         else
                         {
-                            _detected.Add(new NetDevice(recvIp.Address.ToString(), words[1], words[0], words[2], "", "",true,true));
+                            lock (_detected) _detected.Add(new NetDevice(recvIp.Address.ToString(), words[1], words[0], words[2], "", "",true,true));
                         }
                     }
                     // start evaluation
                     _evaluateDetectDevicesTimer.Change(1000, Timeout.Infinite);
                 }
-                // Not reached when an earlier line throws, which ends the receive loop for this
-                // socket.
+                // When an earlier line throws, the handler below re-arms the receive instead.
                 udpClient.BeginReceive(new AsyncCallback(ResponseCallback), udpClient);
             }
             catch (Exception e)
             {
                 var exc = e.Message;
+                // A failed receive, e.g. a reset reported after a probe to an offline stored device,
+                // does not end the loop: the next receive is armed until one starts or the client
+                // is closed.
+                UdpClient udpClient = (UdpClient)ar.AsyncState;
+                while (udpClient.Client != null)
+                {
+                    try
+                    {
+                        udpClient.BeginReceive(new AsyncCallback(ResponseCallback), udpClient);
+                        break;
+                    }
+                    catch (Exception ex)
+                    {
+                        exc = ex.Message;
+                    }
+                }
             }
         }
 
@@ -155,8 +169,9 @@ namespace JSD100MALib
         ///     <item><description>Update list: set Available to false which are not detected</description></item></list>
         private void EvalDetectedDevices()
         {
-            // use smallest synchronisation context for thread safe actions
-            JSDDataSource.Instance.SyncContext.Send(new SendOrPostCallback((object o) => { MergeDetectedDevices(); }), null);
+            // use smallest synchronisation context for thread safe actions; the lock keeps replies
+            // from being added while the detected list is merged and cleared
+            JSDDataSource.Instance.SyncContext.Send(new SendOrPostCallback((object o) => { lock (_detected) MergeDetectedDevices(); }), null);
         }
 
         /// <summary>
@@ -199,9 +214,9 @@ namespace JSD100MALib
                 if (jdev.Available == false)
                 {
                     jdev.Available = true;
-                    var jitem = _detected.Where((a) => { return (a.Address == jdev.Address); });
-                    // Matching is by Address, so a device whose Address is a DNS name finds no
-                    // reply here and First throws.
+                    // Matching uses the same comparer, so a device whose Address is a DNS name
+                    // finds the reply from its resolved address.
+                    var jitem = _detected.Where((a) => { return jnetipdevcomp.Equals(jdev, a); });
                     var cdev = jitem.First();
                     jdev.MACAddress = cdev.MACAddress;
                     jdev.HostName = cdev.HostName;
@@ -231,7 +246,8 @@ namespace JSD100MALib
         private UdpClient _udpClient;
         private byte[] _discoverMsg = Encoding.ASCII.GetBytes("Discovery: Who is out there?");
         /// <summary>
-        /// Filled on the socket callback thread and read on the UI thread without a lock.
+        /// Filled on the socket callback thread and read on the UI thread, each under a lock on
+        /// the list.
         /// </summary>
         private List<NetDevice> _detected = new List<NetDevice>();
         private ObservableCollection<NetDevice> _list;

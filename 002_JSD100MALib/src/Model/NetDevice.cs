@@ -155,10 +155,11 @@ namespace JSD100MALib.Model
             SocketAsyncEventArgs soaArgs = new SocketAsyncEventArgs();
             soaArgs.Completed += new EventHandler<SocketAsyncEventArgs>(SocketOperation_Completed);
 
-            // A DNS name uses the address resolved earlier. If that resolve has not finished,
-            // ResolvedAddress is still null and IPAddress.Parse throws here.
+            // A DNS name uses the address resolved earlier. If that resolve has not finished or
+            // failed, the name itself is given, and the connect resolves it or fails.
             if (AddressType == UriHostNameType.Dns)
-                soaArgs.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(ResolvedAddress), JSD100Port);
+                soaArgs.RemoteEndPoint = (null == ResolvedAddress) ? (EndPoint)new DnsEndPoint(Address, JSD100Port)
+                                                                   : new IPEndPoint(IPAddress.Parse(ResolvedAddress), JSD100Port);
             else
                 soaArgs.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(Address), JSD100Port);
             soaArgs.UserToken = auditorium;
@@ -226,14 +227,12 @@ namespace JSD100MALib.Model
                     // 500 ms becomes 500000 µs.
                     if (_sock.Poll(_writeTimeout * 1000, SelectMode.SelectWrite))
                     {
-                        // After a partial write the last byte sent is repeated. Example: 10 bytes,
-                        // 4 sent, the next send starts at offset 3.
-                        Int32 offset = (start > 0 ? (start - 1) : 0);   // one character overlap so that the "snake" can be heard, and so that \r is resent if needed
+                        // After a partial write the next send starts at the first byte not yet
+                        // sent. Example: 10 bytes, 4 sent, the next send starts at offset 4.
+                        Int32 offset = start;
                         Int32 bytesWritten = _sock.Send(writeData, offset, writeData.Length - start, SocketFlags.None);
                         if (bytesWritten < 1)
                             continue;
-                        // Progress counts only the bytes the socket reports, so with the one-byte
-                        // overlap the repeated byte is not counted as new progress.
                         start += bytesWritten;
                         if (start == writeData.Length)
                             break;
@@ -295,10 +294,10 @@ namespace JSD100MALib.Model
                         // from index 0.
                         Int32 offset = (start > 0 ? start : 0);
                         Int32 readBytes = _sock.Receive(readData, offset, readData.Length - start, SocketFlags.None);
-                        // A zero-byte receive neither advances nor uses up a retry, so a peer that
-                        // has closed can keep this loop spinning.
+                        // A zero-byte receive (the peer has closed, or the buffer is full without a
+                        // carriage return) uses up a retry like a timeout.
                         if (readBytes < 1)
-                            continue;
+                            throw new SocketException(10054);   // WSAECONNRESET
                         start += readBytes;
                         if (readData[start - 1] == '\r')
                         {
@@ -638,8 +637,8 @@ namespace JSD100MALib.Model
     }
 
     /// <summary>
-    /// Devices whose address is a DNS name compare by resolved address, so two names that are still
-    /// unresolved (both null) count as equal.
+    /// A device whose address is a DNS name compares by its resolved address with the other
+    /// device's IP address; a name that is still unresolved equals only the same name.
     /// </summary>
     public class CompareNetIPDevices : EqualityComparer<NetDevice>
     {
@@ -647,11 +646,13 @@ namespace JSD100MALib.Model
         {
             if (x.AddressType == UriHostNameType.Dns)
             {
-                return x.ResolvedAddress == y.ResolvedAddress;
+                if (null == x.ResolvedAddress)
+                    return x.Address == y.Address;
+                return x.ResolvedAddress == ((y.AddressType == UriHostNameType.Dns) ? y.ResolvedAddress : y.Address);
             }
             else if (y.AddressType == UriHostNameType.Dns)
             {
-                return y.ResolvedAddress == x.ResolvedAddress;
+                return y.ResolvedAddress == x.Address;
             }
             else
             {
