@@ -36,6 +36,8 @@ namespace WinUsbLib
 
     public class WinUsbLibDevice
     {
+        private const int PacketSize = 64;
+
         private bool _open;
         private readonly StringBuilder _request = new StringBuilder();
         private readonly List<byte> _reply = new List<byte>();
@@ -90,8 +92,9 @@ namespace WinUsbLib
         }
 
         /// <summary>
-        /// Copies up to len bytes of the pending reply to the start of buf. With nothing pending it
-        /// waits timeoutMs and returns false.
+        /// Copies up to len bytes of the pending reply to the start of buf, at most one packet of
+        /// the unit's full-speed bulk endpoint, so a longer reply takes several reads. With nothing
+        /// pending it waits timeoutMs and returns false.
         /// </summary>
         public bool Read(ref byte[] buf, uint len, ref uint received, uint timeoutMs)
         {
@@ -101,7 +104,7 @@ namespace WinUsbLib
                 Thread.Sleep((int)timeoutMs);
                 return false;
             }
-            int count = Math.Min((int)len, _reply.Count);
+            int count = Math.Min(Math.Min((int)len, PacketSize), _reply.Count);
             _reply.CopyTo(0, buf, 0, count);
             _reply.RemoveRange(0, count);
             received = (uint)count;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using JSD100MALib.Model;
 using WinUsbLib;
 using Xunit;
@@ -51,6 +52,32 @@ namespace JSD100MA.Tests
             Assert.Equal("169.254.1.7\t255.255.0.0\t169.254.1.1\r", Exchange(device, "jsd100.sys.ip\t169.254.1.7\t255.255.0.0\t169.254.1.1\r"));
             Exchange(device, "jsd100.sys.save_settings\r");
             Assert.Equal("169.254.1.7\t255.255.0.0\t169.254.1.1\r", Exchange(device, "jsd100.sys.ip\r"));
+            device.Disconnect();
+        }
+
+        [Fact]
+        public void ReplyLongerThanOnePacketIsReadWhole()
+        {
+            UsbDevice device = FirstUnit();
+            device.Connect();
+            string comment = new string('c', 100);
+
+            Assert.Equal(comment + "\r", Exchange(device, "jsd100.sys.comments\t" + comment + "\r"));
+            device.Disconnect();
+        }
+
+        [Fact]
+        public async Task ReplyThatFillsTheBufferWithoutCRFailsAfterItsRetries()
+        {
+            UsbDevice device = FirstUnit();
+            device.Connect();
+            device.Send("jsd100.sys.comments\t" + new string('c', 600) + "\r");
+            string reply = null;
+
+            Task<System.Exception> read = Task.Run(() => Record.Exception(() => device.Read(ref reply)));
+
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
+            Assert.IsType<JSDIOException>(await read);
             device.Disconnect();
         }
 

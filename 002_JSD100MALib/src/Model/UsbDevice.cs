@@ -268,6 +268,7 @@ namespace JSD100MALib.Model
 
             uint totalLen = 0;
             byte[] tmp = new byte[_readBufferLen];
+            byte[] rcv = new byte[_readBufferLen];
             int ltimes = _retryCount;
             response = "";
 
@@ -275,24 +276,27 @@ namespace JSD100MALib.Model
             {
                 try
                 {
-                    uint offset = 0;
+                    uint offset = totalLen;
                     uint rcvLen = 0;
                     // The space left shrinks as bytes accumulate. A reply that fills all 512 bytes
-                    // without a CR leaves zero room for the next read.
+                    // without a CR leaves zero room, so the next read gets nothing.
                     uint remainLen = Convert.ToUInt32(tmp.Length) - totalLen;
 
-                    bool retcode = _WinUsbLibDev.Read(ref tmp, remainLen, ref rcvLen, (uint)ReadTimeout);
+                    bool retcode = _WinUsbLibDev.Read(ref rcv, remainLen, ref rcvLen, (uint)ReadTimeout);
 
                     if (retcode == false)
                     {
                         throw new JSDIOException(string.Format(Properties.Resources.ReadFailedUsbDevice, SerialNumber, ""));
                     }
 
+                    // An empty read uses up a retry like a failed one.
                     if (rcvLen < 1)
                     {
-                        continue;
+                        throw new JSDIOException(string.Format(Properties.Resources.ReadFailedUsbDevice, SerialNumber, ""));
                     }
 
+                    // Each read lands at the start of rcv; its bytes go after those already received.
+                    Array.Copy(rcv, 0, tmp, offset, rcvLen);
                     totalLen += rcvLen;
 
                     // The reply is complete only when the last byte accumulated so far is CR. The
@@ -305,8 +309,7 @@ namespace JSD100MALib.Model
                     }
                     else
                     {
-                        response += System.Text.Encoding.UTF8.GetString(tmp, (int)offset, (int)totalLen);
-                        offset = rcvLen - 1;
+                        response += System.Text.Encoding.UTF8.GetString(tmp, (int)offset, (int)rcvLen);
                     }
 
                 }
