@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;
 using System.Collections.Generic;
+using System.Linq;
 using JSD100MALib.Model;
 using JSD100MALib.Properties;
 using System.Collections.ObjectModel;
@@ -49,8 +50,8 @@ namespace JSD100MALib
         }
 
         /// <summary>
-        /// Matches devices to list entries by index, then also by path. Returns with no change when
-        /// the list is a different instance from JSDDataSource.Instance.UsbDeviceList.
+        /// Matches devices to list entries by path. Returns with no change when the list is a
+        /// different instance from JSDDataSource.Instance.UsbDeviceList.
         /// </summary>
         public void refreshUsbDeviceList()
         {
@@ -64,25 +65,23 @@ namespace JSD100MALib
                 for (int i = 0; i < _usbDeviceList.Count; i++)
                 {
                     UsbDevice dev = new UsbDevice(_usbDeviceList[i].ToString());
-                    // An index past the end of the list means a new device, which is appended.
-                    if (_list.Count < i + 1)
+                    // A path not in the list yet means a new device, which is appended.
+                    if (deviceInList(_list, _usbDeviceList[i].ToString()) == false)
                     {
                         _list.Add(dev);
                     }
                     else
                     {
+                        // The entry with this path
+                        UsbDevice listed = _list.First(d => d.PathName == _usbDeviceList[i].ToString());
                         // Device is not already connected
-                        if (_list[i].Connected != true)
+                        if (listed.Connected != true)
                         {
-                            if (deviceInList(_list, _usbDeviceList[i].ToString()) == false)
-                                _list.Add(dev);
-                            // Marks the entry at index i, which is not necessarily the device
-                            // whose path was just checked.
-                            _list[i].Available = true;
+                            listed.Available = true;
                         }
                         else
                         {
-                            _list[i].Available = false;
+                            listed.Available = false;
                         }
                     }
                 }
@@ -143,8 +142,8 @@ namespace JSD100MALib
         public void RegDevNotification(string devPath)
         {
             Guid guid = new Guid(WinUsbLib_GUID_STRING);
-            // frmMyHandle is never assigned a window handle in this class, so it is zero here
-            // unless it was set elsewhere.
+            // Notifications go to the application's main window.
+            frmMyHandle = new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle;
             bool success = usbDeviceManagement.RegisterForDeviceNotifications(devPath, frmMyHandle, guid, ref deviceNotificationHandle);
             if (!success)
             {
