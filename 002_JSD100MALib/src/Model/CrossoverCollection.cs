@@ -300,8 +300,8 @@ namespace JSD100MALib.Model
             mid.PEQGain_2 = spkrFile.GetDoubleSetting(section, "PEQ2Gain");
 
             section = "High Band";
-            // Unlike the biamp load, PEQ3 is not read here, so the high band's third PEQ keeps
-            // whatever value it had.
+            // Unlike the biamp load, PEQ3 is not read here, even when the file holds it: in triamp
+            // its unit filter (15) is the mid band's PEQ2, so the high band's third PEQ is off.
             high.HPFreq = spkrFile.GetIntSetting(section, "HPFreq");
             high.Gain = spkrFile.GetDoubleSetting(section, "Gain");
             high.Delay = spkrFile.GetDoubleSetting(section, "Delay");
