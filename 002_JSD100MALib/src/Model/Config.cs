@@ -425,102 +425,102 @@ namespace JSD100MALib.Model
 			// is sent to a connected unit until the import finishes.
 			config.DeferUnitUpdate = true;
 			Config._serializingAuditorium.Config = config;
-			byte[] buffer = new byte[4];
-			stream.Read(buffer, 0, 4);
-			int num = BitConverter.ToInt32(buffer, 0);
+			byte[] leadingBytes = new byte[4];
+			stream.Read(leadingBytes, 0, 4);
+			int leadingWord = BitConverter.ToInt32(leadingBytes, 0);
 			// When all bits of this mask are set in the leading word, those bits are cleared from
 			// it.
-			if ((num & 305397760) == 305397760)
+			if ((leadingWord & 305397760) == 305397760)
 			{
-				num ^= 305397760;
+				leadingWord ^= 305397760;
 			}
 			// Two 64-byte tables hold 8 doubles each, one per channel. The first feeds EQ band 0
 			// and the second feeds band 28 of each channel's EQ set 1.
-			byte[] buffer2 = new byte[64];
-			byte[] buffer3 = new byte[64];
-			stream.Read(buffer2, 0, 64);
-			stream.Read(buffer3, 0, 64);
+			byte[] band0Table = new byte[64];
+			byte[] band28Table = new byte[64];
+			stream.Read(band0Table, 0, 64);
+			stream.Read(band28Table, 0, 64);
 			// The file stores channels in a different order. The EQ target index is shifted: LFE
 			// moves up one slot and LSS moves down one. The byte offset into the tables keeps the
-			// unshifted position (num3).
-			for (Channel.Channels channels = Channel.Channels.Left; channels <= Channel.Channels.LSS; channels = (Channel.Channels)((int)channels + 1))
+			// unshifted position (fileIndex).
+			for (Channel.Channels channel = Channel.Channels.Left; channel <= Channel.Channels.LSS; channel++)
 			{
-				int num2 = (int)channels - 1;
-				int num3 = num2;
-				if (channels == Channel.Channels.LFE)
+				int eqIndex = (int)channel - 1;
+				int fileIndex = eqIndex;
+				if (channel == Channel.Channels.LFE)
 				{
-					num2++;
+					eqIndex++;
 				}
-				else if (channels == Channel.Channels.LSS)
+				else if (channel == Channel.Channels.LSS)
 				{
-					num2--;
+					eqIndex--;
 				}
-				EQ eq = config._eqs.GetValue(num2, 0) as EQ;
-				eq.Bands.ElementAt(0).Value = BitConverter.ToDouble(buffer2, num3 * 8);
-				eq.Bands.ElementAt(28).Value = BitConverter.ToDouble(buffer3, num3 * 8);
+				EQ eq = config._eqs.GetValue(eqIndex, 0) as EQ;
+				eq.Bands.ElementAt(0).Value = BitConverter.ToDouble(band0Table, fileIndex * 8);
+				eq.Bands.ElementAt(28).Value = BitConverter.ToDouble(band28Table, fileIndex * 8);
 				// Each channel then has its own 216-byte block, which is 27 doubles of 8 bytes
 				// each, for bands _40 through _32K. Band n is read from offset (n - 1) * 8.
-				byte[] buffer4 = new byte[216];
-				stream.Read(buffer4, 0, 216);
-				for (EQBand.Bands bands = EQBand.Bands._40; bands <= EQBand.Bands._32K; bands = (EQBand.Bands)((int)bands + 1))
+				byte[] bandTable = new byte[216];
+				stream.Read(bandTable, 0, 216);
+				for (EQBand.Bands band = EQBand.Bands._40; band <= EQBand.Bands._32K; band++)
 				{
-					int index = (int)bands - 1;
-					eq.Bands.ElementAt((int)bands).Value = BitConverter.ToDouble(buffer4, index * 8);
+					int index = (int)band - 1;
+					eq.Bands.ElementAt((int)band).Value = BitConverter.ToDouble(bandTable, index * 8);
 				}
 			}
 			// Per-channel gain is stored as 8-byte doubles. Mute and invert use a 4-byte stride,
 			// and BitConverter.ToBoolean reads only the first byte of each slot.
-			byte[] buffer5 = new byte[64];
-			byte[] buffer6 = new byte[32];
-			byte[] buffer7 = new byte[32];
-			stream.Read(buffer5, 0, 64);
-			stream.Read(buffer6, 0, 32);
-			stream.Read(buffer7, 0, 32);
+			byte[] gainTable = new byte[64];
+			byte[] muteTable = new byte[32];
+			byte[] invertTable = new byte[32];
+			stream.Read(gainTable, 0, 64);
+			stream.Read(muteTable, 0, 32);
+			stream.Read(invertTable, 0, 32);
 			// This mapping is the reverse of the EQ loop above. The channel is written at its
 			// unshifted index, and the shifted index picks the byte offset.
-			for (Channel.Channels channels2 = Channel.Channels.Left; channels2 <= Channel.Channels.LSS; channels2 = (Channel.Channels)((int)channels2 + 1))
+			for (Channel.Channels channel = Channel.Channels.Left; channel <= Channel.Channels.LSS; channel++)
 			{
-				int num4 = (int)channels2 - 1;
-				int index2 = num4;
-				if (channels2 == Channel.Channels.LFE)
+				int fileIndex = (int)channel - 1;
+				int channelIndex = fileIndex;
+				if (channel == Channel.Channels.LFE)
 				{
-					num4++;
+					fileIndex++;
 				}
-				else if (channels2 == Channel.Channels.LSS)
+				else if (channel == Channel.Channels.LSS)
 				{
-					num4--;
+					fileIndex--;
 				}
-				config._channels.ElementAt(index2).Gain = BitConverter.ToDouble(buffer5, num4 * 8);
-				config._channels.ElementAt(index2).Mute = BitConverter.ToBoolean(buffer6, num4 * 4);
-				config._channels.ElementAt(index2).Invert = BitConverter.ToBoolean(buffer7, num4 * 4);
+				config._channels.ElementAt(channelIndex).Gain = BitConverter.ToDouble(gainTable, fileIndex * 8);
+				config._channels.ElementAt(channelIndex).Mute = BitConverter.ToBoolean(muteTable, fileIndex * 4);
+				config._channels.ElementAt(channelIndex).Invert = BitConverter.ToBoolean(invertTable, fileIndex * 4);
 			}
 			// The skips and the discarded Int32 step over fields that the import does not carry
 			// across. The offsets must stay exact, or every later read is misaligned.
 			stream.Seek(56L, SeekOrigin.Current);
-			byte[] buffer8 = new byte[4];
-			stream.Read(buffer8, 0, 4);
-			BitConverter.ToInt32(buffer8, 0);
+			byte[] skippedWord = new byte[4];
+			stream.Read(skippedWord, 0, 4);
+			BitConverter.ToInt32(skippedWord, 0);
 			stream.Seek(48L, SeekOrigin.Current);
-			byte[] buffer9 = new byte[8];
-			stream.Read(buffer9, 0, 8);
+			byte[] format6Trim = new byte[8];
+			stream.Read(format6Trim, 0, 8);
 			// Format 6 takes one trim value, format 7 takes the mean of two doubles, and format 8
 			// takes the first of two doubles. For example, trims of -2.0 and -4.0 give -3.0 for
 			// format 7.
-			config.FormatsCol[6].InputTrim = (double)BitConverter.ToDouble(buffer9, 0);
-			byte[] buffer10 = new byte[16];
-			stream.Read(buffer10, 0, 16);
-			double num5 = (double)BitConverter.ToDouble(buffer10, 0) + (double)BitConverter.ToDouble(buffer10, 8);
-			num5 /= 2.0;
-			config.FormatsCol[7].InputTrim = num5;
-			byte[] buffer11 = new byte[16];
-			stream.Read(buffer11, 0, 16);
-			config.FormatsCol[8].InputTrim = (double)BitConverter.ToDouble(buffer11, 0);
-			byte[] buffer12 = new byte[4];
-			stream.Read(buffer12, 0, 4);
-			long num6 = (long)BitConverter.ToInt32(buffer12, 0);
+			config.FormatsCol[6].InputTrim = BitConverter.ToDouble(format6Trim, 0);
+			byte[] format7Trims = new byte[16];
+			stream.Read(format7Trims, 0, 16);
+			double format7Trim = BitConverter.ToDouble(format7Trims, 0) + BitConverter.ToDouble(format7Trims, 8);
+			format7Trim /= 2.0;
+			config.FormatsCol[7].InputTrim = format7Trim;
+			byte[] format8Trims = new byte[16];
+			stream.Read(format8Trims, 0, 16);
+			config.FormatsCol[8].InputTrim = BitConverter.ToDouble(format8Trims, 0);
+			byte[] flagBytes = new byte[4];
+			stream.Read(flagBytes, 0, 4);
+			long flags = BitConverter.ToInt32(flagBytes, 0);
 			// Bit 128 of the last word selects "last selected" as the power-on format, which is
 			// entry 0 of _powerOnFormats. When the bit is clear, the constructor default is kept.
-			if ((num6 & 128L) == 128L)
+			if ((flags & 128L) == 128L)
 			{
 				config._powerOnFormat = Config._powerOnFormats[0];
 			}
