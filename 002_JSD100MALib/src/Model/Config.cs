@@ -166,11 +166,11 @@ namespace JSD100MALib.Model
 			// The import relies on index 0 meaning LastSelected.
 			Config._powerOnFormats = new ObservableCollection<Format.Formats>();
 			Config._powerOnFormats.Add(Format.Formats.LastSelected);
-			for (Format.Formats formats = Format.Formats.FormatDig1;
-				formats <= Format.Formats.FormatAnalog4;
-				formats = (Format.Formats)((int)formats + 1))
+			for (Format.Formats formatType = Format.Formats.FormatDig1;
+				formatType <= Format.Formats.FormatAnalog4;
+				formatType++)
 			{
-				Config._powerOnFormats.Add(formats);
+				Config._powerOnFormats.Add(formatType);
 			}
 		}
 
@@ -179,12 +179,11 @@ namespace JSD100MALib.Model
 			this._theaterInfo = new TheaterInfo();
 			this._powerOnFormat = Format.Formats.FormatAnalog2;
 			this._formats = new FormatCollection();
-			for (Format.Formats formats = Format.Formats.FormatDig1;
-				formats <= Format.Formats.FormatAnalog4;
-				formats = (Format.Formats)((int)formats + 1))
+			for (Format.Formats formatType = Format.Formats.FormatDig1;
+				formatType <= Format.Formats.FormatAnalog4;
+				formatType++)
 			{
-				Format value = new Format(formats);
-				this._formats.Add(value);
+				this._formats.Add(new Format(formatType));
 			}
 			// The EQ array is [channel, set]: 16 channel rows by 4 EQ sets. Every accessor passes
 			// the channel first.
@@ -193,24 +192,21 @@ namespace JSD100MALib.Model
 			this._crossovers = new CrossoverCollection();
 			// Channels, crossovers and EQ rows are added in Channel.Channels order. Lookups index
 			// them by the enum value, so that order must stay the same.
-			for (Channel.Channels channels = Channel.Channels.Left; channels < Channel.Channels.UnitChannels; channels = (Channel.Channels)((int)channels + 1))
+			for (Channel.Channels channelId = Channel.Channels.Left; channelId < Channel.Channels.UnitChannels; channelId++)
 			{
-				Channel channel = new Channel(channels);
+				Channel channel = new Channel(channelId);
 				channel.Active = true;
 				this._channels.Add(channel);
-				Crossover value2 = new Crossover(channels, channel.ChannelXoverAvail);
-				this._crossovers.Add(value2);
-				for (EQ.EQSetType eqsetType = EQ.EQSetType.EQSet1; eqsetType < EQ.EQSetType.Invalid; eqsetType = (EQ.EQSetType)((int)eqsetType + 1))
+				this._crossovers.Add(new Crossover(channelId, channel.ChannelXoverAvail));
+				for (EQ.EQSetType eqsetType = EQ.EQSetType.EQSet1; eqsetType < EQ.EQSetType.Invalid; eqsetType++)
 				{
-					int channelIndex = (int)channels;
-					int num = (int)eqsetType;
-					this._eqs.SetValue(new EQ(eqsetType, channel), channelIndex, num);
+					this._eqs.SetValue(new EQ(eqsetType, channel), (int)channelId, (int)eqsetType);
 				}
 			}
 			// The constructor defaults are -6 dB headroom, 48 kHz AES output and the 15.1 layout.
 			// SetActiveChannels then switches on every channel that the layout uses.
 			this._headroom = -6.0;
-			this._unitHeadroom = ((double)this._headroom).ToUnitLong(0);
+			this._unitHeadroom = this._headroom.ToUnitLong(0);
 			this._aesOutputSampleRate = AesOutputSampleRates.AES48kHz;
 			this._aesOutputSampleRatesCol = new ObservableCollection<AesOutputSampleRates>();
 			this._aesOutputSampleRatesCol.Add(AesOutputSampleRates.AES48kHz);
@@ -295,14 +291,10 @@ namespace JSD100MALib.Model
 
 		private void CopyEqArraySet(Array aSrc, int indxSrc, Array aDest, int indxDest)
 		{
-			for (EQ.EQSetType eqsetType = EQ.EQSetType.EQSet1; eqsetType < EQ.EQSetType.Invalid; eqsetType = (EQ.EQSetType)((int)eqsetType + 1))
+			for (EQ.EQSetType eqsetType = EQ.EQSetType.EQSet1; eqsetType < EQ.EQSetType.Invalid; eqsetType++)
 			{
-				int num = (int)eqsetType;
-				aDest.SetValue(aSrc.GetValue(new int[]
-				{
-					indxSrc,
-					num
-				}), indxDest, num);
+				int setIndex = (int)eqsetType;
+				aDest.SetValue(aSrc.GetValue(indxSrc, setIndex), indxDest, setIndex);
 			}
 		}
 
@@ -865,12 +857,11 @@ namespace JSD100MALib.Model
 			this._auditorium.ShowStatusMessage((!send) ? Resources.ReceivingEQParams : Resources.SendingEQParams, Resources.pngConnecting, -1L);
 			// Only the first UnitChannels rows of each EQ set are exchanged, so the array can have
 			// more rows than the unit uses.
-			for (EQ.EQSetType set = EQ.EQSetType.EQSet1; set < EQ.EQSetType.Invalid; set = (EQ.EQSetType)((int)set + 1))
+			for (EQ.EQSetType set = EQ.EQSetType.EQSet1; set < EQ.EQSetType.Invalid; set++)
 			{
-				int num = (int)set;
 				for (int i = 0; i < this._auditorium.UnitControl.UnitChannels; i++)
 				{
-					EQ eq = this._eqs.GetValue(i, num) as EQ;
+					EQ eq = this._eqs.GetValue(i, (int)set) as EQ;
 					eq.ExchangeDeviceParams(send);
 				}
 			}
@@ -1527,7 +1518,7 @@ namespace JSD100MALib.Model
 					this._headroom = value;
 					this.RaisePropertyChanged("Headroom");
 					this.RaisePropertyChanged("HeadroomBtnText");
-					this._unitHeadroom = ((double)this._headroom).ToUnitLong(0);
+					this._unitHeadroom = this._headroom.ToUnitLong(0);
 					if (!this._auditorium.Config.DeferUnitUpdate && this._auditorium.Connection.Connected)
 					{
 						string commandString = "jsd100.sys.headroom\t" + this._unitHeadroom.ToString();
