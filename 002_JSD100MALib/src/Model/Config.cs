@@ -187,7 +187,7 @@ namespace JSD100MALib.Model
 			}
 			// The EQ array is [channel, set]: 16 channel rows by 4 EQ sets. Every accessor passes
 			// the channel first.
-			this._eqs = Array.CreateInstance(typeof(EQ), 16, 4);
+			this._eqs = Array.CreateInstance(typeof(EQ), (int)Channel.Channels.UnitChannels, 4);
 			this._channels = new ChannelCollection();
 			this._crossovers = new CrossoverCollection();
 			// Channels, crossovers and EQ rows are added in Channel.Channels order. Lookups index
@@ -272,10 +272,10 @@ namespace JSD100MALib.Model
 				this._channelView = (CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView);
 				this._channelView.CurrentChanged += this.Channel_CurrentChanged;
 				this._formatsView.CurrentChanged += this.Format_CurrentChanged;
-				// Format index 3 becomes the initially selected and current format every time an
+				// FormatDig4 becomes the initially selected and current format every time an
 				// auditorium is assigned.
-				this._formats[3].FormatSelected = true;
-				this._formatsView.MoveCurrentTo(this._formats[3]);
+				this._formats[(int)Format.Formats.FormatDig4].FormatSelected = true;
+				this._formatsView.MoveCurrentTo(this._formats[(int)Format.Formats.FormatDig4]);
 				this._channelView.MoveCurrentToFirst();
 				this._unitConfiguration.AssignAuditorium(auditorium);
 			}
@@ -617,7 +617,7 @@ namespace JSD100MALib.Model
 			for (int i = 0; i < this._eqs.GetLength(1); i++)
 			{
 				text += string.Format("# EQ Set Number {0}.\r\n", i);
-				for (int j = 0; j < 16; j++)
+				for (int j = 0; j < (int)Channel.Channels.UnitChannels; j++)
 				{
 					EQ eq = this._eqs.GetValue(j, i) as EQ;
 					text += eq.ReportEqConfiguration();
@@ -878,13 +878,13 @@ namespace JSD100MALib.Model
 		}
 
 		/// <summary>
-		/// Refreshes the parts named by the change mask from the unit. Bit 256 is headroom, bit 8
-		/// is channel config, and bit 512 is the current format. If any query times out, the method
+		/// Refreshes the parts named by the change mask from the unit: the Headroom, ChannelConfig
+		/// and InputMode (current format) flags. If any query times out, the method
 		/// returns and the collections are not refreshed.
 		/// </summary>
 		internal void UpdateDelta(long delta)
 		{
-			if ((delta & 256L) != 0L)
+			if ((delta & (long)Connection.DeltaFlags.Headroom) != 0L)
 			{
 				JSDCommand jsdcommand = new JSDCommand(this._auditorium.Connection, "jsd100.sys.headroom");
 				JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdcommand);
@@ -894,7 +894,7 @@ namespace JSD100MALib.Model
 				}
 				this.GetHeadroomResp(jsdcommand);
 			}
-			if ((delta & 8L) != 0L)
+			if ((delta & (long)Connection.DeltaFlags.ChannelConfig) != 0L)
 			{
 				JSDCommand jsdcommand = new JSDCommand(this._auditorium.Connection, "jsd100.sys.channel_config");
 				JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdcommand);
@@ -907,7 +907,7 @@ namespace JSD100MALib.Model
 				// the collections below refresh whatever depends on the layout.
 				delta |= 131077L;
 			}
-			if ((delta & 512L) != 0L)
+			if ((delta & (long)Connection.DeltaFlags.InputMode) != 0L)
 			{
 				JSDCommand jsdcommand = new JSDCommand(this._auditorium.Connection, "jsd100.sys.format");
 				JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdcommand);
@@ -963,7 +963,7 @@ namespace JSD100MALib.Model
 		private void GetPowerOnFormatResp(JSDCommand cmd)
 		{
 			int num;
-			if (!int.TryParse(cmd.Result[0].Trim(), out num) || ((num < 0L || num > 9L) && num != 255L))
+			if (!int.TryParse(cmd.Result[0].Trim(), out num) || ((num < 0L || num > (int)Format.Formats.FormatAnalog4) && num != (int)Format.Formats.LastSelected))
 			{
 				JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd(new char[]
 				{
@@ -980,7 +980,7 @@ namespace JSD100MALib.Model
 		private void GetFormatResp(JSDCommand cmd)
 		{
 			long num;
-			if (!long.TryParse(cmd.Result[0].Trim(), out num) || ((num < 0L || num > 9L) && num != 255L))
+			if (!long.TryParse(cmd.Result[0].Trim(), out num) || ((num < 0L || num > (int)Format.Formats.FormatAnalog4) && num != (int)Format.Formats.LastSelected))
 			{
 				JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd(new char[]
 				{
@@ -1132,7 +1132,7 @@ namespace JSD100MALib.Model
 		{
 			this._auditorium.UnitControl.Bypass = false;
 			this._auditorium.Connection.PollStatus = false;
-			this._auditorium.Connection.SetReadTimeout(3000);
+			this._auditorium.Connection.SetReadTimeout(_saveSettingsTimeout);
 			JSDCommand jsdcommand = new JSDCommand(this._auditorium.Connection, "jsd100.sys.save_settings");
 			jsdcommand.ShouldRetryRead = true;
 			this._disconnectAfterSaving = disconnect;
@@ -1382,10 +1382,8 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				// Channel index 3 is the LFE crossover here. Its band collection holds at least 4
-				// bands.
-				CrossoverBand bandLow = this._crossovers[3].BandCol[0];
-				return bandLow;
+				// The LFE crossover's band collection holds at least 4 bands.
+				return this._crossovers[(int)Channel.Channels.LFE].BandCol[0];
 			}
 		}
 
@@ -1393,7 +1391,7 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				return this._crossovers[3].BandCol[1];
+				return this._crossovers[(int)Channel.Channels.LFE].BandCol[1];
 			}
 		}
 
@@ -1401,7 +1399,7 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				return this._crossovers[3].BandCol[2];
+				return this._crossovers[(int)Channel.Channels.LFE].BandCol[2];
 			}
 		}
 
@@ -1409,7 +1407,7 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				return this._crossovers[3].BandCol[3];
+				return this._crossovers[(int)Channel.Channels.LFE].BandCol[3];
 			}
 		}
 
@@ -2076,7 +2074,7 @@ namespace JSD100MALib.Model
 			Array eqs = this._auditorium.Config.EQs;
 			for (int i = 0; i < (int)Channel.Channels.NumChannels; i++)
 			{
-				if (i != 3)
+				if (i != (int)Channel.Channels.LFE)
 				{
 					EQ eq = (EQ)eqs.GetValue(i, EqSetSource);
 					EQ eq2 = (EQ)eqs.GetValue(i, EqSetDest);
@@ -2127,18 +2125,18 @@ namespace JSD100MALib.Model
 		}
 
 		/// <summary>
-		/// Copies the selected channel's crossover to channels below index 8, leaving out the
+		/// Copies the selected channel's crossover to the channels before LSS, leaving out the
 		/// channel itself and LFE.
 		/// </summary>
 		public void CrossoverCoypyAll()
 		{
 			Channel selectedChannel = this.SelectedChannel;
 			Channel.Channels channelId = selectedChannel.ChannelId;
-			for (Channel.Channels channels = Channel.Channels.Left; (int)channels < 8; channels = (Channel.Channels)((int)channels + 1))
+			for (Channel.Channels channel = Channel.Channels.Left; channel < Channel.Channels.LSS; channel++)
 			{
-				if (channelId != channels && channels != Channel.Channels.LFE)
+				if (channelId != channel && channel != Channel.Channels.LFE)
 				{
-					this.CrossoverCopy(channelId, channels);
+					this.CrossoverCopy(channelId, channel);
 				}
 			}
 		}
