@@ -355,12 +355,12 @@ namespace JSD100MALib.Model
 				return;
 			}
 			string text = "";
-			var source = from channel in this._channels
+			var generatorChannels = from channel in this._channels
 			where channel.GeneratorActive
 			select channel;
-			foreach (Channel channel2 in source)
+			foreach (Channel generatorChannel in generatorChannels)
 			{
-				text = text + "\t" + channel2.ChannelIndex.ToString();
+				text = text + "\t" + generatorChannel.ChannelIndex.ToString();
 			}
 			// With no active generator the text is still empty, so "\toff" is sent.
 			if (text == "")
@@ -394,13 +394,9 @@ namespace JSD100MALib.Model
 				configFile.SaveConfiguration(filepath);
 				this.IsDirty = false;
 			}
-			catch (Exception innerException)
+			catch (Exception ex)
 			{
-				string[] array = new string[]
-				{
-					string.Format(Resources.ErrorMsg_CouldNotSave, innerException.Message)
-				};
-				MessageBox.Show(string.Concat(array), Resources.ErrorTitle_CouldNotSave, MessageBoxButton.OK, MessageBoxImage.Hand);
+				MessageBox.Show(string.Format(Resources.ErrorMsg_CouldNotSave, ex.Message), Resources.ErrorTitle_CouldNotSave, MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
 
@@ -562,9 +558,9 @@ namespace JSD100MALib.Model
 						// it through this static field. It must be set before any branch
 						// deserializes or imports.
 						Config._serializingAuditorium = auditorium;
-						byte[] array = new byte[6];
-						fileStream.Read(array, 0, 6);
-						if (Encoding.Unicode.GetString(array, 0, 6) == "TORNEVIO")
+						byte[] signature = new byte[6];
+						fileStream.Read(signature, 0, 6);
+						if (Encoding.Unicode.GetString(signature, 0, 6) == "TORNEVIO")
 						{
 							JSDDataSource.Instance.LogSystemMessage("Importing JSD-80 configuration file");
 							result = Config.ImportFromJSD80(fileStream);
@@ -637,12 +633,12 @@ namespace JSD100MALib.Model
 		/// </summary>
 		public Format FindFormat(Format.Formats fmt)
 		{
-			var source = from f in this._formats
+			var matches = from f in this._formats
 			where f.FormatType == fmt
 			select f;
-			if (source.Count<Format>() == 1)
+			if (matches.Count() == 1)
 			{
-				return source.First<Format>();
+				return matches.First();
 			}
 			return null;
 		}
@@ -661,12 +657,12 @@ namespace JSD100MALib.Model
 		public void SetCurrentFormat(Format.Formats fmt)
 		{
 			Format format = this._formatsView.CurrentItem as Format;
-			Format format2 = this.FindFormat(fmt);
-			if (fmt != format.FormatType && format2 != null)
+			Format newFormat = this.FindFormat(fmt);
+			if (fmt != format.FormatType && newFormat != null)
 			{
 				format.FormatSelected = false;
-				format2.FormatSelected = true;
-				this._formatsView.MoveCurrentTo(format2);
+				newFormat.FormatSelected = true;
+				this._formatsView.MoveCurrentTo(newFormat);
 			}
 			this.RaisePropertyChanged("CurrentEQSetName");
 		}
@@ -962,15 +958,15 @@ namespace JSD100MALib.Model
 		/// </summary>
 		private void GetPowerOnFormatResp(JSDCommand cmd)
 		{
-			int num;
-			if (!int.TryParse(cmd.Result[0].Trim(), out num) || ((num < 0L || num > (int)Format.Formats.FormatAnalog4) && num != (int)Format.Formats.LastSelected))
+			int formatNumber;
+			if (!int.TryParse(cmd.Result[0].Trim(), out formatNumber) || ((formatNumber < 0L || formatNumber > (int)Format.Formats.FormatAnalog4) && formatNumber != (int)Format.Formats.LastSelected))
 			{
 				JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd(new char[]
 				{
 					'\r'
 				})));
 			}
-			this._powerOnFormat = (Format.Formats)num;
+			this._powerOnFormat = (Format.Formats)formatNumber;
 			this.RaisePropertyChanged("PowerOnFormat");
 		}
 
@@ -979,8 +975,8 @@ namespace JSD100MALib.Model
 		/// </summary>
 		private void GetFormatResp(JSDCommand cmd)
 		{
-			long num;
-			if (!long.TryParse(cmd.Result[0].Trim(), out num) || ((num < 0L || num > (int)Format.Formats.FormatAnalog4) && num != (int)Format.Formats.LastSelected))
+			long formatNumber;
+			if (!long.TryParse(cmd.Result[0].Trim(), out formatNumber) || ((formatNumber < 0L || formatNumber > (int)Format.Formats.FormatAnalog4) && formatNumber != (int)Format.Formats.LastSelected))
 			{
 				JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd(new char[]
 				{
@@ -988,7 +984,7 @@ namespace JSD100MALib.Model
 				})));
 				return;
 			}
-			Format.Formats fmt = (Format.Formats)num;
+			Format.Formats fmt = (Format.Formats)formatNumber;
 			this.SetCurrentFormat(fmt);
 		}
 
@@ -1075,11 +1071,11 @@ namespace JSD100MALib.Model
 			JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdcommand);
 			if (jsdcommand.WaitForResponse())
 			{
-				int num;
+				int result;
 				// The unit replies 0 for success, 1 for no card, 2 for a write-protected card, and
 				// 3 for a format failure. Anything else, or unparsable text, is logged and treated
 				// as a failure.
-				if (!int.TryParse(jsdcommand.Result[0], out num) || num < 0 || num > 3)
+				if (!int.TryParse(jsdcommand.Result[0], out result) || result < 0 || result > 3)
 				{
 					JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, jsdcommand.Result[0], jsdcommand.ToCommandString().TrimEnd(new char[]
 					{
@@ -1089,8 +1085,7 @@ namespace JSD100MALib.Model
 				}
 				else
 				{
-					int num2 = num;
-					switch (num2)
+					switch (result)
 					{
 					case 1:
 						JSDDataSource.Instance.LogSystemMessage(Resources.BackupOperationFailedNoCard);
@@ -1455,20 +1450,20 @@ namespace JSD100MALib.Model
 		public double getSelectedEqSetGain(int chnl)
 		{
 			ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-			int num = (int)((Format)listCollectionView.CurrentItem).EQSet;
-			EQ eq = (EQ)this._eqs.GetValue(chnl, num);
+			int eqSet = (int)((Format)listCollectionView.CurrentItem).EQSet;
+			EQ eq = (EQ)this._eqs.GetValue(chnl, eqSet);
 			return eq.Gain;
 		}
 
 		public void setSelectedEqSetGain(int chnl, double gain)
 		{
 			ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-			int num = (int)((Format)listCollectionView.CurrentItem).EQSet;
-			EQ eq = (EQ)this._eqs.GetValue(chnl, num);
+			int eqSet = (int)((Format)listCollectionView.CurrentItem).EQSet;
+			EQ eq = (EQ)this._eqs.GetValue(chnl, eqSet);
 			// The EQ is a reference, so the SetValue that follows stores the same object back
 			// again.
 			eq.Gain = gain;
-			this._eqs.SetValue(eq, chnl, num);
+			this._eqs.SetValue(eq, chnl, eqSet);
 		}
 
 		public double GetEqSetGain(int chnl, int set)
@@ -1491,8 +1486,8 @@ namespace JSD100MALib.Model
 		public void SaveSelectedEqSet()
 		{
 			ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-			int num = (int)((Format)listCollectionView.CurrentItem).EQSet;
-			string commandString = "jsd100.sys.geq_save\t" + num.ToString();
+			int eqSet = (int)((Format)listCollectionView.CurrentItem).EQSet;
+			string commandString = "jsd100.sys.geq_save\t" + eqSet.ToString();
 			JSDCommand command = new JSDCommand(this._auditorium.Connection, commandString);
 			JSDDataSource.Instance.IOCP.DispatchJSDCommand(command);
 		}
@@ -1534,10 +1529,10 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				double num = -20.0;
-				num += this._headroom;
-				num *= -1.0;
-				return num.ToString() + " dB";
+				double gainDb = -20.0;
+				gainDb += this._headroom;
+				gainDb *= -1.0;
+				return gainDb.ToString() + " dB";
 			}
 		}
 
@@ -2119,8 +2114,8 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				int num = this._spkrLibFileName.LastIndexOf('\\');
-				return this._spkrLibFileName.Substring(num + 1);
+				int lastSeparator = this._spkrLibFileName.LastIndexOf('\\');
+				return this._spkrLibFileName.Substring(lastSeparator + 1);
 			}
 		}
 
