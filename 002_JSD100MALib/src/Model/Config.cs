@@ -2044,21 +2044,21 @@ namespace JSD100MALib.Model
 		public void CopyEqChnl(int EqSetDest, int ChnlDest, int EqSetSource, int ChnlSource)
 		{
 			Array eqs = this._auditorium.Config.EQs;
-			EQ eq = (EQ)eqs.GetValue(ChnlSource, EqSetSource);
-			EQ eq2 = (EQ)eqs.GetValue(ChnlDest, EqSetDest);
-			foreach (EQBand eqband in eq.Bands)
+			EQ sourceEq = (EQ)eqs.GetValue(ChnlSource, EqSetSource);
+			EQ destEq = (EQ)eqs.GetValue(ChnlDest, EqSetDest);
+			foreach (EQBand eqband in sourceEq.Bands)
 			{
-				eq2.Bands[(int)eqband.Band].ValueOnly = eq.Bands[(int)eqband.Band].ValueOnly;
+				destEq.Bands[(int)eqband.Band].ValueOnly = sourceEq.Bands[(int)eqband.Band].ValueOnly;
 			}
 			if (EqSetDest == (int)this.GetCurrentEqSet())
 			{
-				eq2.Gain = eq.Gain;
+				destEq.Gain = sourceEq.Gain;
 			}
 			else
 			{
-				eq2.GainValueOnly = eq.Gain;
+				destEq.GainValueOnly = sourceEq.Gain;
 			}
-			eq2.SendEqBandSet();
+			destEq.SendEqBandSet();
 		}
 
 		/// <summary>
@@ -2071,21 +2071,21 @@ namespace JSD100MALib.Model
 			{
 				if (i != (int)Channel.Channels.LFE)
 				{
-					EQ eq = (EQ)eqs.GetValue(i, EqSetSource);
-					EQ eq2 = (EQ)eqs.GetValue(i, EqSetDest);
-					foreach (EQBand eqband in eq.Bands)
+					EQ sourceEq = (EQ)eqs.GetValue(i, EqSetSource);
+					EQ destEq = (EQ)eqs.GetValue(i, EqSetDest);
+					foreach (EQBand eqband in sourceEq.Bands)
 					{
-						eq2.Bands[(int)eqband.Band].ValueOnly = eq.Bands[(int)eqband.Band].ValueOnly;
+						destEq.Bands[(int)eqband.Band].ValueOnly = sourceEq.Bands[(int)eqband.Band].ValueOnly;
 					}
 					if (EqSetDest == (int)this.GetCurrentEqSet())
 					{
-						eq2.Gain = eq.Gain;
+						destEq.Gain = sourceEq.Gain;
 					}
 					else
 					{
-						eq2.GainValueOnly = eq.Gain;
+						destEq.GainValueOnly = sourceEq.Gain;
 					}
-					eq2.SendEqBandSet();
+					destEq.SendEqBandSet();
 				}
 			}
 		}
