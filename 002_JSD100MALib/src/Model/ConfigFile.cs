@@ -736,7 +736,7 @@ namespace JSD100MALib.Model
             int fmt_idx = this.cmdParams[1].FromIntString("format_channel_gain_trim");
             if (fmt_idx >= 0 && fmt_idx <= 9)
             {
-                int chnl_idx = (int)this.cmdParams[2].FromIntString("format_channel_gain_trim");
+                int chnl_idx = this.cmdParams[2].FromIntString("format_channel_gain_trim");
                 // There are 16 channels per format (0 to 15). A trim value that fails to parse is
                 // handled by FromUnitDoubleString with this tag.
                 if (chnl_idx >= 0 && chnl_idx <= 15)
@@ -754,13 +754,13 @@ namespace JSD100MALib.Model
             int fmt_idx = this.cmdParams[1].FromIntString("format_channel_pair_source");
             if (fmt_idx >= 0 && fmt_idx <= 9)
             {
-                int src_idx = (int)this.cmdParams[2].FromIntString("format_channel_pair_source");
+                int src_idx = this.cmdParams[2].FromIntString("format_channel_pair_source");
                 // Nine source pairs, indexes 0 to 8, are kept per format. The source number itself
                 // is stored without a range check.
                 if (src_idx >= 0 && src_idx <= 8)
                 {
                     var pairs = this._config.FormatsCol[fmt_idx].DspSourceChnlPairs;
-                    pairs.InputSources[src_idx].Source = (int)this.cmdParams[3].FromIntString("format_channel_pair_source");
+                    pairs.InputSources[src_idx].Source = this.cmdParams[3].FromIntString("format_channel_pair_source");
                 }
             }
         }
@@ -770,7 +770,7 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_channel_name()
         {
-            int chnl_idx = (int)this.cmdParams[1].FromIntString("channel_name");
+            int chnl_idx = this.cmdParams[1].FromIntString("channel_name");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
                 this._config.ChannelsCol[chnl_idx].Name = this.cmdParams.Count >= 3 ? this.cmdParams[2] : string.Empty;
@@ -782,7 +782,7 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_channel_trim()
         {
-            int chnl_idx = (int)this.cmdParams[1].FromIntString("channel_trim");
+            int chnl_idx = this.cmdParams[1].FromIntString("channel_trim");
             long longTrim;
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
@@ -790,7 +790,7 @@ namespace JSD100MALib.Model
                 // than format input trim.
                 if (Int64.TryParse(this.cmdParams[2], out longTrim) && (longTrim >= -2200) && (longTrim <= 800))
                 {
-                    this._config.ChannelsCol[chnl_idx].Gain = (double)longTrim.FromUnitLong();
+                    this._config.ChannelsCol[chnl_idx].Gain = longTrim.FromUnitLong();
                 }
             }
         }
@@ -800,10 +800,10 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_channel_mute()
         {
-            int chnl_idx = (int)this.cmdParams[1].FromIntString("channel_mute");
+            int chnl_idx = this.cmdParams[1].FromIntString("channel_mute");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                int val = (int)this.cmdParams[2].FromIntString();
+                int val = this.cmdParams[2].FromIntString();
                 // Any positive value mutes the channel, and 0 or a negative value unmutes it.
                 this._config.ChannelsCol[chnl_idx].Mute = (val > 0) ? true : false;
             }
@@ -814,10 +814,10 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_channel_phase()
         {
-            int chnl_idx = (int)this.cmdParams[1].FromIntString("channel_phase");
+            int chnl_idx = this.cmdParams[1].FromIntString("channel_phase");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                int val = (int)this.cmdParams[2].FromIntString();
+                int val = this.cmdParams[2].FromIntString();
                 // The polarity is reversed compared with mute: a positive value means normal
                 // phase, and 0 or less sets Invert. The file stores "phase in" rather than
                 // "inverted".
@@ -830,7 +830,7 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_channel_delay()
         {
-            int chnl_idx = (int)this.cmdParams[1].FromIntString("channel_trim");
+            int chnl_idx = this.cmdParams[1].FromIntString("channel_trim");
             long longDelay;
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
@@ -859,7 +859,7 @@ namespace JSD100MALib.Model
             int chnl_idx = this.cmdParams[1].FromIntString("channel_xo_band_delay");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                int bandIdx = (int)this.cmdParams[2].FromIntString();
+                int bandIdx = this.cmdParams[2].FromIntString();
                 // Each crossover has three bands, indexes 0 to 2, from low to high. The file holds
                 // the unit's band number, which on LFE (channel 3) runs from high to low (see
                 // CrossoverBand's constructor).
@@ -868,7 +868,7 @@ namespace JSD100MALib.Model
                 // The band delay has no range check, unlike the channel delay.
                 if (Int64.TryParse(this.cmdParams[3], out longDelay) && (bandIdx >= 0) && (bandIdx < 3))
                 {
-                    this._config.CrossoverCol[chnl_idx].BandCol[bandIdx].Delay = (double)longDelay.FromUnitLong();
+                    this._config.CrossoverCol[chnl_idx].BandCol[bandIdx].Delay = longDelay.FromUnitLong();
                 }
             }
         }
@@ -881,12 +881,12 @@ namespace JSD100MALib.Model
             int chnl_idx = this.cmdParams[1].FromIntString("channel_xo_band_gain");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                int bandIdx = (int)this.cmdParams[2].FromIntString();
+                int bandIdx = this.cmdParams[2].FromIntString();
                 bandIdx = (chnl_idx == 3) ? 2 - bandIdx : bandIdx;
                 long longGain;
                 if (Int64.TryParse(this.cmdParams[3], out longGain) && (bandIdx >= 0) && (bandIdx < 3))
                 {
-                    this._config.CrossoverCol[chnl_idx].BandCol[bandIdx].Gain = (double)longGain.FromUnitLong();
+                    this._config.CrossoverCol[chnl_idx].BandCol[bandIdx].Gain = longGain.FromUnitLong();
                 }
             }
         }
@@ -899,7 +899,7 @@ namespace JSD100MALib.Model
             int chnl_idx = this.cmdParams[1].FromIntString("channel_xo_band_mute");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                int bandIdx = (int)this.cmdParams[2].FromIntString();
+                int bandIdx = this.cmdParams[2].FromIntString();
                 bandIdx = (chnl_idx == 3) ? 2 - bandIdx : bandIdx;
                 if (bandIdx >= 0 && bandIdx < 3)
                 {
@@ -916,7 +916,7 @@ namespace JSD100MALib.Model
             int chnl_idx = this.cmdParams[1].FromIntString("channel_xo_band_phase");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                int bandIdx = (int)this.cmdParams[2].FromIntString();
+                int bandIdx = this.cmdParams[2].FromIntString();
                 bandIdx = (chnl_idx == 3) ? 2 - bandIdx : bandIdx;
                 if (bandIdx >= 0 && bandIdx < 3)
                 {
@@ -935,7 +935,7 @@ namespace JSD100MALib.Model
             int chnl_idx = this.cmdParams[1].FromIntString("xo_filter");
             if (chnl_idx >= 0 && chnl_idx <= 15)
             {
-                int filter_band = (int)this.cmdParams[2].FromIntString("xo_filter");
+                int filter_band = this.cmdParams[2].FromIntString("xo_filter");
                 CrossoverBand.FilterValueTypes valueType = this.cmdParams[3].FromFilterValueTypeString();
                 var crossoverType = this._config.CrossoverCol.CrossoverType;
                 // Filter number 16 is the channel's separate high-pass filter, which is handled
@@ -944,7 +944,7 @@ namespace JSD100MALib.Model
                 {
                     if (valueType == CrossoverBand.FilterValueTypes.Freq)
                     {
-                        this._config.CrossoverCol[chnl_idx].HighPassFilter.HPFreq = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                        this._config.CrossoverCol[chnl_idx].HighPassFilter.HPFreq = this.cmdParams[4].FromUnitLongStringToInt();
                     }
                     else if (valueType == CrossoverBand.FilterValueTypes.Q)
                     {
@@ -965,7 +965,7 @@ namespace JSD100MALib.Model
                             switch (valueType)
                             {
                                 case CrossoverBand.FilterValueTypes.Freq:
-                                    this._config.CrossoverCol[chnl_idx].BandCol[2].PEQFreq_2 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[2].PEQFreq_2 = this.cmdParams[4].FromUnitLongStringToInt();
                                     break;
                                 case CrossoverBand.FilterValueTypes.Gain:
                                     this._config.CrossoverCol[chnl_idx].BandCol[2].PEQGain_2 = this.cmdParams[4].FromUnitLongString();
@@ -982,7 +982,7 @@ namespace JSD100MALib.Model
                             switch (valueType)
                             {
                                 case CrossoverBand.FilterValueTypes.Freq:
-                                    this._config.CrossoverCol[chnl_idx].BandCol[2].PEQFreq_3 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[2].PEQFreq_3 = this.cmdParams[4].FromUnitLongStringToInt();
                                     break;
                                 case CrossoverBand.FilterValueTypes.Gain:
                                     this._config.CrossoverCol[chnl_idx].BandCol[2].PEQGain_3 = this.cmdParams[4].FromUnitLongString();
@@ -999,7 +999,7 @@ namespace JSD100MALib.Model
                             switch (valueType)
                             {
                                 case CrossoverBand.FilterValueTypes.Freq:
-                                    this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_1 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_1 = this.cmdParams[4].FromUnitLongStringToInt();
                                     break;
                                 case CrossoverBand.FilterValueTypes.Gain:
                                     this._config.CrossoverCol[chnl_idx].BandCol[0].PEQGain_1 = this.cmdParams[4].FromUnitLongString();
@@ -1016,7 +1016,7 @@ namespace JSD100MALib.Model
                             switch (valueType)
                             {
                                 case CrossoverBand.FilterValueTypes.Freq:
-                                    this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_2 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_2 = this.cmdParams[4].FromUnitLongStringToInt();
                                     break;
                                 case CrossoverBand.FilterValueTypes.Gain:
                                     this._config.CrossoverCol[chnl_idx].BandCol[0].PEQGain_2 = this.cmdParams[4].FromUnitLongString();
@@ -1036,7 +1036,7 @@ namespace JSD100MALib.Model
                             switch (valueType)
                             {
                                 case CrossoverBand.FilterValueTypes.Freq:
-                                    this._config.CrossoverCol[chnl_idx].BandCol[1].PEQFreq_1 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[1].PEQFreq_1 = this.cmdParams[4].FromUnitLongStringToInt();
                                     break;
                                 case CrossoverBand.FilterValueTypes.Gain:
                                     this._config.CrossoverCol[chnl_idx].BandCol[1].PEQGain_1 = this.cmdParams[4].FromUnitLongString();
@@ -1053,7 +1053,7 @@ namespace JSD100MALib.Model
                             switch (valueType)
                             {
                                 case CrossoverBand.FilterValueTypes.Freq:
-                                    this._config.CrossoverCol[chnl_idx].BandCol[1].PEQFreq_2 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[1].PEQFreq_2 = this.cmdParams[4].FromUnitLongStringToInt();
                                     break;
                                 case CrossoverBand.FilterValueTypes.Gain:
                                     this._config.CrossoverCol[chnl_idx].BandCol[1].PEQGain_2 = this.cmdParams[4].FromUnitLongString();
@@ -1075,13 +1075,13 @@ namespace JSD100MALib.Model
                 switch ((CrossoverBand.LowFilterNum)filter_band)
                 {
                     case CrossoverBand.LowFilterNum.LP:
-                        this._config.CrossoverCol[chnl_idx].BandCol[0].LPFreq = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                        this._config.CrossoverCol[chnl_idx].BandCol[0].LPFreq = this.cmdParams[4].FromUnitLongStringToInt();
                         break;
                     case CrossoverBand.LowFilterNum.PEQ1:
                         switch (valueType)
                         {
                             case CrossoverBand.FilterValueTypes.Freq:
-                                this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_1 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_1 = this.cmdParams[4].FromUnitLongStringToInt();
                                 break;
                             case CrossoverBand.FilterValueTypes.Gain:
                                 this._config.CrossoverCol[chnl_idx].BandCol[0].PEQGain_1 = this.cmdParams[4].FromUnitLongString();
@@ -1101,10 +1101,10 @@ namespace JSD100MALib.Model
                 switch ((CrossoverBand.MidFilterNum)filter_band)
                 {
                     case CrossoverBand.MidFilterNum.HP:
-                        this._config.CrossoverCol[chnl_idx].BandCol[1].HPFreq = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                        this._config.CrossoverCol[chnl_idx].BandCol[1].HPFreq = this.cmdParams[4].FromUnitLongStringToInt();
                         break;
                     case CrossoverBand.MidFilterNum.LP:
-                        this._config.CrossoverCol[chnl_idx].BandCol[1].LPFreq = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                        this._config.CrossoverCol[chnl_idx].BandCol[1].LPFreq = this.cmdParams[4].FromUnitLongStringToInt();
                         break;
                     case CrossoverBand.MidFilterNum.DELAY:
                         this._config.CrossoverCol[chnl_idx].BandCol[1].Delay = this.cmdParams[4].FromUnitLongString();
@@ -1114,7 +1114,7 @@ namespace JSD100MALib.Model
                 switch ((CrossoverBand.HighFilterNum)filter_band)
                 {
                     case CrossoverBand.HighFilterNum.HP:
-                        this._config.CrossoverCol[chnl_idx].BandCol[2].HPFreq = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                        this._config.CrossoverCol[chnl_idx].BandCol[2].HPFreq = this.cmdParams[4].FromUnitLongStringToInt();
                         break;
                     case CrossoverBand.HighFilterNum.PEQ1:
                         switch (valueType)
@@ -1124,11 +1124,11 @@ namespace JSD100MALib.Model
                                 // low band (BandCol[0]) instead of the high band.
                                 if (chnl_idx == 3)
                                 {
-                                    this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_1 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[0].PEQFreq_1 = this.cmdParams[4].FromUnitLongStringToInt();
                                 }
                                 else
                                 {
-                                    this._config.CrossoverCol[chnl_idx].BandCol[2].PEQFreq_1 = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                    this._config.CrossoverCol[chnl_idx].BandCol[2].PEQFreq_1 = this.cmdParams[4].FromUnitLongStringToInt();
                                 }
 
                                 break;
@@ -1163,7 +1163,7 @@ namespace JSD100MALib.Model
                         switch (valueType)
                         {
                             case CrossoverBand.FilterValueTypes.Freq:
-                                this._config.CrossoverCol[chnl_idx].BandCol[2].HEQFreq = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                this._config.CrossoverCol[chnl_idx].BandCol[2].HEQFreq = this.cmdParams[4].FromUnitLongStringToInt();
                                 break;
                             case CrossoverBand.FilterValueTypes.Gain:
                                 this._config.CrossoverCol[chnl_idx].BandCol[2].HEQGain = this.cmdParams[4].FromUnitLongString();
@@ -1177,7 +1177,7 @@ namespace JSD100MALib.Model
                         switch (valueType)
                         {
                             case CrossoverBand.FilterValueTypes.Freq:
-                                this._config.CrossoverCol[chnl_idx].BandCol[2].SEQFreq = (int)this.cmdParams[4].FromUnitLongStringToInt();
+                                this._config.CrossoverCol[chnl_idx].BandCol[2].SEQFreq = this.cmdParams[4].FromUnitLongStringToInt();
                                 break;
                             case CrossoverBand.FilterValueTypes.Gain:
                                 this._config.CrossoverCol[chnl_idx].BandCol[2].SEQGain = this.cmdParams[4].FromUnitLongString();
@@ -1200,7 +1200,7 @@ namespace JSD100MALib.Model
         private void Config_eq_set()
         {
             int fmt_idx = this.cmdParams[1].FromIntString("eq");
-            int eq_idx = (int)this.cmdParams[2].FromIntString("eq");
+            int eq_idx = this.cmdParams[2].FromIntString("eq");
             // The first index is limited to 0 to 3, the same range as EQSetType, not 0 to 9 like
             // the formats.
             if (fmt_idx >= 0 && fmt_idx <= 3 && eq_idx >= 0 && eq_idx <= 15)
