@@ -422,12 +422,12 @@ namespace JSD100MALib.Model
 			{
 				leadingWord ^= 305397760;
 			}
-			// Two 64-byte tables hold 8 doubles each, one per channel. The first feeds EQ band 0
-			// and the second feeds band 28 of each channel's EQ set 1.
-			byte[] band0Table = new byte[64];
-			byte[] band28Table = new byte[64];
-			stream.Read(band0Table, 0, 64);
-			stream.Read(band28Table, 0, 64);
+			// Two 64-byte tables hold 8 doubles each, one per channel. The first feeds the bass band
+			// and the second the treble band of each channel's EQ set 1.
+			byte[] bassTable = new byte[64];
+			byte[] trebleTable = new byte[64];
+			stream.Read(bassTable, 0, 64);
+			stream.Read(trebleTable, 0, 64);
 			// The file stores channels in a different order. The EQ target index is shifted: LFE
 			// moves up one slot and LSS moves down one. The byte offset into the tables keeps the
 			// unshifted position (fileIndex).
@@ -444,8 +444,8 @@ namespace JSD100MALib.Model
 					eqIndex--;
 				}
 				EQ eq = config._eqs.GetValue(eqIndex, 0) as EQ;
-				eq.Bands.ElementAt(0).Value = BitConverter.ToDouble(band0Table, fileIndex * 8);
-				eq.Bands.ElementAt(28).Value = BitConverter.ToDouble(band28Table, fileIndex * 8);
+				eq.Bands.ElementAt((int)EQBand.Bands._Bass).Value = BitConverter.ToDouble(bassTable, fileIndex * 8);
+				eq.Bands.ElementAt((int)EQBand.Bands._Treble).Value = BitConverter.ToDouble(trebleTable, fileIndex * 8);
 				// Each channel then has its own 216-byte block, which is 27 doubles of 8 bytes
 				// each, for bands _40 through _32K. Band n is read from offset (n - 1) * 8.
 				byte[] bandTable = new byte[216];
