@@ -1199,24 +1199,24 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_eq_set()
         {
-            int fmt_idx = this.cmdParams[1].FromIntString("eq");
-            int eq_idx = this.cmdParams[2].FromIntString("eq");
-            // The first index is limited to 0 to 3, the same range as EQSetType, not 0 to 9 like
-            // the formats.
-            if (fmt_idx >= 0 && fmt_idx <= 3 && eq_idx >= 0 && eq_idx <= 15)
+            int set_idx = this.cmdParams[1].FromIntString("eq");
+            int chnl_idx = this.cmdParams[2].FromIntString("eq");
+            // The set index is limited to 0 to 3, the range of EQSetType, and the channel index to
+            // 0 to 15.
+            if (set_idx >= 0 && set_idx <= 3 && chnl_idx >= 0 && chnl_idx <= 15)
             {
-                EQ eq = this._config.GetEQ(fmt_idx, eq_idx);
+                EQ eq = this._config.GetEQ(set_idx, chnl_idx);
                 int cmdIdx = 3;
-                // The band values are listed in file order: bands _40 through 27 first, then band
-                // 0, then band 28, then the overall gain. That is 3 + (28 - _40 index) + 3
+                // The band values are listed in file order: bands _40 through _16000 first, then
+                // _Bass, then _Treble, then the overall gain. That is 3 + (28 - _40 index) + 3
                 // parameters. A shorter line throws and aborts the load.
-                for (EQBand.Bands eqPoint = EQBand.Bands._40; (int)eqPoint <= 27; eqPoint++)
+                for (EQBand.Bands eqPoint = EQBand.Bands._40; eqPoint <= EQBand.Bands._16000; eqPoint++)
                 {
                     eq.Bands[(int)eqPoint].Value = this.cmdParams[cmdIdx++].FromUnitDoubleString();
                 }
 
-                eq.Bands[0].Value = this.cmdParams[cmdIdx++].FromUnitDoubleString();
-                eq.Bands[28].Value = this.cmdParams[cmdIdx++].FromUnitDoubleString();
+                eq.Bands[(int)EQBand.Bands._Bass].Value = this.cmdParams[cmdIdx++].FromUnitDoubleString();
+                eq.Bands[(int)EQBand.Bands._Treble].Value = this.cmdParams[cmdIdx++].FromUnitDoubleString();
                 eq.GainValueOnly = this.cmdParams[cmdIdx].FromUnitDoubleString();
                 // All channels are notified because any of them may use this EQ set. Notifying
                 // only the edited channel would leave the others showing stale curves.
