@@ -1070,8 +1070,8 @@ namespace JSD100MALib.Model
 
                 // These three switches run after the type-specific mapping for every number other
                 // than 16. A number that is defined in a band enum is therefore also written to
-                // that enum's band. The enum values are not shown, so which overlaps happen
-                // depends on them.
+                // that enum's band. Of the numbers above, only 10 (LowFilterNum.PEQ1) is also a
+                // case here, and it writes the same low-band PEQ1 again.
                 switch ((CrossoverBand.LowFilterNum)filter_band)
                 {
                     case CrossoverBand.LowFilterNum.LP:
