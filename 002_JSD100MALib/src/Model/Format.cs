@@ -400,10 +400,10 @@ namespace JSD100MALib.Model
 
             //Set up the channel trim objects.
             _formatChannelTrims = new ObservableCollection<FormatChannelTrim>();
-            // Counts up from Left while the integer value stays below 16. Each trim keeps the
+            // Counts up from Left while below NumChannels (16). Each trim keeps the
             // owning format and channel, and those values are what the report and the exchange
             // send.
-            for (Channel.Channels channel = Channel.Channels.Left; (int)channel < 16; ++channel)
+            for (Channel.Channels channel = Channel.Channels.Left; channel < Channel.Channels.NumChannels; ++channel)
             {
                 FormatChannelTrim trim = new FormatChannelTrim(_format, channel);
                 _formatChannelTrims.Add(trim);
@@ -720,8 +720,8 @@ namespace JSD100MALib.Model
         }
 
         /// <summary>
-        /// Re-reads only the fields whose bits are set: 64 is the fader preset, 2048 the analog
-        /// trim, 16 the EQ set and 1024 the name. The first query that gets no reply ends the
+        /// Re-reads only the fields whose flags are set: FaderPreset, InputTrim (the analog trim),
+        /// EQSet and InputModeName (the name). The first query that gets no reply ends the
         /// method, so the remaining bits are not read.
         /// </summary>
         internal void UpdateDelta(Int64 delta)
@@ -730,7 +730,7 @@ namespace JSD100MALib.Model
             JSDCommand cmd;
 
             //Order is by format object,
-            if ((delta & 64) != 0)          //Fader preset changed
+            if ((delta & (long)Connection.DeltaFlags.FaderPreset) != 0)    //Fader preset changed
             {
                 // Queries fader_preset_enable, but the reply goes through the same parser as
                 // format_fader_preset, with the 1280 and 2550 codes.
@@ -741,7 +741,7 @@ namespace JSD100MALib.Model
                 GetFaderPresetResp(cmd);
             }
 
-            if ((delta & 2048) != 0)        //Analog input trim changed
+            if ((delta & (long)Connection.DeltaFlags.InputTrim) != 0)    //Analog input trim changed
             {
                 cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.format_analog_input_trim\t" + ((int)_format).ToString());
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
@@ -750,7 +750,7 @@ namespace JSD100MALib.Model
                 GetInputTrimResp(cmd);
             }
 
-            if ((delta & 16) != 0)          //EQ set changed
+            if ((delta & (long)Connection.DeltaFlags.EQSet) != 0)    //EQ set changed
             {
                 cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.format_eq_set\t" + ((int)_format).ToString());
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
@@ -759,7 +759,7 @@ namespace JSD100MALib.Model
                 GetEQSetResp(cmd);
             }
 
-            if ((delta & 1024) != 0)        //Input name changed
+            if ((delta & (long)Connection.DeltaFlags.InputModeName) != 0)    //Input name changed
             {
                 cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.format_name\t" + ((int)_format).ToString());
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
