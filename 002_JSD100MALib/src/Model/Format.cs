@@ -999,8 +999,7 @@ namespace JSD100MALib.Model
 
             if (_faderPreset == FaderPresets.Off)
             {
-                var unit = 2550L;
-                val = unit.ToString();
+                val = 2550L.ToString();
             }
             else if (_faderPreset == FaderPresets.Last)
                 val = 1280L.ToString();
