@@ -728,7 +728,7 @@ namespace JSD100MALib.Model
 			text = "jsd100.sys.output_aes_ksps";
 			if (send)
 			{
-				text = text + "\t" + MyExtensions.ToAesSampleRate(this._aesOutputSampleRate).ToString();
+				text = text + "\t" + this._aesOutputSampleRate.ToAesSampleRate().ToString();
 			}
 			jsdcommand = new JSDCommand(this._auditorium.Connection, text);
 			JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdcommand);
@@ -1099,7 +1099,7 @@ namespace JSD100MALib.Model
 					default:
 						JSDDataSource.Instance.LogSystemMessage(Resources.BackupOperationSuccess);
 						JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ResponseTime, jsdcommand.Time));
-						this._auditorium.ShowStatusMessage(Resources.BackupOperationSuccess, SystemIcons.Information, (long)this._auditorium.MessageDisplayTime);
+						this._auditorium.ShowStatusMessage(Resources.BackupOperationSuccess, SystemIcons.Information, this._auditorium.MessageDisplayTime);
 						this._backupMutex.ReleaseMutex();
 						this._auditorium.Connection.PollStatus = true;
 						this._backupComplete.Set();
@@ -1111,7 +1111,7 @@ namespace JSD100MALib.Model
 			{
 				JSDDataSource.Instance.LogSystemMessage(Resources.BackupOperationFailedTimeout);
 			}
-			this._auditorium.ShowStatusMessage(Resources.BackupOperationFailed, Resources.cancel, (long)this._auditorium.MessageDisplayTime);
+			this._auditorium.ShowStatusMessage(Resources.BackupOperationFailed, Resources.cancel, this._auditorium.MessageDisplayTime);
 			this._backupMutex.ReleaseMutex();
 			this._auditorium.Connection.PollStatus = true;
 			this._backupComplete.Set();
@@ -1160,12 +1160,12 @@ namespace JSD100MALib.Model
 				if (this._savingSDandFlashMsg)
 				{
 					JSDDataSource.Instance.LogSystemMessage(Resources.SavingParametersToFlashandSDSuccess);
-					this._auditorium.ShowStatusMessage(Resources.SavingParametersToFlashandSDSuccess, Resources.connect, (long)this._auditorium.MessageDisplayTime);
+					this._auditorium.ShowStatusMessage(Resources.SavingParametersToFlashandSDSuccess, Resources.connect, this._auditorium.MessageDisplayTime);
 				}
 				else
 				{
 					JSDDataSource.Instance.LogSystemMessage(Resources.SavingParametersToFlashSuccess);
-					this._auditorium.ShowStatusMessage(Resources.SavingParametersToFlashSuccess, Resources.connect, (long)this._auditorium.MessageDisplayTime);
+					this._auditorium.ShowStatusMessage(Resources.SavingParametersToFlashSuccess, Resources.connect, this._auditorium.MessageDisplayTime);
 				}
 				JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ResponseTime, jsdcommand.Time));
 				if (this._disconnectAfterSaving)
