@@ -1332,8 +1332,8 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
-				int index = (int)((Channel)listCollectionView.CurrentItem).ChannelId;
+				ListCollectionView channelsView = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
+				int index = (int)((Channel)channelsView.CurrentItem).ChannelId;
 				return this._channels[index];
 			}
 		}
@@ -1350,8 +1350,8 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
-				int index = (int)((Channel)listCollectionView.CurrentItem).ChannelId;
+				ListCollectionView channelsView = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
+				int index = (int)((Channel)channelsView.CurrentItem).ChannelId;
 				// Reading the selected crossover also raises the availability property, so the UI
 				// re-reads it along with the crossover.
 				this.RaisePropertyChanged("SelectedChannelCrossoverAvailable");
@@ -1363,8 +1363,8 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
-				return ((Channel)listCollectionView.CurrentItem).ChannelXoverAvail;
+				ListCollectionView channelsView = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
+				return ((Channel)channelsView.CurrentItem).ChannelXoverAvail;
 			}
 		}
 
@@ -1423,42 +1423,42 @@ namespace JSD100MALib.Model
 		{
 			get
 			{
-				ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-				ListCollectionView listCollectionView2 = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
-				int channel = (int)((Channel)listCollectionView2.CurrentItem).ChannelId;
-				int @set = (int)((Format)listCollectionView.CurrentItem).EQSet;
-				return (EQ)this._eqs.GetValue(channel, @set);
+				ListCollectionView formatsView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
+				ListCollectionView channelsView = CollectionViewSource.GetDefaultView(this._channels) as ListCollectionView;
+				int channel = (int)((Channel)channelsView.CurrentItem).ChannelId;
+				int eqSet = (int)((Format)formatsView.CurrentItem).EQSet;
+				return (EQ)this._eqs.GetValue(channel, eqSet);
 			}
 		}
 
 		public EQ GetSelectedChannelEQ(Channel.Channels channel)
 		{
-			ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-			int @set = (int)((Format)listCollectionView.CurrentItem).EQSet;
-			return (EQ)this._eqs.GetValue((int)channel, @set);
+			ListCollectionView formatsView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
+			int eqSet = (int)((Format)formatsView.CurrentItem).EQSet;
+			return (EQ)this._eqs.GetValue((int)channel, eqSet);
 		}
 
 		public int CurrentEqSetNumber
 		{
 			get
 			{
-				ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-				return (int)((Format)listCollectionView.CurrentItem).EQSet;
+				ListCollectionView formatsView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
+				return (int)((Format)formatsView.CurrentItem).EQSet;
 			}
 		}
 
 		public double getSelectedEqSetGain(int chnl)
 		{
-			ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-			int eqSet = (int)((Format)listCollectionView.CurrentItem).EQSet;
+			ListCollectionView formatsView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
+			int eqSet = (int)((Format)formatsView.CurrentItem).EQSet;
 			EQ eq = (EQ)this._eqs.GetValue(chnl, eqSet);
 			return eq.Gain;
 		}
 
 		public void setSelectedEqSetGain(int chnl, double gain)
 		{
-			ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-			int eqSet = (int)((Format)listCollectionView.CurrentItem).EQSet;
+			ListCollectionView formatsView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
+			int eqSet = (int)((Format)formatsView.CurrentItem).EQSet;
 			EQ eq = (EQ)this._eqs.GetValue(chnl, eqSet);
 			// The EQ is a reference, so the SetValue that follows stores the same object back
 			// again.
@@ -1485,8 +1485,8 @@ namespace JSD100MALib.Model
 		/// </summary>
 		public void SaveSelectedEqSet()
 		{
-			ListCollectionView listCollectionView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
-			int eqSet = (int)((Format)listCollectionView.CurrentItem).EQSet;
+			ListCollectionView formatsView = CollectionViewSource.GetDefaultView(this._formats) as ListCollectionView;
+			int eqSet = (int)((Format)formatsView.CurrentItem).EQSet;
 			string commandString = "jsd100.sys.geq_save\t" + eqSet.ToString();
 			JSDCommand command = new JSDCommand(this._auditorium.Connection, commandString);
 			JSDDataSource.Instance.IOCP.DispatchJSDCommand(command);
