@@ -624,8 +624,7 @@ namespace JSD100MALib.Model
 
 		public string ReportCrossoverConfiguration()
 		{
-			string str = "# Crossover Configuration.\r\n";
-			return str + this._crossovers.ReportCrossoverConfiguration();
+			return "# Crossover Configuration.\r\n" + this._crossovers.ReportCrossoverConfiguration();
 		}
 
 		/// <summary>
