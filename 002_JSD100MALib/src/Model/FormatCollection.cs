@@ -81,7 +81,7 @@ namespace JSD100MALib.Model
                 cmdString = String.Format("jsd100.sys.eq_set_name\t{0}", (int)eqset);
                 if (send)
                 {
-                    cmdString = cmdString + "\t" + _auditorium.Config.FormatsCol[0].EQSetNames[((int)eqset)]; ;
+                    cmdString = cmdString + "\t" + _auditorium.Config.FormatsCol[0].EQSetNames[((int)eqset)];
                 }
                 cmd = new JSDCommand(_auditorium.Connection, cmdString);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
