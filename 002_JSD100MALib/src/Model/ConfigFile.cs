@@ -587,10 +587,10 @@ namespace JSD100MALib.Model
         {
             // The tag passed to FromIntString is only a label, and this one names a different
             // command. Behaviour follows the index range check below.
-            int val = this.cmdParams[1].FromIntString("fader_preset_enable");
-            if (val >= 0 && val <= 9)
+            int fmt_idx = this.cmdParams[1].FromIntString("fader_preset_enable");
+            if (fmt_idx >= 0 && fmt_idx <= 9)
             {
-                this._config.FormatsCol[val].AnalogSource = this.cmdParams[2].Trim().FromAnalogSourceIntString();
+                this._config.FormatsCol[fmt_idx].AnalogSource = this.cmdParams[2].Trim().FromAnalogSourceIntString();
             }
         }
 
@@ -599,10 +599,10 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_format_src4_source()
         {
-            int val = this.cmdParams[1].FromIntString("fader_preset_enable");
-            if (val >= 0 && val <= 9)
+            int fmt_idx = this.cmdParams[1].FromIntString("fader_preset_enable");
+            if (fmt_idx >= 0 && fmt_idx <= 9)
             {
-                this._config.FormatsCol[val].DigitalSource = this.cmdParams[2].Trim().FromDigitalSourceIntString();
+                this._config.FormatsCol[fmt_idx].DigitalSource = this.cmdParams[2].Trim().FromDigitalSourceIntString();
             }
         }
 
@@ -611,10 +611,10 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_format_use_di84()
         {
-            int val = this.cmdParams[1].FromIntString("fader_preset_enable");
-            if (val >= 0 && val <= 9)
+            int fmt_idx = this.cmdParams[1].FromIntString("fader_preset_enable");
+            if (fmt_idx >= 0 && fmt_idx <= 9)
             {
-                this._config.FormatsCol[val].EnableDI84 = this.cmdParams[2].Trim().FromBoolString();
+                this._config.FormatsCol[fmt_idx].EnableDI84 = this.cmdParams[2].Trim().FromBoolString();
             }
         }
 
@@ -623,11 +623,11 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_format_fader_preset()
         {
-            int val;
+            int fmt_idx;
             long presetVal;
 
-            val = this.cmdParams[1].FromIntString("format_fader_preset");
-            if (val >= 0 && val <= 9 && Int64.TryParse(this.cmdParams[2].Trim(), out presetVal))
+            fmt_idx = this.cmdParams[1].FromIntString("format_fader_preset");
+            if (fmt_idx >= 0 && fmt_idx <= 9 && Int64.TryParse(this.cmdParams[2].Trim(), out presetVal))
             {
                 // The preset value encodes the mode as well as the level. 0 to 1000 is a fixed
                 // level and enables the preset, 1280 selects "last", and 2550 turns the preset
@@ -635,16 +635,16 @@ namespace JSD100MALib.Model
                 // stored PresetLevel when the mode is later changed.
                 if (presetVal >= 0 && presetVal <= 1000)
                 {
-                    this._config.FormatsCol[val].PresetLevel = presetVal.FromUnitLong();
-                    this._config.FormatsCol[val].FaderPresetSel = Format.FaderPresets.Enabled;
+                    this._config.FormatsCol[fmt_idx].PresetLevel = presetVal.FromUnitLong();
+                    this._config.FormatsCol[fmt_idx].FaderPresetSel = Format.FaderPresets.Enabled;
                 }
                 else if (presetVal == 1280)
                 {
-                    this._config.FormatsCol[val].FaderPresetSel = Format.FaderPresets.Last;
+                    this._config.FormatsCol[fmt_idx].FaderPresetSel = Format.FaderPresets.Last;
                 }
                 else if (presetVal == 2550)
                 {
-                    this._config.FormatsCol[val].FaderPresetSel = Format.FaderPresets.Off;
+                    this._config.FormatsCol[fmt_idx].FaderPresetSel = Format.FaderPresets.Off;
                 }
             }
         }
@@ -654,15 +654,15 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_format_delay()
         {
-            int val = this.cmdParams[1].FromIntString("format_delay");
+            int fmt_idx = this.cmdParams[1].FromIntString("format_delay");
             long delay;
-            if (val >= 0 && val <= 9)
+            if (fmt_idx >= 0 && fmt_idx <= 9)
             {
                 // Format input delay is accepted from 0 to 20000 file units. Values outside this
                 // range are dropped, so the previous delay stays in place.
                 if (Int64.TryParse(this.cmdParams[2], out delay) && delay >= 0 && delay <= 20000)
                 {
-                    this._config.FormatsCol[val].InputDelay = delay.FromUnitLong();
+                    this._config.FormatsCol[fmt_idx].InputDelay = delay.FromUnitLong();
                 }
             }
         }
@@ -672,10 +672,10 @@ namespace JSD100MALib.Model
         /// </summary>
         private void Config_format_name()
         {
-            int val = this.cmdParams[1].FromIntString("format_name");
-            if (val >= 0 && val <= 9)
+            int fmt_idx = this.cmdParams[1].FromIntString("format_name");
+            if (fmt_idx >= 0 && fmt_idx <= 9)
             {
-                this._config.FormatsCol[val].InputName = this.cmdParams.Count >= 3 ? this.cmdParams[2] : string.Empty;
+                this._config.FormatsCol[fmt_idx].InputName = this.cmdParams.Count >= 3 ? this.cmdParams[2] : string.Empty;
             }
         }
 
