@@ -489,20 +489,20 @@ namespace JSD100MALib.Model
 			stream.Read(skippedWord, 0, 4);
 			BitConverter.ToInt32(skippedWord, 0);
 			stream.Seek(48L, SeekOrigin.Current);
-			byte[] format6Trim = new byte[8];
-			stream.Read(format6Trim, 0, 8);
-			// Format 6 takes one trim value, format 7 takes the mean of two doubles, and format 8
-			// takes the first of two doubles. For example, trims of -2.0 and -4.0 give -3.0 for
-			// format 7.
-			config.FormatsCol[6].InputTrim = BitConverter.ToDouble(format6Trim, 0);
-			byte[] format7Trims = new byte[16];
-			stream.Read(format7Trims, 0, 16);
-			double format7Trim = BitConverter.ToDouble(format7Trims, 0) + BitConverter.ToDouble(format7Trims, 8);
-			format7Trim /= 2.0;
-			config.FormatsCol[7].InputTrim = format7Trim;
-			byte[] format8Trims = new byte[16];
-			stream.Read(format8Trims, 0, 16);
-			config.FormatsCol[8].InputTrim = BitConverter.ToDouble(format8Trims, 0);
+			byte[] analog1Trim = new byte[8];
+			stream.Read(analog1Trim, 0, 8);
+			// FormatAnalog1 takes one trim value, FormatAnalog2 takes the mean of two doubles, and
+			// FormatAnalog3 takes the first of two doubles. For example, trims of -2.0 and -4.0 give
+			// -3.0 for FormatAnalog2.
+			config.FormatsCol[(int)Format.Formats.FormatAnalog1].InputTrim = BitConverter.ToDouble(analog1Trim, 0);
+			byte[] analog2Trims = new byte[16];
+			stream.Read(analog2Trims, 0, 16);
+			double analog2Trim = BitConverter.ToDouble(analog2Trims, 0) + BitConverter.ToDouble(analog2Trims, 8);
+			analog2Trim /= 2.0;
+			config.FormatsCol[(int)Format.Formats.FormatAnalog2].InputTrim = analog2Trim;
+			byte[] analog3Trims = new byte[16];
+			stream.Read(analog3Trims, 0, 16);
+			config.FormatsCol[(int)Format.Formats.FormatAnalog3].InputTrim = BitConverter.ToDouble(analog3Trims, 0);
 			byte[] flagBytes = new byte[4];
 			stream.Read(flagBytes, 0, 4);
 			long flags = BitConverter.ToInt32(flagBytes, 0);
