@@ -610,13 +610,13 @@ namespace JSD100MALib.Model
         /// PEQ numbers resolve to SW1..SW4 (1, 7, 10, 12) and the band-level numbers to
         /// SW1DELAY..SW4Delay (4, 8, 11, 13).
         /// </summary>
-        private string GetFilterNumber(CrossoverBand.BandParamTypes pramaterType)
+        private string GetFilterNumber(CrossoverBand.BandParamTypes parameterType)
         {
             int number = 0;
 
             if (_channel != Channel.Channels.LFE)
             {
-                switch (pramaterType)
+                switch (parameterType)
                 {
                     case CrossoverBand.BandParamTypes.LP:
                         {
@@ -749,7 +749,7 @@ namespace JSD100MALib.Model
             }
             else // for LFE channel
             {
-                switch (pramaterType)
+                switch (parameterType)
                 {
                     // LFE exposes only PEQ1 and the band-level parameters. Everything else,
                     // including HP, returns -1 through the default case.
@@ -861,11 +861,11 @@ namespace JSD100MALib.Model
                 string filterNumber = this.GetFilterNumber(bandParameterType);
                 string valueNumber = GetValueType(valueType);
                 // Scaled with ToUnitLong(2) before sending, the same scale BandFilterValue uses.
-                long sValue = setting.ToUnitLong(2);
+                long unitValue = setting.ToUnitLong(2);
 
                 if( _crossoverAvail )
                 {
-                    command = "jsd100.sys.xo_filter" + "\t" + channel + "\t" + filterNumber + "\t" + valueNumber + "\t" + sValue.ToString();
+                    command = "jsd100.sys.xo_filter" + "\t" + channel + "\t" + filterNumber + "\t" + valueNumber + "\t" + unitValue.ToString();
 
                     JSDCommand jsdc = new JSDCommand(_auditorium.Connection, command);
                     JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdc);
@@ -884,8 +884,8 @@ namespace JSD100MALib.Model
 
             if (_crossoverAvail && !_auditorium.Config.DeferUnitUpdate && _auditorium.Connection.Connected)
             {
-                long sValue = _gain.ToUnitLong(2);
-                string command = string.Format("jsd100.sys.channel_xo_band_gain\t{0}\t{1}\t{2}", (int)_channel, _unitBandNumber, sValue);
+                long unitValue = _gain.ToUnitLong(2);
+                string command = string.Format("jsd100.sys.channel_xo_band_gain\t{0}\t{1}\t{2}", (int)_channel, _unitBandNumber, unitValue);
                 JSDCommand jsdc = new JSDCommand(_auditorium.Connection, command);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdc);
             }
@@ -935,8 +935,8 @@ namespace JSD100MALib.Model
 
             if (_crossoverAvail && !_auditorium.Config.DeferUnitUpdate && _auditorium.Connection.Connected)
             {
-                long sValue = _delay.ToUnitLong(2);
-                string command = string.Format("jsd100.sys.channel_xo_band_delay\t{0}\t{1}\t{2}", (int)_channel, _unitBandNumber, sValue);
+                long unitValue = _delay.ToUnitLong(2);
+                string command = string.Format("jsd100.sys.channel_xo_band_delay\t{0}\t{1}\t{2}", (int)_channel, _unitBandNumber, unitValue);
                 JSDCommand jsdc = new JSDCommand(_auditorium.Connection, command);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdc);
             }
@@ -1067,11 +1067,11 @@ namespace JSD100MALib.Model
 
         /// <summary>
         /// Performs one query or set for a filter value. Parameters the band does not have ("-1")
-        /// send nothing and return fValue. On read, a single-line reply is converted with
-        /// FromUnitLong. Anything else returns fValue unchanged.
+        /// send nothing and return currentValue. On read, a single-line reply is converted with
+        /// FromUnitLong. Anything else returns currentValue unchanged.
         /// </summary>
         private double BandFilterValue(CrossoverBand.BandParamTypes bandParameterType,
-            CrossoverBand.FilterValueTypes filterValueType, double fValue, bool send)
+            CrossoverBand.FilterValueTypes filterValueType, double currentValue, bool send)
         {        
             string filterNumber = this.GetFilterNumber(bandParameterType);
 
@@ -1083,7 +1083,7 @@ namespace JSD100MALib.Model
 
                 if (send)
                 {
-                    long valueToSend = fValue.ToUnitLong(2);
+                    long valueToSend = currentValue.ToUnitLong(2);
                     command += '\t' + valueToSend.ToString();
                 }
 
@@ -1096,12 +1096,12 @@ namespace JSD100MALib.Model
                     if (!long.TryParse(jsdc.Result[0].Trim(), out value))
                     {
                         JSDDataSource.Instance.LogSystemMessage(String.Format(Properties.Resources.ParseResultFailed, jsdc.Result[0], jsdc.ToCommandString().TrimEnd('\r')));
-                        return fValue;
+                        return currentValue;
                     }
                     return value.FromUnitLong();
                 }
             }
-            return fValue;
+            return currentValue;
         }
 
         #endregion Methods
