@@ -81,11 +81,11 @@ namespace JSD100MALib.Model
             JSDCommand cmd = new JSDCommand(_auditorium.Connection, cmdStr);
             JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
 
-            long lngResult;
+            long unitFreq;
 
             if (cmd.WaitForResponse() && !send && cmd.Result.Count == 1)
             {
-                if (!long.TryParse(cmd.Result[0].Trim(), out lngResult))
+                if (!long.TryParse(cmd.Result[0].Trim(), out unitFreq))
                 {
                     JSDDataSource.Instance.LogSystemMessage(
                         string.Format(Properties.Resources.ParseResultFailed, cmd.Result[0],
@@ -95,7 +95,7 @@ namespace JSD100MALib.Model
                 {
                     // The HPFreq setter sends the value straight back to the device when it
                     // changes, unless updates are deferred or the unit is disconnected.
-                    HPFreq = (int) lngResult.FromUnitLong();
+                    HPFreq = (int) unitFreq.FromUnitLong();
                     RaisePropertyChanged("HPFreq");
                 }
             }
@@ -111,11 +111,11 @@ namespace JSD100MALib.Model
             cmd = new JSDCommand(_auditorium.Connection, cmdStr);
             JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
 
-            int iRes;
+            int unitQ;
 
             if (cmd.WaitForResponse() && !send && cmd.Result.Count == 1)
             {
-                if (!int.TryParse(cmd.Result[0].Trim(), out iRes))
+                if (!int.TryParse(cmd.Result[0].Trim(), out unitQ))
                 {
                     JSDDataSource.Instance.LogSystemMessage(
                         string.Format(Properties.Resources.ParseResultFailed, cmd.Result[0],
@@ -126,7 +126,7 @@ namespace JSD100MALib.Model
                     // A reported Q below 70 is treated as unset. Butterworth is written back to
                     // the device at once, and SendHPQ is called again even if the value did not
                     // change.
-                    if (iRes < 70)
+                    if (unitQ < 70)
                     {
                         HP_Q = .707;
                         SendHPQ();
@@ -134,9 +134,9 @@ namespace JSD100MALib.Model
 
                     // Only the raw values 100 and 200 map to Q 1.0 and 2.0. Every other reply,
                     // including valid ones, falls back to .707.
-                    if (iRes == 100)
+                    if (unitQ == 100)
                         HP_Q = 1.0;
-                    else if (iRes == 200)
+                    else if (unitQ == 200)
                         HP_Q = 2.0;
                     else
                         HP_Q = .707;
