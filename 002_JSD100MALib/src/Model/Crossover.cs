@@ -108,7 +108,7 @@ namespace JSD100MALib.Model{
 		}
 		public string ReportCrossoverChannelConfiguration()
 		{
-			string pkg = "";
+			string report = "";
 			if(_crossoverAvail)
 			{
 				if(_auditorium.Config.ChannelConfig == Config.ChannelConfiguration.Chnls1_0||
@@ -118,23 +118,23 @@ namespace JSD100MALib.Model{
 					_auditorium.Config.ChannelConfig == Config.ChannelConfiguration.Chnls15_1||
 					_auditorium.Config.ChannelConfig == Config.ChannelConfiguration.INVALID)
 				{
-					pkg += _bands[(int)Bands.Low].ReportCrossoverBandConfiguration();
+					report += _bands[(int)Bands.Low].ReportCrossoverBandConfiguration();
 				}
 				else
 				{
 					for(Bands j = Bands.Low; j < Bands.numBands; j++)
 					{
-						pkg += _bands[(int)j].ReportCrossoverBandConfiguration();
+						report += _bands[(int)j].ReportCrossoverBandConfiguration();
 					}
 				}
 			}
-			return (pkg);
+			return (report);
 		}
-		private void SetBandsAvailability(bool Avail)
+		private void SetBandsAvailability(bool available)
 		{
 			for(Bands j = Bands.Low; j < Bands.numBands; j++)
 			{
-				_bands[(int)j].CrossoverAvailable = Avail;
+				_bands[(int)j].CrossoverAvailable = available;
 			}
 		}
 		/// <summary>
@@ -391,11 +391,11 @@ namespace JSD100MALib.Model{
 			{
 				// Values are compared and stored as whole numbers, so -60.7 is stored as -60 and a
 				// change below 1 raises no notification.
-				int jymin = (int)_YMIN;
-				int jval = (int)value;
-				if(jymin != jval)
+				int currentYMin = (int)_YMIN;
+				int newYMin = (int)value;
+				if(currentYMin != newYMin)
 				{
-					_YMIN = jval;
+					_YMIN = newYMin;
 					RaisePropertyChanged("YMIN");
 				}
 			}
