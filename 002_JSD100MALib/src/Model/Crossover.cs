@@ -24,8 +24,7 @@ namespace JSD100MALib.Model{
 			_bands = new ObservableCollection<CrossoverBand>();
 			for(Bands j = Bands.Low; j < Bands.numBands; j++)
 			{
-				CrossoverBand b = new CrossoverBand(channel, j, crossoverAvail);
-				_bands.Add(b);
+				_bands.Add(new CrossoverBand(channel, j, crossoverAvail));
 			}
 			_HighPass = new CrossoverHighPass (channel);
 			_YMIN = -60.0;
