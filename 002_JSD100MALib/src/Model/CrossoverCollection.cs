@@ -53,15 +53,15 @@ namespace JSD100MALib.Model
         /// </summary>
         public string ReportCrossoverConfiguration()
         {
-            string str = string.Format("# The Channel Configuration with the crossover type must match.\r\n");
-            str += string.Format("# 0 = No crossover, 1 = Full range with all filters, 2 = Biamp, 3 = Triamp.\r\n");
-            str += string.Format("jsd100.sys.xo_type\t{0}\r\n", _crossoverType.ToCrossoverTypeString());
+            string report = string.Format("# The Channel Configuration with the crossover type must match.\r\n");
+            report += string.Format("# 0 = No crossover, 1 = Full range with all filters, 2 = Biamp, 3 = Triamp.\r\n");
+            report += string.Format("jsd100.sys.xo_type\t{0}\r\n", _crossoverType.ToCrossoverTypeString());
             foreach (var xo in this)
             {
-                str += xo.HighPassFilter.ReportCrossoverHighPassConfiguration();
-                str += xo.ReportCrossoverChannelConfiguration();
+                report += xo.HighPassFilter.ReportCrossoverHighPassConfiguration();
+                report += xo.ReportCrossoverChannelConfiguration();
             }
-            return (str);
+            return (report);
         }
 
         /// <summary>
@@ -167,14 +167,14 @@ namespace JSD100MALib.Model
         /// </summary>        
         private void LoadBiampSpeaker(IniParser spkrFile, Channel.Channels channel)
         {
-            int curchan = (int)channel;
+            int channelIndex = (int)channel;
             // Writes into the auditorium's crossover collection, not this instance, at the index
             // given by the channel enum value.
-            var xo = _auditorium.Config.CrossoverCol[curchan];
-            var low = _auditorium.Config.CrossoverCol[curchan].BandCol[0];
+            var xo = _auditorium.Config.CrossoverCol[channelIndex];
+            var low = _auditorium.Config.CrossoverCol[channelIndex].BandCol[0];
             // The high band sits at index 2 in both layouts, so a biamp load leaves the middle
             // band at index 1 untouched.
-            var high = _auditorium.Config.CrossoverCol[curchan].BandCol[2];     
+            var high = _auditorium.Config.CrossoverCol[channelIndex].BandCol[2];     
 
             string section = "HP Filter";
             xo.HighPassFilter.HPFreq = spkrFile.GetIntSetting(section, "HPF");
@@ -266,11 +266,11 @@ namespace JSD100MALib.Model
         /// </summary>        
         private void LoadTriampSpeaker(IniParser spkrFile, Channel.Channels channel)
         {
-            int curchan = (int)channel;
-            var xo = _auditorium.Config.CrossoverCol[curchan];
-            var low = _auditorium.Config.CrossoverCol[curchan].BandCol[0];
-            var mid = _auditorium.Config.CrossoverCol[curchan].BandCol[1];
-            var high = _auditorium.Config.CrossoverCol[curchan].BandCol[2];
+            int channelIndex = (int)channel;
+            var xo = _auditorium.Config.CrossoverCol[channelIndex];
+            var low = _auditorium.Config.CrossoverCol[channelIndex].BandCol[0];
+            var mid = _auditorium.Config.CrossoverCol[channelIndex].BandCol[1];
+            var high = _auditorium.Config.CrossoverCol[channelIndex].BandCol[2];
 
             string section = "HP Filter";
             xo.HighPassFilter.HPFreq = spkrFile.GetIntSetting(section, "HPF");
