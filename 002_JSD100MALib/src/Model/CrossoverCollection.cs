@@ -171,10 +171,10 @@ namespace JSD100MALib.Model
             // Writes into the auditorium's crossover collection, not this instance, at the index
             // given by the channel enum value.
             var xo = _auditorium.Config.CrossoverCol[channelIndex];
-            var low = _auditorium.Config.CrossoverCol[channelIndex].BandCol[0];
+            var low = _auditorium.Config.CrossoverCol[channelIndex].BandCol[(int)Crossover.Bands.Low];
             // The high band sits at index 2 in both layouts, so a biamp load leaves the middle
             // band at index 1 untouched.
-            var high = _auditorium.Config.CrossoverCol[channelIndex].BandCol[2];     
+            var high = _auditorium.Config.CrossoverCol[channelIndex].BandCol[(int)Crossover.Bands.High];     
 
             string section = "HP Filter";
             xo.HighPassFilter.HPFreq = spkrFile.GetIntSetting(section, "HPF");
@@ -268,9 +268,9 @@ namespace JSD100MALib.Model
         {
             int channelIndex = (int)channel;
             var xo = _auditorium.Config.CrossoverCol[channelIndex];
-            var low = _auditorium.Config.CrossoverCol[channelIndex].BandCol[0];
-            var mid = _auditorium.Config.CrossoverCol[channelIndex].BandCol[1];
-            var high = _auditorium.Config.CrossoverCol[channelIndex].BandCol[2];
+            var low = _auditorium.Config.CrossoverCol[channelIndex].BandCol[(int)Crossover.Bands.Low];
+            var mid = _auditorium.Config.CrossoverCol[channelIndex].BandCol[(int)Crossover.Bands.Mid];
+            var high = _auditorium.Config.CrossoverCol[channelIndex].BandCol[(int)Crossover.Bands.High];
 
             string section = "HP Filter";
             xo.HighPassFilter.HPFreq = spkrFile.GetIntSetting(section, "HPF");
