@@ -60,17 +60,17 @@ namespace JSD100MALib.Model
         /// </summary>
         public string ReportChannelsConfiguration()
         {
-            string s = "# Channel Configurations.\r\n";
+            string report = "# Channel Configurations.\r\n";
 
             int i = 0;
             foreach (var chan in this)
             {
                 if (i++ == _auditorium.UnitControl.UnitChannels)
                     break;
-                s += chan.ReportChannelConfiguration();
+                report += chan.ReportChannelConfiguration();
             }
 
-            return s;
+            return report;
         }
 
         /// <summary>
@@ -206,21 +206,21 @@ namespace JSD100MALib.Model
         {
          
             string alertmsgLFE = Resources.GeneratorOnChannels;
-            Icon alertIcmsgLFE = new Icon(SystemIcons.Exclamation, 40, 40);
-            Bitmap bitmapLFE = alertIcmsgLFE.ToBitmap();
-            alertIcmsgLFE.Dispose();
+            Icon alertIconLFE = new Icon(SystemIcons.Exclamation, 40, 40);
+            Bitmap bitmapLFE = alertIconLFE.ToBitmap();
+            alertIconLFE.Dispose();
 
             // Changing the Active Generator -- turn OFF all the other generators.  Allow the LFE if this is targetted at the subwoofer.
             
-            var toTheChannelOff = (from c in _auditorium.Config.ChannelsCol where c.GeneratorActive select c);
+            var generatorChannels = (from c in _auditorium.Config.ChannelsCol where c.GeneratorActive select c);
 
-            if (toTheChannelOff.Count() > 0)
+            if (generatorChannels.Count() > 0)
             {
                 // Deferral is cleared before newChannel is switched on, so only that last
                 // assignment runs with unit updates enabled.
                 _auditorium.Config.DeferUnitUpdate = true;
 
-                foreach (Channel alertch in toTheChannelOff)
+                foreach (Channel alertch in generatorChannels)
                 {
                     if (newChannel.ChannelId == Channel.Channels.LFE)
                     {
