@@ -558,11 +558,11 @@ namespace JSD100MALib.Model
         public void SetDefault(Channels channel)
         {
              // Call after new Auditorium Created
-            string[] DefaultName = { "CH1", "CH3", "CH2", "CH4", "CH5", "CH6", "CH7", "CH8", "CH9", "CH10", "CH11", "CH12", "CH13", "CH14", "CH15", "CH16" };
+            string[] numberedNames = { "CH1", "CH3", "CH2", "CH4", "CH5", "CH6", "CH7", "CH8", "CH9", "CH10", "CH11", "CH12", "CH13", "CH14", "CH15", "CH16" };
            
             this._channel = channel;
             _active = true;
-            _name = DefaultName[(int)channel];          
+            _name = numberedNames[(int)channel];          
             _advanceEqSettingsAvail = false;
             // Here crossover availability depends on the numeric channel value: 8 or below has it.
             // This is a different split from the constructor's.
