@@ -49,13 +49,13 @@ namespace JSD100MALib.Model
         /// <returns>Configuration report string</returns>
         public string ReportBandGain()
         {
-            string gain;
+            string report;
             // The report line has the same form as the set command, so it can be replayed to the
             // unit.
-            if (_band == Bands._Bass) gain = String.Format("jsd100.sys.geq\t{0}\t{1}\t{2}", _channelNum, (int)ShelfBands._Base, _unitValue.ToString());
-            else if (_band == Bands._Treble) gain = String.Format("jsd100.sys.geq\t{0}\t{1}\t{2}", _channelNum, (int)ShelfBands._Treble, _unitValue.ToString());
-            else gain = String.Format("jsd100.sys.geq\t{0}\t{1}\t{2}", _channelNum, _bandNum, _unitValue.ToString());
-            return gain + "\r\n";
+            if (_band == Bands._Bass) report = String.Format("jsd100.sys.geq\t{0}\t{1}\t{2}", _channelNum, (int)ShelfBands._Base, _unitValue.ToString());
+            else if (_band == Bands._Treble) report = String.Format("jsd100.sys.geq\t{0}\t{1}\t{2}", _channelNum, (int)ShelfBands._Treble, _unitValue.ToString());
+            else report = String.Format("jsd100.sys.geq\t{0}\t{1}\t{2}", _channelNum, _bandNum, _unitValue.ToString());
+            return report + "\r\n";
 
         }
 
