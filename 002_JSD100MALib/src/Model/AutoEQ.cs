@@ -1072,26 +1072,26 @@ namespace JSD100MALib.Model
 
                     // move window across and find sample with most average bands
                     int samples, maxSamples;
-                    double displace;
+                    double windowSum;
 
                     samples = maxSamples = 0;
-                    displace = 0;
-                    double max, min;
+                    windowSum = 0;
+                    double windowBottom, windowTop;
                     // The window runs from the maximum level + Max − 1 down to + Min − 1, then
                     // slides down by (Max − Min) each step. Example: max 80, Max 3, Min −3 gives
                     // the window 76..82, then 70..76.
-                    min = maxValue - 1.0 + _normMaxLimit;
-                    max = maxValue - 1.0 + _normMinLimit;
+                    windowTop = maxValue - 1.0 + _normMaxLimit;
+                    windowBottom = maxValue - 1.0 + _normMinLimit;
                     do
                     {
-                        displace = 0;
+                        windowSum = 0;
                         BandNum = 0;
                         while (BandNum < RtaData.Count)
                         {
 							Value = RtaData[BandNum].Value;
-							if (Value <= min && Value > max )
+							if (Value <= windowTop && Value > windowBottom )
 							{
-                                displace += Value;
+                                windowSum += Value;
                                 samples++;
                             }
                             BandNum++;
@@ -1101,15 +1101,15 @@ namespace JSD100MALib.Model
                         // plain average as the reference for marking bands out of range.
                         if (samples > maxSamples)
                         {
-                            displace /= samples;
+                            windowSum /= samples;
 
-                            avgValue = displace;
+                            avgValue = windowSum;
                             maxSamples = samples;
                         }
                         samples = 0;
-                        min = max;
-                        max -= (_normMaxLimit + _normMinLimit * -1.0);
-                    } while (max > minValue);
+                        windowTop = windowBottom;
+                        windowBottom -= (_normMaxLimit + _normMinLimit * -1.0);
+                    } while (windowBottom > minValue);
 
 					// save levels
                     BandNum = 0;
@@ -1349,12 +1349,11 @@ namespace JSD100MALib.Model
 							// comes 10 passes after the completion count.
 							if (_sampleCount >= _completionCount)
 							{
-								// The names are swapped: minLimit is the upper bound (previous
-								// value + Max) and maxLimit is the lower bound (previous value +
-								// Min).
-								double minLimit = _eqBands[bandIndex] + _completionMax;
-								double maxLimit = _eqBands[bandIndex] + _completionMin;
-								if ( eqValue < minLimit && eqValue > maxLimit )
+								// settledUpper is the previous value + Max and settledLower the
+								// previous value + Min.
+								double settledUpper = _eqBands[bandIndex] + _completionMax;
+								double settledLower = _eqBands[bandIndex] + _completionMin;
+								if ( eqValue < settledUpper && eqValue > settledLower )
 								{
 									if( updateOnce )
 									{
