@@ -1180,7 +1180,7 @@ namespace JSD100MALib.Model
 
 			int bandIndex;
 			double upperLimit, lowerLimit, curveValue, bandValue, eqValue;
-			bool TrebleBassIncrease, TrebleBaseDecrease;
+			bool TrebleBassIncrease, TrebleBassDecrease;
 
 			ObservableCollection<RTAData> RtaData = _auditorium.UnitControl.RTAData;
 
@@ -1196,7 +1196,7 @@ namespace JSD100MALib.Model
 					if (_NormalizeData[1].UpdateEnable)
 					{
 						TrebleBassIncrease = false;
-						TrebleBaseDecrease = false;
+						TrebleBassDecrease = false;
 						bandIndex = 1;
 						while (bandIndex < _bassCutOff)
 						{
@@ -1212,13 +1212,13 @@ namespace JSD100MALib.Model
 							}
 							else if (bandValue > upperLimit)
 							{
-								TrebleBaseDecrease = true;
+								TrebleBassDecrease = true;
 							}
 							else
 							{
 								// A band inside the curve limits ends the scan and clears both
 								// flags, so the shelf then stops through the final else branch.
-								TrebleBassIncrease = TrebleBaseDecrease = false;
+								TrebleBassIncrease = TrebleBassDecrease = false;
 								break;
 							}
 							bandIndex++;
@@ -1227,11 +1227,11 @@ namespace JSD100MALib.Model
 						eqValue = _eq.Bands[0].Value;
 						// Bands both below and above the curve give no single direction, so the
 						// bass shelf is disabled rather than moved.
-						if (TrebleBassIncrease && TrebleBaseDecrease)
+						if (TrebleBassIncrease && TrebleBassDecrease)
 						{
 							_NormalizeData[1].UpdateEnable = false;
 						}
-						else if (TrebleBaseDecrease && eqValue > _eqMinimum)
+						else if (TrebleBassDecrease && eqValue > _eqMinimum)
 						{
 							--eqValue;
 							_eq.Bands[0].Value = eqValue;
@@ -1249,7 +1249,7 @@ namespace JSD100MALib.Model
 					if (_NormalizeData[29].UpdateEnable)
 					{
 						TrebleBassIncrease = false;
-						TrebleBaseDecrease = false;
+						TrebleBassDecrease = false;
 						// Starts one below the treble cut-off, so with the default 8000 Hz cut-off
 						// (index 25) the scan reads analyser bands 25 up to the last one.
 						bandIndex = _trebleCutOff - 1;
@@ -1265,11 +1265,11 @@ namespace JSD100MALib.Model
 							}
 							else if (bandValue > upperLimit)
 							{
-								TrebleBaseDecrease = true;
+								TrebleBassDecrease = true;
 							}
 							else
 							{
-                                TrebleBassIncrease = TrebleBaseDecrease = false;
+                                TrebleBassIncrease = TrebleBassDecrease = false;
                                 break;
 							}
 							bandIndex++;
@@ -1278,11 +1278,11 @@ namespace JSD100MALib.Model
 						// The treble shelf is the last EQ band, whatever the EQ band count is.
 						int index = _eq.Bands.Count - 1;
 						eqValue = _eq.Bands[index].Value;
-						if (TrebleBassIncrease && TrebleBaseDecrease)
+						if (TrebleBassIncrease && TrebleBassDecrease)
 						{
 							_NormalizeData[29].UpdateEnable = false;
 						}
-						else if (TrebleBaseDecrease && eqValue > _eqMinimum)
+						else if (TrebleBassDecrease && eqValue > _eqMinimum)
 						{
 							--eqValue;
 							_eq.Bands[index].Value = eqValue;
