@@ -316,9 +316,8 @@ namespace JSD100MALib.Model
                 _NormalizeData[29].UpdateEnable = Convert.ToBoolean(inifile.GetIntSetting("BandsToEQ", "Treble"));
                 _offsetEqBands = Convert.ToBoolean(inifile.GetIntSetting("Completion", "OffsetEQBands"));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string exmsg = ex.Message;
                 JSDDataSource.Instance.LogSystemMessage("Auto EQ Ini file parse error, bands enable.");
             }
 
@@ -1667,7 +1666,7 @@ namespace JSD100MALib.Model
 			{
 				if (file != null)
 				{
-					((IDisposable)file).Dispose();
+					file.Dispose();
 				}
 			}
 		}
