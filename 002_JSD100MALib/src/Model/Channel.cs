@@ -224,7 +224,7 @@ namespace JSD100MALib.Model
             // Bit 13 of the delta mask asks for the trim to be read back and bit 15 for the delay.
             // If the trim query gets no response, the method returns early and the delay is not
             // read either.
-            if ((delta & (1 << 13)) != 0)
+            if ((delta & (Int64)Connection.DeltaFlags.OutputTrim) != 0)
             {
                 JSDCommand cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.channel_trim\t" + ChannelIndex.ToString());
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
@@ -232,7 +232,7 @@ namespace JSD100MALib.Model
                     return;
                 GetChannelTrimResp(cmd);
             }
-            if ((delta & (1 << 15)) != 0)
+            if ((delta & (Int64)Connection.DeltaFlags.SurroundDelay) != 0)
             {
                 JSDCommand cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.channel_delay\t" + ChannelIndex.ToString());
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);

@@ -152,7 +152,7 @@ namespace JSD100MALib.Model {
 		/// <param name="delta">The output flags bitfield from poll or returned from server</param>
 		internal void UpdateDelta(long delta) {
 			// Bit 2 of delta marks an EQ change. The LFE channel never exchanges EQ here.
-			if (((delta & 4L) != 0) && (_channel.ChannelId != Channel.Channels.LFE)) {
+			if (((delta & (long)Connection.DeltaFlags.Equalization) != 0) && (_channel.ChannelId != Channel.Channels.LFE)) {
 				string eqSetStr;
 				// disregarding 'delta' we will send command matching the EQ
 				if (_set == _auditorium.Config.GetCurrentEqSet()) {
