@@ -54,8 +54,8 @@ namespace JSD100MALib.Model
             // Same tab-separated layout that SendHPFreq and SendHPQ send, so a report line can be
             // replayed as a command. The frequency is scaled with ToUnitLong(1) and Q with
             // ToUnitLong(2).
-            result += string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}\t{3}\r\n", (int)_channel, HighPassFilter, 0, _HPFreq.ToUnitLong(1));
-            result += string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}\t{3}\r\n", (int)_channel, HighPassFilter, 2, _HPQ.ToUnitLong(2));
+            result += string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}\t{3}\r\n", (int)_channel, HighPassFilter, (int)CrossoverBand.FilterValueTypes.Freq, _HPFreq.ToUnitLong(1));
+            result += string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}\t{3}\r\n", (int)_channel, HighPassFilter, (int)CrossoverBand.FilterValueTypes.Q, _HPQ.ToUnitLong(2));
             return result;
         }
 
@@ -71,7 +71,7 @@ namespace JSD100MALib.Model
 
             // HP First
             string cmdStr = string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}",
-                (int)_channel, HighPassFilter, 0);
+                (int)_channel, HighPassFilter, (int)CrossoverBand.FilterValueTypes.Freq);
 
             if (send)
             {
@@ -101,7 +101,7 @@ namespace JSD100MALib.Model
             }
 
             // HPQ Second
-            cmdStr = string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}", (int) _channel, HighPassFilter, 2);
+            cmdStr = string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}", (int) _channel, HighPassFilter, (int)CrossoverBand.FilterValueTypes.Q);
 
             if (send)
             {
@@ -160,7 +160,7 @@ namespace JSD100MALib.Model
             if (_auditorium.Config.DeferUnitUpdate == false && _auditorium.Connection.Connected)
             {
                 string cmdStr = string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}\t{3}",
-                    (int) _channel, HighPassFilter, 0, _HPFreq.ToUnitLong(1));
+                    (int) _channel, HighPassFilter, (int)CrossoverBand.FilterValueTypes.Freq, _HPFreq.ToUnitLong(1));
                 JSDCommand cmd = new JSDCommand(_auditorium.Connection, cmdStr);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
             }
@@ -176,7 +176,7 @@ namespace JSD100MALib.Model
             if (_auditorium.Config.DeferUnitUpdate == false && _auditorium.Connection.Connected)
             {
                 string cmdStr = string.Format("jsd100.sys.xo_filter\t{0}\t{1}\t{2}\t{3}",
-                    (int) _channel, HighPassFilter, 2, _HPQ.ToUnitLong(2));
+                    (int) _channel, HighPassFilter, (int)CrossoverBand.FilterValueTypes.Q, _HPQ.ToUnitLong(2));
                 JSDCommand cmd = new JSDCommand(_auditorium.Connection, cmdStr);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
             }
