@@ -349,34 +349,34 @@ namespace JSD100MALib.Model
             // retried if another thread changed the list meanwhile.
             add
             {
-                CommunicationLostHandler tempv1;
-                CommunicationLostHandler tempv2;
-                tempv1 = this.bg;
+                CommunicationLostHandler current;
+                CommunicationLostHandler expected;
+                current = this._communicationLost;
                 do
                 {
-                    tempv2 = tempv1;
-                    CommunicationLostHandler tempv3 = (CommunicationLostHandler)Delegate.Combine(tempv2, value);
-                    tempv1 = System.Threading.Interlocked.CompareExchange(ref bg, tempv3, tempv2);
+                    expected = current;
+                    CommunicationLostHandler updated = (CommunicationLostHandler)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref _communicationLost, updated, expected);
                 }
-                while (tempv1 != tempv2);
+                while (current != expected);
             }
             // The same retry loop as add, so concurrent unsubscribes are not lost.
             remove
             {
-                CommunicationLostHandler tempv1;
-                CommunicationLostHandler tempv2;
-                tempv1 = this.bg;
+                CommunicationLostHandler current;
+                CommunicationLostHandler expected;
+                current = this._communicationLost;
                 do
                 {
-                    tempv2 = tempv1;
-                    CommunicationLostHandler tempv3 = (CommunicationLostHandler)Delegate.Remove(tempv2, value);
-                    tempv1 = System.Threading.Interlocked.CompareExchange(ref bg, tempv3, tempv2);
+                    expected = current;
+                    CommunicationLostHandler updated = (CommunicationLostHandler)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref _communicationLost, updated, expected);
                 }
-                while (tempv1 != tempv2);
+                while (current != expected);
             }
         }
         [NonSerialized]
-        private CommunicationLostHandler bg = null;
+        private CommunicationLostHandler _communicationLost = null;
         #endregion
 
 
@@ -682,10 +682,10 @@ namespace JSD100MALib.Model
                 _auditorium.Problem = true;
                 // The handler is copied to a local first, so an unsubscribe on another thread
                 // cannot clear it between the null test and the call.
-                CommunicationLostHandler bklg = bg;
-                if (null != bklg)
+                CommunicationLostHandler handler = _communicationLost;
+                if (null != handler)
                 {
-                    bklg(this, new EventArgs());
+                    handler(this, new EventArgs());
                 }
             }
         }
