@@ -55,12 +55,12 @@ namespace JSD100MALib
                 _udpClient.MulticastLoopback = false;
                 _udpClient.Send(_discoverMsg, _discoverMsg.Length, new IPEndPoint(IPAddress.Parse("255.255.255.255"), 30303));
                 // broadcast stored ip devices
-                var jlist = _list.Where(netdevice => netdevice.AutoDetected == false);
+                var storedDevices = _list.Where(netdevice => netdevice.AutoDetected == false);
                 // Broadcast is switched off again before the unicast sends and switched back on at
                 // the start of the next round.
                 _udpClient.EnableBroadcast = false;
                 _udpClient.MulticastLoopback = false;
-                foreach (NetDevice d in jlist)
+                foreach (NetDevice d in storedDevices)
                 {
                     // switch the addresstype
                     if(d.AddressType == UriHostNameType.IPv4)
@@ -180,24 +180,24 @@ namespace JSD100MALib
         /// </summary>
         private void MergeDetectedDevices()
         {
-            var jnetipdevcomp = new CompareNetIPDevices();
+            var comparer = new CompareNetIPDevices();
             if (_detected.Count > 0)
             {
                 // STEP 1
-                var jexc = _detected.Except(_list, jnetipdevcomp);
-                foreach (var item in jexc)
+                var newReplies = _detected.Except(_list, comparer);
+                foreach (var item in newReplies)
                 {
-                    var jdev = _list.Where((nd) => {
+                    var matches = _list.Where((nd) => {
                         return (nd.ResolvedAddress == item.Address);
                     });
                     // Exactly one match is required; zero or several matches add the reply as a
                     // new device.
-                    if (jdev.Count() == 1)
+                    if (matches.Count() == 1)
                     {
-                        var netdev = jdev.First();
-                        item.Address = netdev.Address;
-                        item.ResolvedAddress = netdev.ResolvedAddress;
-                        item.AddressType = netdev.AddressType;
+                        var match = matches.First();
+                        item.Address = match.Address;
+                        item.ResolvedAddress = match.ResolvedAddress;
+                        item.AddressType = match.AddressType;
                     }
                     else // items are now available!
                     {
@@ -206,30 +206,30 @@ namespace JSD100MALib
                 }
             }
             // STEP 2
-            var jdevs = _list.Intersect(_detected, jnetipdevcomp);
-            foreach (NetDevice jdev in jdevs)
+            var detectedDevices = _list.Intersect(_detected, comparer);
+            foreach (NetDevice device in detectedDevices)
             {
                 // Only devices coming back from unavailable take over MAC, host name and serial
                 // from the reply; devices already available keep their values.
-                if (jdev.Available == false)
+                if (device.Available == false)
                 {
-                    jdev.Available = true;
+                    device.Available = true;
                     // Matching uses the same comparer, so a device whose Address is a DNS name
                     // finds the reply from its resolved address.
-                    var jitem = _detected.Where((a) => { return jnetipdevcomp.Equals(jdev, a); });
-                    var cdev = jitem.First();
-                    jdev.MACAddress = cdev.MACAddress;
-                    jdev.HostName = cdev.HostName;
-                    jdev.SerialNumber = cdev.SerialNumber;
+                    var replies = _detected.Where((a) => { return comparer.Equals(device, a); });
+                    var reply = replies.First();
+                    device.MACAddress = reply.MACAddress;
+                    device.HostName = reply.HostName;
+                    device.SerialNumber = reply.SerialNumber;
                 }
             }
             // STEP 3
-            var jitems = _list.Except(_detected, jnetipdevcomp);
-            foreach (NetDevice ji in jitems)
+            var undetected = _list.Except(_detected, comparer);
+            foreach (NetDevice device in undetected)
             {
-                if (ji.Available == true)
+                if (device.Available == true)
                 {
-                    ji.Available = false;
+                    device.Available = false;
                 }
             }
             // Replies are consumed per evaluation; a device that misses a round is marked
