@@ -73,22 +73,21 @@ namespace JSD100MALib.Model
         /// </summary>
         private void ParseUsbPathName(String pathName)
         {
-            String ssn;
+            String serialPart;
             char[] delimiterChars = { '#' };
 
             // save the usb pathname to manage the connection to this device later
             _usbDevicePathName = pathName;
 
-            int fund = pathName.LastIndexOf("&");
-            ssn = pathName.Substring((pathName.LastIndexOf("&") + 1));  // add one to get past the "&"
+            serialPart = pathName.Substring((pathName.LastIndexOf("&") + 1));  // add one to get past the "&"
 
-            string[] ldname = ssn.Split(delimiterChars);
+            string[] segments = serialPart.Split(delimiterChars);
 
             // An empty segment, for example a path ending in "&" or "&#", marks the device
             // unavailable.
-            if (ldname[0].Length > 0)
+            if (segments[0].Length > 0)
             {
-                _serialNumber = Properties.Resources.UsbPort + " " + ldname[0];
+                _serialNumber = Properties.Resources.UsbPort + " " + segments[0];
                 _available = true;
             }
             else
@@ -214,19 +213,16 @@ namespace JSD100MALib.Model
                 throw new JSDIOException(string.Format(Properties.Resources.WriteFailedUsbDeviceNoConnect, SerialNumber));
             }
 
-            // This allocation is replaced on the next line, so the write length is always the
-            // encoded command length.
-            byte[] cmdString = new byte[_readBufferLen];
-            cmdString = System.Text.Encoding.ASCII.GetBytes(cmd);
+            byte[] cmdBytes = System.Text.Encoding.ASCII.GetBytes(cmd);
 
             try
             {
-                uint cmdLen = 0;
-                uint bufferLen = Convert.ToUInt32(cmdString.Length);
-                bool retcode = _WinUsbLibDev.Write(cmdString, bufferLen, ref cmdLen);
+                uint bytesWritten = 0;
+                uint bufferLen = Convert.ToUInt32(cmdBytes.Length);
+                bool retcode = _WinUsbLibDev.Write(cmdBytes, bufferLen, ref bytesWritten);
 
                 // A partial write counts as a failure just like a false return code.
-                if ((retcode == true) && (cmdLen == bufferLen))
+                if ((retcode == true) && (bytesWritten == bufferLen))
                 {
                     return;
                 }
@@ -267,12 +263,12 @@ namespace JSD100MALib.Model
             }
 
             uint totalLen = 0;
-            byte[] tmp = new byte[_readBufferLen];
-            byte[] rcv = new byte[_readBufferLen];
-            int ltimes = _retryCount;
+            byte[] reply = new byte[_readBufferLen];
+            byte[] chunk = new byte[_readBufferLen];
+            int retriesLeft = _retryCount;
             response = "";
 
-            while (ltimes > 0)
+            while (retriesLeft > 0)
             {
                 try
                 {
@@ -280,9 +276,9 @@ namespace JSD100MALib.Model
                     uint rcvLen = 0;
                     // The space left shrinks as bytes accumulate. A reply that fills all 512 bytes
                     // without a CR leaves zero room, so the next read gets nothing.
-                    uint remainLen = Convert.ToUInt32(tmp.Length) - totalLen;
+                    uint remainLen = Convert.ToUInt32(reply.Length) - totalLen;
 
-                    bool retcode = _WinUsbLibDev.Read(ref rcv, remainLen, ref rcvLen, (uint)ReadTimeout);
+                    bool retcode = _WinUsbLibDev.Read(ref chunk, remainLen, ref rcvLen, (uint)ReadTimeout);
 
                     if (retcode == false)
                     {
@@ -295,29 +291,29 @@ namespace JSD100MALib.Model
                         throw new JSDIOException(string.Format(Properties.Resources.ReadFailedUsbDevice, SerialNumber, ""));
                     }
 
-                    // Each read lands at the start of rcv; its bytes go after those already received.
-                    Array.Copy(rcv, 0, tmp, offset, rcvLen);
+                    // Each read lands at the start of chunk; its bytes go after those already received.
+                    Array.Copy(chunk, 0, reply, offset, rcvLen);
                     totalLen += rcvLen;
 
                     // The reply is complete only when the last byte accumulated so far is CR. The
                     // reply is decoded as UTF-8 although commands are sent as ASCII.
-                    if ((byte)tmp.GetValue(totalLen - 1) == 0x0D)
+                    if (reply[totalLen - 1] == 0x0D)
                     {
                         // valid
-                        response = System.Text.Encoding.UTF8.GetString(tmp, 0, (int)totalLen);
+                        response = System.Text.Encoding.UTF8.GetString(reply, 0, (int)totalLen);
                         break;
                     }
                     else
                     {
-                        response += System.Text.Encoding.UTF8.GetString(tmp, (int)offset, (int)rcvLen);
+                        response += System.Text.Encoding.UTF8.GetString(reply, (int)offset, (int)rcvLen);
                     }
 
                 }
                 catch (JSDIOException e)
                 {
-                    --ltimes;
+                    --retriesLeft;
 
-                    if (ltimes < 1)
+                    if (retriesLeft < 1)
                     {
                         throw new JSDIOException(string.Format(Properties.Resources.ReadFailedUsbDevice, SerialNumber, e.Message));
                     }
