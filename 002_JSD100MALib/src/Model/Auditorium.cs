@@ -626,12 +626,12 @@ namespace JSD100MALib.Model
             {
                 // Four slots with only two filled; the loop stops at the first null slot, so only
                 // UnitControl and then Config are queried, in that order.
-                Array spacetools = Array.CreateInstance(typeof(object), 4);
+                Array queryTargets = Array.CreateInstance(typeof(object), 4);
                 
-                spacetools.SetValue(auditorium.UnitControl, 0);
-                spacetools.SetValue(auditorium.Config, 1);
+                queryTargets.SetValue(auditorium.UnitControl, 0);
+                queryTargets.SetValue(auditorium.Config, 1);
 
-                System.Collections.IEnumerator enumerator = spacetools.GetEnumerator();
+                System.Collections.IEnumerator enumerator = queryTargets.GetEnumerator();
                 enumerator.MoveNext();
                 // _userCancel is checked before each step, so a cancel takes effect between
                 // devices, not in the middle of one.
