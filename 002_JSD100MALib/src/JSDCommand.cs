@@ -36,16 +36,16 @@ namespace JSD100MALib
             // Split out command, and parameters from the string.
             List<string> splits = new List<string>(command.Split("\t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
 
-            var hit = splits.GetEnumerator();
+            var token = splits.GetEnumerator();
 
-            hit.MoveNext();
+            token.MoveNext();
 
-            _command = hit.Current;
+            _command = token.Current;
 
-            while (hit.MoveNext())
+            while (token.MoveNext())
             {
                 // All remaining members are parameters.
-                _params.Add(hit.Current);
+                _params.Add(token.Current);
             }
         }
         #endregion
@@ -86,14 +86,13 @@ namespace JSD100MALib
                 // never left empty by this path.
                 if (splits.Length == 0)
                 {
-                    string rsp = "";
-                    _result.Add(rsp);
+                    _result.Add("");
                     return;
                 }
 
-                string res = splits[0];
+                string firstLine = splits[0];
 
-                if (res.Contains("Bad command"))
+                if (firstLine.Contains("Bad command"))
                 {
                     string msg = String.Format(Properties.Resources.CommandNotRecognized, _command);
 
@@ -103,9 +102,9 @@ namespace JSD100MALib
                 // Split out command, and parameters from the string.  When this
                 // function completes then the string should only contain result
                 // parameters or an error.
-                List<string> splits1 = new List<string>(res.Split("\t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
+                List<string> tokens = new List<string>(firstLine.Split("\t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
 
-                var hit = splits1.GetEnumerator();
+                var token = tokens.GetEnumerator();
 
                 #region Verify the Parametes, if any
                 // The reply must start by echoing every sent parameter in order; e.g. sent
@@ -117,12 +116,12 @@ namespace JSD100MALib
                     {
                         // If the reply has fewer tokens than parameters sent, Current is null and
                         // Trim throws, which surfaces as a malformed-response exception.
-                        hit.MoveNext();
+                        token.MoveNext();
 
-                        if (param != hit.Current.Trim())
+                        if (param != token.Current.Trim())
                         {
                             string err = String.Format(JSD100MALib.Properties.Resources.VerifyParameterMismatch, 
-                                new object[] { _command, i.ToString(), param, i.ToString(), hit.Current });
+                                new object[] { _command, i.ToString(), param, i.ToString(), token.Current });
 
                             throw new JSD100MALib.Model.JSDResponseException(err);
                         }
@@ -132,10 +131,10 @@ namespace JSD100MALib
                 }
                 #endregion
 
-                while (hit.MoveNext())
+                while (token.MoveNext())
                 {
                     // All remaining members are results from the JSD 100MA.
-                    _result.Add(hit.Current);
+                    _result.Add(token.Current);
                 }
             }
             catch (JSD100MALib.Model.JSDResponseException)
@@ -154,7 +153,7 @@ namespace JSD100MALib
 
         internal void SendCommand()
         {
-            int i = 0;
+            int retries = 0;
             string response = null;
 
             DateTime startTime = new DateTime(DateTime.Now.Ticks);
@@ -174,7 +173,7 @@ namespace JSD100MALib
 
                     // Only the first pass sends; after a retry the loop only reads again, so the
                     // command is never sent twice.
-                    if (i == 0)
+                    if (retries == 0)
                         _connection.Send(this.ToCommandString());
 
                     // The flag is cleared after one use, so sending this same object again will
@@ -209,10 +208,10 @@ namespace JSD100MALib
                 {
                     // At most one retry, only when ShouldRetryRead is set; the 3 s pause gives the
                     // unit time before the second read.
-                    if (i < 1 && ShouldRetryRead)
+                    if (retries < 1 && ShouldRetryRead)
                     {
                         Thread.Sleep(_retryWait);
-                        ++i;
+                        ++retries;
                     }
                     else
                     {
