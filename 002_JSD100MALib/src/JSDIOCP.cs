@@ -15,7 +15,7 @@ namespace JSD100MALib
         private const int MaxThreads = 1;
         private static Thread[] _threads = new Thread[MaxThreads];
         private static ManagedIOCP _ioCP;
-        private static AutoResetEvent _ev = new AutoResetEvent(false);
+        private static AutoResetEvent _threadRegistered = new AutoResetEvent(false);
         private static Boolean _run = true;
         private static Int64 _ioBacklog;
         private static Int64 _ioBacklogMax;
@@ -32,7 +32,7 @@ namespace JSD100MALib
                 _threads[i].Start();
                 // Blocks until the worker has registered with the port, so nothing is dispatched
                 // before a thread can take it.
-                _ev.WaitOne();
+                _threadRegistered.WaitOne();
             }
         }
 
@@ -111,21 +111,21 @@ namespace JSD100MALib
         static void ThreadRun()
         {
             IOCPHandle ioHandle = _ioCP.Register();
-            _ev.Set();      // notify constructor that a thread has been registered
+            _threadRegistered.Set();      // notify constructor that a thread has been registered
             Boolean timedOut = false;
-            object obj = null;
+            object queued = null;
             JSDCommand cmd = null;
             while (_run)
             {
                 try
                 {
                     // The 1000 ms timeout lets the loop recheck _run even when the queue is empty.
-                    obj = ioHandle.Wait(1000, ref timedOut);
+                    queued = ioHandle.Wait(1000, ref timedOut);
                     // Only objects whose exact type is JSDCommand are sent; subclasses and other
                     // objects are ignored.
-                    if ((obj != null) && obj.GetType() == typeof(JSDCommand))
+                    if ((queued != null) && queued.GetType() == typeof(JSDCommand))
                     {
-                        cmd = obj as JSDCommand;
+                        cmd = queued as JSDCommand;
                         _commandsDispatched++;
                         cmd.SendCommand();
                     }
