@@ -32,18 +32,18 @@ namespace JSD100MALib
 
             this._detected = new List<UsbDevice>();
 
-            this._usbDeviceList = new List<string>();
+            this._devicePaths = new List<string>();
 
             this._list = list;
 
             bool found;
             Guid guid = new Guid(WinUsbLib_GUID_STRING);
-            found = usbDeviceManagement.FindDeviceFromGuid(guid, ref _usbDeviceList);
+            found = usbDeviceManagement.FindDeviceFromGuid(guid, ref _devicePaths);
             if (found)
             {
-                for (int i = 0; i < _usbDeviceList.Count; i++)
+                for (int i = 0; i < _devicePaths.Count; i++)
                 {
-                    UsbDevice dev = new UsbDevice(_usbDeviceList[i].ToString());
+                    UsbDevice dev = new UsbDevice(_devicePaths[i]);
                     _list.Add(dev);
                 }
             }
@@ -56,24 +56,24 @@ namespace JSD100MALib
         public void refreshUsbDeviceList()
         {
             this._list = JSD100MALib.Model.JSDDataSource.Instance.UsbDeviceList;
-            this._usbDeviceList.Clear();
+            this._devicePaths.Clear();
             bool found;
             Guid guid = new Guid(WinUsbLib_GUID_STRING);
-            found = usbDeviceManagement.FindDeviceFromGuid(guid, ref _usbDeviceList);
+            found = usbDeviceManagement.FindDeviceFromGuid(guid, ref _devicePaths);
             if (found)
             {
-                for (int i = 0; i < _usbDeviceList.Count; i++)
+                for (int i = 0; i < _devicePaths.Count; i++)
                 {
-                    UsbDevice dev = new UsbDevice(_usbDeviceList[i].ToString());
+                    UsbDevice dev = new UsbDevice(_devicePaths[i]);
                     // A path not in the list yet means a new device, which is appended.
-                    if (deviceInList(_list, _usbDeviceList[i].ToString()) == false)
+                    if (deviceInList(_list, _devicePaths[i]) == false)
                     {
                         _list.Add(dev);
                     }
                     else
                     {
                         // The entry with this path
-                        UsbDevice listed = _list.First(d => d.PathName == _usbDeviceList[i].ToString());
+                        UsbDevice listed = _list.First(d => d.PathName == _devicePaths[i]);
                         // Device is not already connected
                         if (listed.Connected != true)
                         {
@@ -87,12 +87,12 @@ namespace JSD100MALib
                 }
                 // When fewer paths are found than there are entries, entries whose path no longer
                 // appears are marked unavailable but kept in the list.
-                if (_usbDeviceList.Count < _list.Count)
+                if (_devicePaths.Count < _list.Count)
                 {
                     for (int k = 0; k < _list.Count; k++)
                     {
                         string pathName = _list[k].PathName;
-                        if (deviceInList(_usbDeviceList, pathName) == false)
+                        if (deviceInList(_devicePaths, pathName) == false)
                             _list[k].Available = false;
                     }
                 }
@@ -104,36 +104,36 @@ namespace JSD100MALib
             }
         }
 
-        private bool deviceInList(ObservableCollection<UsbDevice> _currentList, string devicePath)
+        private bool deviceInList(ObservableCollection<UsbDevice> list, string devicePath)
         {
-            string str;
-            for (int i = 0; i < _currentList.Count; i++)
+            string listedPath;
+            for (int i = 0; i < list.Count; i++)
             {
-                str = _currentList[i].PathName;
-                if (str == devicePath)
+                listedPath = list[i].PathName;
+                if (listedPath == devicePath)
                     return true;
             }
             return false;
         }
 
-        private bool deviceInList(List<string> _currentList, string devicePath)
+        private bool deviceInList(List<string> list, string devicePath)
         {
-            string str;
-            for (int i = 0; i < _currentList.Count; i++)
+            string listedPath;
+            for (int i = 0; i < list.Count; i++)
             {
-                str = _currentList[i].ToString();
-                if (str == devicePath)
+                listedPath = list[i];
+                if (listedPath == devicePath)
                     return true;
             }
             return false;
         }
     
         IntPtr deviceNotificationHandle;
-        IntPtr frmMyHandle;
+        IntPtr windowHandle;
         ObservableCollection<JSD100MALib.Model.UsbDevice> _list;
 
         List<JSD100MALib.Model.UsbDevice> _detected;
-        List<string> _usbDeviceList;
+        List<string> _devicePaths;
 
         internal void Destroy()
         {
@@ -143,11 +143,11 @@ namespace JSD100MALib
         {
             Guid guid = new Guid(WinUsbLib_GUID_STRING);
             // Notifications go to the application's main window.
-            frmMyHandle = new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle;
-            bool success = usbDeviceManagement.RegisterForDeviceNotifications(devPath, frmMyHandle, guid, ref deviceNotificationHandle);
+            windowHandle = new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle;
+            bool success = usbDeviceManagement.RegisterForDeviceNotifications(devPath, windowHandle, guid, ref deviceNotificationHandle);
             if (!success)
             {
-                frmMyHandle = new IntPtr(0);
+                windowHandle = new IntPtr(0);
             }
         }
         private void MergeDetectedDevices()
