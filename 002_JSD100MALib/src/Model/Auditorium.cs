@@ -401,7 +401,7 @@ namespace JSD100MALib.Model
             {
                 // Compares references only; a new frame of the same image still counts as a
                 // change.
-                if ((Object)value != (Object)_statusIcon)
+                if (value != _statusIcon)
                 {
                     _statusIcon = value;
                     this.RaisePropertyChanged("StatusIcon");
@@ -820,7 +820,7 @@ namespace JSD100MALib.Model
             }
             set
             {
-                if ((Object)value != (Object)_group)
+                if (value != _group)
                 {
                     _group = value;
                     if (!_cloning)
@@ -875,7 +875,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_connection)
+                if (value != _connection)
                 {
                     _connection = value;
                     if (!_cloning)
@@ -899,7 +899,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_unitControl)
+                if (value != _unitControl)
                 {
                     _unitControl = value;
                     if (!_cloning)
@@ -919,7 +919,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_unitStatus)
+                if (value != _unitStatus)
                 {
                     _unitStatus = value;
                     if (!_cloning)
@@ -939,7 +939,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_sleepSettings)
+                if (value != _sleepSettings)
                 {
                     _sleepSettings = value;
                     if (!_cloning)
@@ -959,7 +959,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_download)
+                if (value != _download)
                 {
                     _download = value;
                     if (!_cloning)
@@ -979,7 +979,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_unitLog)
+                if (value != _unitLog)
                 {
                     _unitLog = value;
                     if (!_cloning)
@@ -999,7 +999,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_componentInfo)
+                if (value != _componentInfo)
                 {
                     _componentInfo = value;
                     if (!_cloning)
@@ -1024,7 +1024,7 @@ namespace JSD100MALib.Model
             }
             set
             {
-                if ((Object)value != (Object)_config)
+                if (value != _config)
                 {
                     _config = value;
                     if (!_cloning)
@@ -1108,7 +1108,7 @@ namespace JSD100MALib.Model
             }
             internal set
             {
-                if ((Object)value != (Object)_diagnostics)
+                if (value != _diagnostics)
                 {
                     _diagnostics = value;
                     if (!_cloning)
