@@ -150,26 +150,24 @@ namespace JSD100MALib.Model
         /// </summary>
         public Object Clone()
         {
-            Auditorium source = this;
-
             Auditorium clone = new Auditorium();
             // Set before the assignments so the setters do not flag the new object as modified.
             clone._cloning = true;
 
             // Reading the source's lazy properties here creates its child objects if they did not
             // exist yet.
-            clone.Id = source.Id;
-            clone.AuditoriumName = source.AuditoriumName;
-            clone.Group = source.Group;
-            clone.Connection = source.Connection;
-            clone.Problem = source.Problem;
-            clone.UnitControl = source.UnitControl;
-            clone.UnitStatus = source.UnitStatus;
-            clone.SleepSettings = source.SleepSettings;
-            clone.Download = source.Download;
-            clone.Config = source.Config;
-            clone.MessageDisplayTime = source.MessageDisplayTime;
-            clone.Diagnostics = source.Diagnostics;
+            clone.Id = this.Id;
+            clone.AuditoriumName = this.AuditoriumName;
+            clone.Group = this.Group;
+            clone.Connection = this.Connection;
+            clone.Problem = this.Problem;
+            clone.UnitControl = this.UnitControl;
+            clone.UnitStatus = this.UnitStatus;
+            clone.SleepSettings = this.SleepSettings;
+            clone.Download = this.Download;
+            clone.Config = this.Config;
+            clone.MessageDisplayTime = this.MessageDisplayTime;
+            clone.Diagnostics = this.Diagnostics;
 
             clone._cloning = false;
             return clone;
@@ -617,10 +615,9 @@ namespace JSD100MALib.Model
             _queryStart.Set();
             _queryMutex.WaitOne();
 
-            Auditorium auditorium = this;
             // Defers unit updates while parameters are read; it is reset after the try/catch, so
             // this holds on both success and failure.
-            auditorium.Config.DeferUnitUpdate = true;
+            this.Config.DeferUnitUpdate = true;
 
             try
             {
@@ -628,14 +625,14 @@ namespace JSD100MALib.Model
                 // UnitControl and then Config are queried, in that order.
                 Array queryTargets = Array.CreateInstance(typeof(object), 4);
                 
-                queryTargets.SetValue(auditorium.UnitControl, 0);
-                queryTargets.SetValue(auditorium.Config, 1);
+                queryTargets.SetValue(this.UnitControl, 0);
+                queryTargets.SetValue(this.Config, 1);
 
                 System.Collections.IEnumerator enumerator = queryTargets.GetEnumerator();
                 enumerator.MoveNext();
                 // _userCancel is checked before each step, so a cancel takes effect between
                 // devices, not in the middle of one.
-                while (!auditorium._userCancel && enumerator.Current != null)
+                while (!this._userCancel && enumerator.Current != null)
                 {
                     if (enumerator.Current.GetType() == typeof(UnitControl))
                         ((UnitControl)enumerator.Current).QueryDevice();
@@ -644,7 +641,7 @@ namespace JSD100MALib.Model
                     enumerator.MoveNext();
                 }
 
-                if (!auditorium._userCancel)
+                if (!this._userCancel)
                 {
                     JSDDataSource.Instance.LogSystemMessage(Resources.QueryingUnitSuccess);
 
@@ -653,9 +650,9 @@ namespace JSD100MALib.Model
                     {
                         // Polling is resumed only on success, set from Config.doPolling on the UI
                         // thread.
-                        auditorium.Connection.PollStatus = auditorium.Config.doPolling;
+                        this.Connection.PollStatus = this.Config.doPolling;
 
-                        auditorium.ShowStatusMessage(Resources.QueryingUnitSuccess, Resources.pngConnecting, this.MessageDisplayTime);
+                        this.ShowStatusMessage(Resources.QueryingUnitSuccess, Resources.pngConnecting, this.MessageDisplayTime);
                         CommandManager.InvalidateRequerySuggested();
                     }, null);
                 }
@@ -665,8 +662,8 @@ namespace JSD100MALib.Model
 
                     JSDDataSource.Instance.SyncContext.Post(delegate(object state)
                     {
-                        auditorium.Connection.Disconnect();
-                        auditorium.ShowStatusMessage(Resources.UserCancelledOperation, Resources.cancel, this.MessageDisplayTime);
+                        this.Connection.Disconnect();
+                        this.ShowStatusMessage(Resources.UserCancelledOperation, Resources.cancel, this.MessageDisplayTime);
                     }, null);
                 }
             }
@@ -677,11 +674,11 @@ namespace JSD100MALib.Model
                 JSDDataSource.Instance.SyncContext.Post(delegate(object state)
                 {
                     JSDDataSource.Instance.LogException(e);
-                    auditorium.Connection.deviceNotPresent();
+                    this.Connection.deviceNotPresent();
                     CommandManager.InvalidateRequerySuggested();
                 }, null);
             }
-            auditorium.Config.DeferUnitUpdate = false;
+            this.Config.DeferUnitUpdate = false;
             // Released on the worker thread that acquired it, which a Mutex requires.
             _queryMutex.ReleaseMutex();
         }
@@ -720,22 +717,21 @@ namespace JSD100MALib.Model
             _sendStart.Set();
             _sendMutex.WaitOne();
 
-            Auditorium auditorium = this;
-            auditorium.Config.DeferUnitUpdate = false;
+            this.Config.DeferUnitUpdate = false;
 
             try
             {
                 // Polling is turned off during the write and turned back on, through the UI
                 // context, whether or not the write succeeds.
-                auditorium.Connection.PollStatus = false;
-                auditorium.Config.ExchangeDeviceParams(true);
+                this.Connection.PollStatus = false;
+                this.Config.ExchangeDeviceParams(true);
 
                 JSDDataSource.Instance.LogSystemMessage(Resources.SendingUnitSuccess);
 
                 JSDDataSource.Instance.SyncContext.Post(delegate(object state)
                 {
-                    auditorium.Connection.PollStatus = true;
-                    auditorium.HideStatusMessage();
+                    this.Connection.PollStatus = true;
+                    this.HideStatusMessage();
                 }, null);
             }
             catch (Exception e)
@@ -744,8 +740,8 @@ namespace JSD100MALib.Model
                 JSDDataSource.Instance.SyncContext.Post(delegate(object state)
                 {
                     JSDDataSource.Instance.LogException(e);
-                    auditorium.Connection.PollStatus = true;
-                    auditorium.HideStatusMessage();
+                    this.Connection.PollStatus = true;
+                    this.HideStatusMessage();
                 }, null);
             }
 

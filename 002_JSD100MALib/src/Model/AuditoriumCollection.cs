@@ -48,9 +48,8 @@ namespace JSD100MALib.Model
 		/// <returns>A new object that is a copy of this object.</returns>
 		public object Clone()
 		{
-			AuditoriumCollection source = this;
 			AuditoriumCollection target = new AuditoriumCollection();
-			foreach (Auditorium unit in source)
+			foreach (Auditorium unit in this)
 			{
 				target.Add(unit.Clone() as Auditorium);
 			}

@@ -19,10 +19,9 @@ namespace JSD100MALib.Model
         /// </summary>
         public object Clone()
         {
-            GroupCollection groups = this;
             GroupCollection newGroups = new GroupCollection();
 
-            foreach (Group grp in groups)
+            foreach (Group grp in this)
             {
                 newGroups.Add(new Group(grp));
             }
