@@ -229,8 +229,7 @@ namespace JSD100MALib.Model
                     {
                         // After a partial write the next send starts at the first byte not yet
                         // sent. Example: 10 bytes, 4 sent, the next send starts at offset 4.
-                        Int32 offset = start;
-                        Int32 bytesWritten = _sock.Send(writeData, offset, writeData.Length - start, SocketFlags.None);
+                        Int32 bytesWritten = _sock.Send(writeData, start, writeData.Length - start, SocketFlags.None);
                         if (bytesWritten < 1)
                             continue;
                         start += bytesWritten;
@@ -351,8 +350,7 @@ namespace JSD100MALib.Model
         /// </summary>
         private void SocketOperation_Completed(object sender, SocketAsyncEventArgs e)
         {
-            SocketAsyncOperation op = e.LastOperation;
-            if (op == SocketAsyncOperation.Connect)
+            if (e.LastOperation == SocketAsyncOperation.Connect)
             {
                 if (e.SocketError != SocketError.Success)
                 {
@@ -368,7 +366,7 @@ namespace JSD100MALib.Model
                 // invoke the event anyway so the GUI can be updated
                 JSDDataSource.Instance.SyncContext.Post(delegate(object a)
                 {
-                    Connect_Complete((Auditorium)e.UserToken, (e.SocketError == SocketError.Success) ? true : false);
+                    Connect_Complete((Auditorium)e.UserToken, e.SocketError == SocketError.Success);
                 }, null);
             }
         }
@@ -432,11 +430,11 @@ namespace JSD100MALib.Model
         {
             try
             {
-                NetDevice nd = ar.AsyncState as NetDevice;
-                IPHostEntry ihe = Dns.EndGetHostEntry(ar);
-                if (ihe != null && ihe.AddressList.Length > 0)
+                NetDevice device = ar.AsyncState as NetDevice;
+                IPHostEntry hostEntry = Dns.EndGetHostEntry(ar);
+                if (hostEntry != null && hostEntry.AddressList.Length > 0)
                 {
-                    nd.ResolvedAddress = ihe.AddressList.GetValue(0).ToString();
+                    device.ResolvedAddress = hostEntry.AddressList[0].ToString();
                 }
             }
             catch (Exception ex)
