@@ -237,7 +237,7 @@ namespace JSD100MALib.Model
                             break;
                     }
                     else
-                        throw new SocketException(10060);   // WSAETIMEDOUT
+                        throw new SocketException((Int32)SocketError.TimedOut);
                 }
             }
             catch (SocketException ex)
@@ -296,7 +296,7 @@ namespace JSD100MALib.Model
                         // A zero-byte receive (the peer has closed, or the buffer is full without a
                         // carriage return) uses up a retry like a timeout.
                         if (readBytes < 1)
-                            throw new SocketException(10054);   // WSAECONNRESET
+                            throw new SocketException((Int32)SocketError.ConnectionReset);
                         start += readBytes;
                         if (readData[start - 1] == '\r')
                         {
@@ -307,7 +307,7 @@ namespace JSD100MALib.Model
                         retry = _retryCount;
                     }
                     else
-                        throw new SocketException(10060);   // WSAETIMEDOUT
+                        throw new SocketException((Int32)SocketError.TimedOut);
                 }
                 catch (SocketException ex)
                 {
