@@ -121,7 +121,7 @@ namespace JSD100MALib
                         if (param != token.Current.Trim())
                         {
                             string err = String.Format(JSD100MALib.Properties.Resources.VerifyParameterMismatch, 
-                                new object[] { _command, i.ToString(), param, i.ToString(), token.Current });
+                                _command, i.ToString(), param, i.ToString(), token.Current);
 
                             throw new JSD100MALib.Model.JSDResponseException(err);
                         }

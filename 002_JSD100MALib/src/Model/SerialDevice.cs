@@ -143,7 +143,7 @@ namespace JSD100MALib.Model {
 						    bytesRead += localBytes;
 						    // A reply is complete only when the last byte received is a CR.
 						    // Without a CR the loop keeps polling until the retries run out.
-						    if ((byte)readBuffer.GetValue(bytesRead - 1) == '\r') {
+						    if (readBuffer[bytesRead - 1] == '\r') {
 							    response = System.Text.Encoding.UTF8.GetString(readBuffer,0, bytesRead);
 							    if(!response.EndsWith("\r")) {
 								    throw new JSDIOException(String.Format(Resources.ReadFailedSerialDeviceNoResponse, Port));
