@@ -22,7 +22,7 @@ namespace JSD100MALib
         TimeSpan _span;
         List<string> _params = new List<string>();
         List<string> _result = new List<string>();
-        AutoResetEvent _ev = new AutoResetEvent(false);
+        AutoResetEvent _completed = new AutoResetEvent(false);
         bool _shouldRetryRead;
         bool _noResponseExpected;
         bool _success;
@@ -167,7 +167,7 @@ namespace JSD100MALib
                     if (!_connection.Connected)
                     {
                         _success = false;
-                        _ev.Set();
+                        _completed.Set();
                         return;
                     }
 
@@ -201,7 +201,7 @@ namespace JSD100MALib
                     // wakes and sees failure.
                     _span = DateTime.Now - startTime;
                     _success = false;
-                    _ev.Set();
+                    _completed.Set();
                     throw e;
                 }
                 catch (Exception e)
@@ -222,7 +222,7 @@ namespace JSD100MALib
                         _span = DateTime.Now - startTime;
 
                         _success = false;
-                        _ev.Set();
+                        _completed.Set();
                         throw e;
                     }
                     
@@ -234,7 +234,7 @@ namespace JSD100MALib
             // Time covers the whole exchange, including any retry pause and the no-response wait.
             _span = DateTime.Now - startTime;
             _success = true;
-            _ev.Set();
+            _completed.Set();
 
             // Copying the delegate first keeps a concurrent unsubscribe from nulling it between
             // the check and the call.
@@ -253,7 +253,7 @@ namespace JSD100MALib
         {
             // Blocks with no timeout until SendCommand signals; because the event auto-resets,
             // only one waiter is released per send.
-            if (!_ev.WaitOne())
+            if (!_completed.WaitOne())
                 return false;
 
             return _success;
