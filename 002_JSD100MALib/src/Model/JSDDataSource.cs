@@ -765,9 +765,9 @@ namespace JSD100MALib.Model {
         /// Enabling adds a new group description each time, so it relies on EnableGrouping only
         /// calling it when the value changes.
         /// </summary>
-        void ApplyGrouping(Boolean b)
+        void ApplyGrouping(Boolean enable)
         {
-            if (b)
+            if (enable)
             {
                 PropertyGroupDescription pgd = new PropertyGroupDescription();
                 pgd.PropertyName = "Group";
