@@ -15,8 +15,8 @@ namespace JSD100MALib
         {
             MemoryStream ms = new MemoryStream();
             ico.Save(ms);
-            IconBitmapDecoder ib = new IconBitmapDecoder(ms, BitmapCreateOptions.None, BitmapCacheOption.Default);
-            return ib.Frames[0];
+            IconBitmapDecoder decoder = new IconBitmapDecoder(ms, BitmapCreateOptions.None, BitmapCacheOption.Default);
+            return decoder.Frames[0];
         }
 
         public static BitmapFrame BmpFrameFromBmp(Bitmap bmp)
@@ -24,8 +24,8 @@ namespace JSD100MALib
             MemoryStream ms = new MemoryStream();
             // PNG is used so the WPF decoder can read the GDI+ bitmap with its transparency.
             bmp.Save(ms, ImageFormat.Png); 
-            BitmapDecoder bd = BitmapDecoder.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.Default);
-            return bd.Frames[0];
+            BitmapDecoder decoder = BitmapDecoder.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.Default);
+            return decoder.Frames[0];
         }
 
 
