@@ -41,7 +41,7 @@ namespace JSD100MALib.Model
         /// An empty path gives a placeholder device that shows the error text as its serial number
         /// and is marked unavailable.
         /// </summary>
-        public UsbDevice(string usbDevice)
+        public UsbDevice(string pathName)
         {
             // Timeouts, retry count and poll intervals are copied from the shared data source
             // once; the property setters below write changes back to it.
@@ -55,9 +55,9 @@ namespace JSD100MALib.Model
 
             _levelPollInterval = JSDDataSource.Instance.UsbLevelPollInterval;
         
-            if (usbDevice.Length > 0)
+            if (pathName.Length > 0)
             {
-                ParseUsbPathName(usbDevice);
+                ParseUsbPathName(pathName);
             }
             else
             {
