@@ -109,11 +109,11 @@ namespace JSD100MALib.Model
 		public enum Sources { AXR00, AXR01, AXR02, AXR03, AXR04, AXR05, SILENT = 15 }
 		private int _source;
 
-		public InputSource(Format.Formats fmt, ChannelPairs src, int regVal)
+		public InputSource(Format.Formats fmt, ChannelPairs channelPair, int source)
 		{
 			this._format = fmt;
-			this._channelPair = src;
-			this._source = regVal;
+			this._channelPair = channelPair;
+			this._source = source;
 		}
 
 		internal void AssignAuditorium(Auditorium auditorium)
