@@ -147,7 +147,7 @@ namespace JSD100MALib.Model
 					if (_auditorium.Config.DeferUnitUpdate == false && _auditorium.Connection.Connected)
 					{
 						// Tab-separated arguments: format, channel pair and source as integers.
-						string sCmdStr = string.Format("jsd100.sys.format_channel_pair_source\t{0}\t{1}\t{2}", (int)_format, (int)_channelPair, (int)_source);
+						string sCmdStr = string.Format("jsd100.sys.format_channel_pair_source\t{0}\t{1}\t{2}", (int)_format, (int)_channelPair, _source);
 						JSDCommand cmd = new JSDCommand(_auditorium.Connection, sCmdStr);
 						JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
 					}
