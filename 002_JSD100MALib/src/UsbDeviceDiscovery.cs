@@ -50,8 +50,8 @@ namespace JSD100MALib
         }
 
         /// <summary>
-        /// Matches devices to list entries by path. Returns with no change when the list is a
-        /// different instance from JSDDataSource.Instance.UsbDeviceList.
+        /// Works on JSDDataSource.Instance.UsbDeviceList, whatever list the constructor was given,
+        /// and matches devices to its entries by path.
         /// </summary>
         public void refreshUsbDeviceList()
         {
