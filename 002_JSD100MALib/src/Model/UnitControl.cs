@@ -409,12 +409,9 @@ namespace JSD100MALib.Model
                 {
                     _dateTime = value;
                     // Sent to the unit as whole Unix seconds; fractions are dropped.
-                    double doubleUnixTime = MyExtensions.ToUnixTime(_dateTime);
-                    _unitDateTime = (Int64)doubleUnixTime;
+                    _unitDateTime = (Int64)MyExtensions.ToUnixTime(_dateTime);
 
-                    DateTime tempDT = _dateTime;
-                    TimeSpan ts = tempDT.TimeOfDay;
-                    this.JsdTime = ts.ToString();
+                    this.JsdTime = _dateTime.TimeOfDay.ToString();
 
                     this.RaisePropertyChanged("DateTime");
 
@@ -478,20 +475,17 @@ namespace JSD100MALib.Model
                     int index = 0;
                     foreach (double curveValue in ResponseCurve)
                     {
-                        double val = (double)curveValue;
-                        _rtaData[index++].CurveValue = val + _rtaCurveOffset;
+                        _rtaData[index++].CurveValue = curveValue + _rtaCurveOffset;
                     }
                     index = 0;
                     foreach (double curveValue in ResponseCurveUpper)
                     {
-                        double val = (double)curveValue;
-                        _rtaData[index++].CurveUpperLimit = val + _rtaCurveOffset;
+                        _rtaData[index++].CurveUpperLimit = curveValue + _rtaCurveOffset;
                     }
                     index = 0;
                     foreach (double curveValue in ResponseCurveLower)
                     {
-                        double val = (double)curveValue;
-                        _rtaData[index++].CurveLowerLimit = val + _rtaCurveOffset;
+                        _rtaData[index++].CurveLowerLimit = curveValue + _rtaCurveOffset;
                     }
                     this.RaisePropertyChanged("RTACurveOffset");
                 }
@@ -537,7 +531,7 @@ namespace JSD100MALib.Model
             {
                 if (value != _rtaSource)
                 {
-                    _rtaSource = (int) value;
+                    _rtaSource = value;
                     SetRtaSource((RtaMicInputs)value);
                     this.RaisePropertyChanged("RTASource");
                 }
@@ -843,18 +837,16 @@ namespace JSD100MALib.Model
         /// </summary>
         private void GetTimeResp(JSDCommand cmd)
         {
-            double temp;
-            if (!double.TryParse(cmd.Result[0].Trim(), out temp))
+            double unixSeconds;
+            if (!double.TryParse(cmd.Result[0].Trim(), out unixSeconds))
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(JSD100MALib.Properties.Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
             }
 
-            _unitDateTime = (Int64)temp;
-            _dateTime = MyExtensions.ToDateTime(temp);
+            _unitDateTime = (Int64)unixSeconds;
+            _dateTime = MyExtensions.ToDateTime(unixSeconds);
 
-            DateTime tempDT = MyExtensions.ToDateTime(temp);
-            TimeSpan ts = tempDT.TimeOfDay;
-            this.JsdTime = ts.ToString();
+            this.JsdTime = MyExtensions.ToDateTime(unixSeconds).TimeOfDay.ToString();
 
             this.RaisePropertyChanged("DateTime");
         }
@@ -973,7 +965,7 @@ namespace JSD100MALib.Model
                 
                 foreach (Channel chan in _auditorium.Config.ChannelsCol)
                 {
-                    int index = (int)chan.ChannelIndex;
+                    int index = chan.ChannelIndex;
                     double result;
                     if (!double.TryParse(cmd.Result[index].Trim(), out result))
                     {
