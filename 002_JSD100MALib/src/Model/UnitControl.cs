@@ -577,8 +577,8 @@ namespace JSD100MALib.Model
         public void RespCurveFile(string fileName)
         {            
             // Only the part after the last backslash is used, for log messages.
-            int n = fileName.LastIndexOf('\\');
-            string shortFileName = fileName.Substring(n + 1);            
+            int lastSeparator = fileName.LastIndexOf('\\');
+            string shortFileName = fileName.Substring(lastSeparator + 1);            
             try
             {
                 if (File.Exists(fileName))
@@ -615,95 +615,95 @@ namespace JSD100MALib.Model
         internal void QueryDevice()
         {
             _auditorium.ShowStatusMessage(Resources.ReceivingSystemControlParams, Resources.pngConnecting, -1);
-            JSDCommand verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.ver");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            JSDCommand cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.ver");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetUnitVersionResp(verCmd); 
+                GetUnitVersionResp(cmd); 
             }
 
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.model");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.model");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetUnitModelResp(verCmd);
+                GetUnitModelResp(cmd);
             }
             
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.time");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.time");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetTimeResp(verCmd);
+                GetTimeResp(cmd);
             }
            
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.tz");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.tz");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetTimeZoneResp(verCmd);
+                GetTimeZoneResp(cmd);
             }
             
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.mute");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.mute");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetMuteResp(verCmd);
+                GetMuteResp(cmd);
             }
 
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.fader");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.fader");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetFaderResp(verCmd);
+                GetFaderResp(cmd);
             }
             
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.output_level");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.output_level");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetOutputLevelsResp(verCmd);
+                GetOutputLevelsResp(cmd);
             }
            
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.rta");
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.rta");
             // The RTA read may retry. Whether a response arrives also decides RTAPresent.
-            verCmd.ShouldRetryRead = true;
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd.ShouldRetryRead = true;
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
                 _rtaPresent = true;
-                GetRTALevelsResp(verCmd);
+                GetRTALevelsResp(cmd);
             }
             else
             {
                 _rtaPresent = false;
             }
            
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.rta_decay");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.rta_decay");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetRTADecayResp(verCmd);
+                GetRTADecayResp(cmd);
             }
            
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.analog_source");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.analog_source");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetRTASourceResp(verCmd);
+                GetRTASourceResp(cmd);
             }
 
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.rv_timeout");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.rv_timeout");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetRemoteDisplayTimeoutResp(verCmd);
+                GetRemoteDisplayTimeoutResp(cmd);
             }
             
-            verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.bypass");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.bypass");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetBypassResp(verCmd);
+                GetBypassResp(cmd);
             }
 
             _auditorium.ComponentInfo.UpdateComponentInfo();
@@ -720,24 +720,24 @@ namespace JSD100MALib.Model
         /// </summary>
         internal void UpdateDelta(Int64 delta)
         {
-            JSDCommand verCmd;
+            JSDCommand cmd;
             
             if ((delta & (Int64)Connection.DeltaFlags.FaderLevel) != 0)
             {
-                verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.fader");
-                JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-                if (!verCmd.WaitForResponse())
+                cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.fader");
+                JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+                if (!cmd.WaitForResponse())
                     return;
-                GetFaderResp(verCmd);
+                GetFaderResp(cmd);
             }
             
             if ((delta & (Int64)Connection.DeltaFlags.Mute) != 0)
             {
-                verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.mute");
-                JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-                if (!verCmd.WaitForResponse())
+                cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.mute");
+                JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+                if (!cmd.WaitForResponse())
                     return;
-                GetMuteResp(verCmd);
+                GetMuteResp(cmd);
             }
         }
 
@@ -784,10 +784,10 @@ namespace JSD100MALib.Model
         /// </summary>
         private void GetUnitModelResp(JSDCommand cmd)
         {
-            int ob;
-            if (int.TryParse(cmd.Result[1].Trim(), out ob))
+            int boardType;
+            if (int.TryParse(cmd.Result[1].Trim(), out boardType))
             {
-                switch (ob)
+                switch (boardType)
                 {
                     case (int)OutputBoards.Analog8:
                     {
@@ -824,11 +824,11 @@ namespace JSD100MALib.Model
 
         public void GetUnitTime()
         {
-            JSDCommand verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.time");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            JSDCommand cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.time");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetTimeResp(verCmd);
+                GetTimeResp(cmd);
             }
         }
 
@@ -879,11 +879,11 @@ namespace JSD100MALib.Model
         
         public void GetUnitTimeZone()
         {
-            JSDCommand verCmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.tz");
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(verCmd);
-            if (verCmd.WaitForResponse())
+            JSDCommand cmd = new JSDCommand(_auditorium.Connection, "jsd100.sys.tz");
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse())
             {
-                GetTimeZoneResp(verCmd);
+                GetTimeZoneResp(cmd);
             }
         }
 
@@ -899,13 +899,13 @@ namespace JSD100MALib.Model
                 return;
             }
 
-            Int64 temp;
-            if (!Int64.TryParse(cmd.Result[0].Trim(), out temp))
+            Int64 offsetSeconds;
+            if (!Int64.TryParse(cmd.Result[0].Trim(), out offsetSeconds))
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(JSD100MALib.Properties.Resources.ParseResultFailed, cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
             }
 
-            _timezone.SetTimeZoneSeconds(temp);
+            _timezone.SetTimeZoneSeconds(offsetSeconds);
             if (cmd.Result[1] == "1")
             {
                 _timezone.DaylightSavingsObserved = true;
@@ -983,8 +983,8 @@ namespace JSD100MALib.Model
                     }
 
                     // Values outside -28..+20 fall outside 0..1 and are not clamped here.
-                    double outoutLevel = result - OutputLevelMinimum;
-                    OutputLevels[index] = outoutLevel / (OutputLevelMaximum - OutputLevelMinimum);
+                    double levelAboveMinimum = result - OutputLevelMinimum;
+                    OutputLevels[index] = levelAboveMinimum / (OutputLevelMaximum - OutputLevelMinimum);
                 }
             }
             else
