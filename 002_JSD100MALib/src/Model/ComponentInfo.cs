@@ -50,10 +50,11 @@ namespace JSD100MALib.Model
             // Version must have at least 8 entries. Entries 0, 1, 4, 5, 6 and 7 form the PIC
             // string; for example, a,b,c,d,e,f,g,h gives "a_b-e_f-g_h". Entries 2 and 3 are the
             // two DSP versions.
-            _picVersion = version[0] + "_" + version[1] + "-" + version[4] + "_" + version[5] + "-" +
-                          version[6] + "_" + version[7];
-            _dsp1Version = version[2];
-            _dsp2Version = version[3];
+            _picVersion = version[(int)UnitControl.VersionItem.MainPCB] + "_" + version[(int)UnitControl.VersionItem.MainPIC] + "-" +
+                          version[(int)UnitControl.VersionItem.RearPCB] + "_" + version[(int)UnitControl.VersionItem.RearPIC] + "-" +
+                          version[(int)UnitControl.VersionItem.FrontPCB] + "_" + version[(int)UnitControl.VersionItem.FrontPIC];
+            _dsp1Version = version[(int)UnitControl.VersionItem.DSP1];
+            _dsp2Version = version[(int)UnitControl.VersionItem.DSP2];
 
             RaisePropertyChanged("SerialNumber");
             RaisePropertyChanged("PicVersion");

@@ -749,7 +749,7 @@ namespace JSD100MALib.Model
         /// </summary>
         private void GetUnitVersionResp(JSDCommand cmd)
         {
-            if (cmd.Result.Count >= 8)
+            if (cmd.Result.Count >= (int)VersionItem.numItems)
             {
                 UnitControl.Versions[(int)VersionItem.MainPCB] = cmd.Result[0];
                 UnitControl.Versions[(int)VersionItem.MainPIC] = cmd.Result[1];
