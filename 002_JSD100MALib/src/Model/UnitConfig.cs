@@ -72,7 +72,7 @@ namespace JSD100MALib.Model
             result +=
                 string.Format(
                     "# There's a dependency with the xo_type that defines if in full band or a crossover type.\r\n");
-            result += string.Format("jsd100.sys.config_string\t{0}\t{1}\r\n", 10, (int) _config.ChannelConfig);
+            result += string.Format("jsd100.sys.config_string\t{0}\t{1}\r\n", (int) ConfigItems.ChannelConfig, (int) _config.ChannelConfig);
 
             // Format Config
             result += string.Format("# Format configurations.  FMT LcRc BS Input HI Dec PA/MIC\r\n");
@@ -117,7 +117,7 @@ namespace JSD100MALib.Model
                         GetFormatUnitConfigResp(cmd, ii);
                 }
 
-                cmdStr = string.Format("jsd100.sys.config_string\t{0}", 10);
+                cmdStr = string.Format("jsd100.sys.config_string\t{0}", (int) ConfigItems.ChannelConfig);
                 JSDCommand cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
 
@@ -148,7 +148,7 @@ namespace JSD100MALib.Model
                 {
                     // A complete reply has the six values after the echoed index, as
                     // GetFormatUnitConfigResp reads them.
-                    if ((cmd.Result.Count < 6) || (cmd.Result[0] == null) || (cmd.Result[0].Length == 0))
+                    if ((cmd.Result.Count < (int) FormatItems.NumItems) || (cmd.Result[0] == null) || (cmd.Result[0].Length == 0))
                     {
                         // Restore the format
                         Format fmt = _config.FormatsCol[ii];
@@ -164,7 +164,7 @@ namespace JSD100MALib.Model
                 }
             }
 
-            cmdStr = string.Format("jsd100.sys.config_string\t{0}", 10);
+            cmdStr = string.Format("jsd100.sys.config_string\t{0}", (int) ConfigItems.ChannelConfig);
             JSDCommand cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
             JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
 
@@ -174,7 +174,7 @@ namespace JSD100MALib.Model
                 {
                     // Restore the config
                     cmdStr = string.Format("jsd100.sys.config_string\t{0}\t{1}",
-                        10, (int) _config.ChannelConfig);
+                        (int) ConfigItems.ChannelConfig, (int) _config.ChannelConfig);
                     cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
                     JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
                 }
@@ -188,7 +188,7 @@ namespace JSD100MALib.Model
         {
             // Fields are read from position 0 using FormatItems, so the reply is assumed not to
             // echo the format index.
-            if (cmd.Result.Count >= 6)
+            if (cmd.Result.Count >= (int) FormatItems.NumItems)
             {
                 Format form = _config.FormatsCol[fmt];
                 form.LcRcSource = MyExtensions.FromLcRcSourcesIntString(cmd.Result[(int) FormatItems.LcRcSource]);
@@ -226,7 +226,7 @@ namespace JSD100MALib.Model
                 }
 
                 // Now channel mode config
-                cmdStr = string.Format("jsd100.sys.config_string\t{0}\t{1}", 10, (int) _config.ChannelConfig);
+                cmdStr = string.Format("jsd100.sys.config_string\t{0}\t{1}", (int) ConfigItems.ChannelConfig, (int) _config.ChannelConfig);
                 JSDCommand cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
             }
