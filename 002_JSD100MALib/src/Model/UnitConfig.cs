@@ -118,13 +118,13 @@ namespace JSD100MALib.Model
                 }
 
                 cmdStr = string.Format("jsd100.sys.config_string\t{0}", (int) ConfigItems.ChannelConfig);
-                JSDCommand cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
-                JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
+                JSDCommand channelConfigCmd = new JSDCommand(_auditorium.Connection, cmdStr);
+                JSDDataSource.Instance.IOCP.DispatchJSDCommand(channelConfigCmd);
 
-                if (cmd2.WaitForResponse() && cmd2.Result.Count >= 1 &&
-                    cmd2.Result[0] != null && cmd2.Result[0].Length > 0)
+                if (channelConfigCmd.WaitForResponse() && channelConfigCmd.Result.Count >= 1 &&
+                    channelConfigCmd.Result[0] != null && channelConfigCmd.Result[0].Length > 0)
                 {
-                    _config.ChannelConfig = MyExtensions.FromChannelConfigIntString(cmd2.Result[0]);
+                    _config.ChannelConfig = MyExtensions.FromChannelConfigIntString(channelConfigCmd.Result[0]);
                 }
             }
         }
@@ -165,18 +165,18 @@ namespace JSD100MALib.Model
             }
 
             cmdStr = string.Format("jsd100.sys.config_string\t{0}", (int) ConfigItems.ChannelConfig);
-            JSDCommand cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
-            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
+            JSDCommand channelConfigCmd = new JSDCommand(_auditorium.Connection, cmdStr);
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(channelConfigCmd);
 
-            if (cmd2.WaitForResponse())
+            if (channelConfigCmd.WaitForResponse())
             {
-                if ((cmd2.Result.Count == 0) || (cmd2.Result[0] == null) || (cmd2.Result[0].Length == 0))
+                if ((channelConfigCmd.Result.Count == 0) || (channelConfigCmd.Result[0] == null) || (channelConfigCmd.Result[0].Length == 0))
                 {
                     // Restore the config
                     cmdStr = string.Format("jsd100.sys.config_string\t{0}\t{1}",
                         (int) ConfigItems.ChannelConfig, (int) _config.ChannelConfig);
-                    cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
-                    JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
+                    channelConfigCmd = new JSDCommand(_auditorium.Connection, cmdStr);
+                    JSDDataSource.Instance.IOCP.DispatchJSDCommand(channelConfigCmd);
                 }
             }
 
@@ -184,13 +184,13 @@ namespace JSD100MALib.Model
         }
 
 
-        private void GetFormatUnitConfigResp(JSDCommand cmd, int fmt)
+        private void GetFormatUnitConfigResp(JSDCommand cmd, int formatIndex)
         {
             // Fields are read from position 0 using FormatItems, so the reply is assumed not to
             // echo the format index.
             if (cmd.Result.Count >= (int) FormatItems.NumItems)
             {
-                Format form = _config.FormatsCol[fmt];
+                Format form = _config.FormatsCol[formatIndex];
                 form.LcRcSource = MyExtensions.FromLcRcSourcesIntString(cmd.Result[(int) FormatItems.LcRcSource]);
                 form.BSSource = MyExtensions.FromBSSourceIntString(cmd.Result[(int) FormatItems.BSSource]);
                 form.InputType = MyExtensions.FromFormatIntString(cmd.Result[(int) FormatItems.InputType]);
@@ -227,8 +227,8 @@ namespace JSD100MALib.Model
 
                 // Now channel mode config
                 cmdStr = string.Format("jsd100.sys.config_string\t{0}\t{1}", (int) ConfigItems.ChannelConfig, (int) _config.ChannelConfig);
-                JSDCommand cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
-                JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
+                JSDCommand channelConfigCmd = new JSDCommand(_auditorium.Connection, cmdStr);
+                JSDDataSource.Instance.IOCP.DispatchJSDCommand(channelConfigCmd);
             }
         }
 
@@ -246,8 +246,8 @@ namespace JSD100MALib.Model
                     (int) fmt, (int) form.LcRcSource, (int) form.BSSource, (int) form.InputType,
                     (int) form.HIVISource, (int) form.AudioDecodeSel, (int) form.MicChannel);
 
-                JSDCommand cmd2 = new JSDCommand(_auditorium.Connection, cmdStr);
-                JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd2);
+                JSDCommand cmd = new JSDCommand(_auditorium.Connection, cmdStr);
+                JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
             }
         }
     }
