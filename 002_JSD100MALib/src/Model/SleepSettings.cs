@@ -84,7 +84,7 @@ namespace JSD100MALib.Model
             const string cszCommand = "jsd100.sys.sleep";
             int SleepTimeMinutes;
             int SleepTimeSeconds;
-            string retVlaue;
+            string reply;
  
  
             try
@@ -96,8 +96,8 @@ namespace JSD100MALib.Model
                     if(cmd.Result.Count > 0)
                     {
 
-                        retVlaue = cmd.Result[0].ToString();
-                        _sleepTime = SleepTimeSeconds = Convert.ToInt32(retVlaue);
+                        reply = cmd.Result[0].ToString();
+                        _sleepTime = SleepTimeSeconds = Convert.ToInt32(reply);
                         SleepTimeMinutes = SleepTimeSeconds / 60;
                         SleepTimeSeconds -= (60 * SleepTimeMinutes);
 
@@ -229,17 +229,17 @@ namespace JSD100MALib.Model
         /// </summary>
         public void IncrementSleepTimeout()
         {
-            int _sleepTimeoutTimeSeconds;
-            int _sleepTimeoutTimeMinutes;
+            int timeoutSeconds;
+            int timeoutMinutes;
 
-            _sleepTimeoutTimeSeconds = Convert.ToInt32(_sleepTimeout);
-            _sleepTimeoutTimeSeconds++;
-            _sleepTimeout = _sleepTimeoutTimeSeconds.ToString();
-            _sleepTimeoutTimeMinutes = _sleepTimeoutTimeSeconds / 60;
-            _sleepTimeoutTimeSeconds -= (60 * _sleepTimeoutTimeMinutes);
+            timeoutSeconds = Convert.ToInt32(_sleepTimeout);
+            timeoutSeconds++;
+            _sleepTimeout = timeoutSeconds.ToString();
+            timeoutMinutes = timeoutSeconds / 60;
+            timeoutSeconds -= (60 * timeoutMinutes);
 
-            SleepTimeoutHour = _sleepTimeoutTimeMinutes.ToString("D2");
-            SleepTimeoutMinute = _sleepTimeoutTimeSeconds.ToString("D2");
+            SleepTimeoutHour = timeoutMinutes.ToString("D2");
+            SleepTimeoutMinute = timeoutSeconds.ToString("D2");
 
         }
 
@@ -248,20 +248,20 @@ namespace JSD100MALib.Model
         /// </summary>
         public void DecrementSleepTimeout()
         {
-            int _sleepTimeoutTimeSeconds;
-            int _sleepTimeoutTimeMinutes;
+            int timeoutSeconds;
+            int timeoutMinutes;
 
-            _sleepTimeoutTimeSeconds = Convert.ToInt32(_sleepTimeout);
+            timeoutSeconds = Convert.ToInt32(_sleepTimeout);
 
-            if (_sleepTimeoutTimeSeconds > 0)
+            if (timeoutSeconds > 0)
             {
-                _sleepTimeoutTimeSeconds--;
-                _sleepTimeout = _sleepTimeoutTimeSeconds.ToString();
-                _sleepTimeoutTimeMinutes = _sleepTimeoutTimeSeconds / 60;
-                _sleepTimeoutTimeSeconds -= (60 * _sleepTimeoutTimeMinutes);
+                timeoutSeconds--;
+                _sleepTimeout = timeoutSeconds.ToString();
+                timeoutMinutes = timeoutSeconds / 60;
+                timeoutSeconds -= (60 * timeoutMinutes);
 
-                SleepTimeoutHour = _sleepTimeoutTimeMinutes.ToString("D2");
-                SleepTimeoutMinute = _sleepTimeoutTimeSeconds.ToString("D2");
+                SleepTimeoutHour = timeoutMinutes.ToString("D2");
+                SleepTimeoutMinute = timeoutSeconds.ToString("D2");
             }
 
         }
@@ -272,17 +272,17 @@ namespace JSD100MALib.Model
         /// </summary>
         public void SetSleepTimeout()
         {
-            int _sleepTimeoutTimeSeconds;
-            int _sleepTimeoutTimeMinutes;
+            int timeoutSeconds;
+            int timeoutMinutes;
             const string cszCommand = "jsd100.sys.sleep_timeout";
 
             if (_auditorium.Connection.Connected)
             {
-                _sleepTimeoutTimeSeconds = Convert.ToInt32(_sleepTimeout);
-                if (_sleepTimeoutTimeSeconds < 60)
+                timeoutSeconds = Convert.ToInt32(_sleepTimeout);
+                if (timeoutSeconds < 60)
                 {
-                    _sleepTimeoutTimeSeconds = 60;
-                    _sleepTimeout = _sleepTimeoutTimeSeconds.ToString();
+                    timeoutSeconds = 60;
+                    _sleepTimeout = timeoutSeconds.ToString();
                 }
 
                 string cszCmd = cszCommand + "\t" + _sleepTimeout;
@@ -299,12 +299,12 @@ namespace JSD100MALib.Model
                         // SleepTimeoutHour recomputes SleepTimeout using the old minute. For
                         // example, going from "00"/"59" to "01"/"00" briefly gives "119" before
                         // the minute setter settles it at "60".
-                        _sleepTimeoutTimeSeconds = Convert.ToInt32(_sleepTimeout);
-                        _sleepTimeoutTimeMinutes = _sleepTimeoutTimeSeconds / 60;
-                        _sleepTimeoutTimeSeconds -= (60 * _sleepTimeoutTimeMinutes);
+                        timeoutSeconds = Convert.ToInt32(_sleepTimeout);
+                        timeoutMinutes = timeoutSeconds / 60;
+                        timeoutSeconds -= (60 * timeoutMinutes);
 
-                        SleepTimeoutHour = _sleepTimeoutTimeMinutes.ToString("D2");
-                        SleepTimeoutMinute = _sleepTimeoutTimeSeconds.ToString("D2");
+                        SleepTimeoutHour = timeoutMinutes.ToString("D2");
+                        SleepTimeoutMinute = timeoutSeconds.ToString("D2");
 
                         SetSleepTime();
                     }
@@ -321,8 +321,8 @@ namespace JSD100MALib.Model
         /// </summary>
         public void SetMaxSleepTimeout()
         {
-            int _sleepTimeoutTimeSeconds;
-            int _sleepTimeoutTimeMinutes;
+            int timeoutSeconds;
+            int timeoutMinutes;
             const string cszCommand = "jsd100.sys.sleep_timeout";
 
             _sleepTimeout = cszMaxTimeoutMinutes;
@@ -338,12 +338,12 @@ namespace JSD100MALib.Model
                 }
                 else
                 {
-                    _sleepTimeoutTimeSeconds = Convert.ToInt32(_sleepTimeout);
-                    _sleepTimeoutTimeMinutes = _sleepTimeoutTimeSeconds / 60;
-                    _sleepTimeoutTimeSeconds -= (60 * _sleepTimeoutTimeMinutes);
+                    timeoutSeconds = Convert.ToInt32(_sleepTimeout);
+                    timeoutMinutes = timeoutSeconds / 60;
+                    timeoutSeconds -= (60 * timeoutMinutes);
 
-                    SleepTimeoutHour = _sleepTimeoutTimeMinutes.ToString("D2");
-                    SleepTimeoutMinute = _sleepTimeoutTimeSeconds.ToString("D2");
+                    SleepTimeoutHour = timeoutMinutes.ToString("D2");
+                    SleepTimeoutMinute = timeoutSeconds.ToString("D2");
 
                     SetSleepTime();
                 }
@@ -488,9 +488,9 @@ namespace JSD100MALib.Model
                 {
                     _sleepTimeoutHour = value;
                     int mins = Convert.ToInt32(_sleepTimeoutHour);
-                    int mins2 = Convert.ToInt32(_sleepTimeoutMinute);
-                    mins2 += (mins * 60);
-                    SleepTimeout = mins2.ToString();
+                    int totalSeconds = Convert.ToInt32(_sleepTimeoutMinute);
+                    totalSeconds += (mins * 60);
+                    SleepTimeout = totalSeconds.ToString();
                     RaisePropertyChanged("SleepTimeoutHour");
                 }
             }
@@ -509,9 +509,9 @@ namespace JSD100MALib.Model
                 {
                     _sleepTimeoutMinute = value;
                     int mins = Convert.ToInt32(_sleepTimeoutHour);
-                    int mins2 = Convert.ToInt32(_sleepTimeoutMinute);
-                    mins2 += (mins * 60);
-                    SleepTimeout = mins2.ToString();
+                    int totalSeconds = Convert.ToInt32(_sleepTimeoutMinute);
+                    totalSeconds += (mins * 60);
+                    SleepTimeout = totalSeconds.ToString();
                     RaisePropertyChanged("SleepTimeoutHour");
                     RaisePropertyChanged("SleepTimeoutMinute");
                 }
