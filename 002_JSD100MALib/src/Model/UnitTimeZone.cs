@@ -34,17 +34,17 @@ namespace JSD100MALib.Model
 		}
 		private void GetTimeZoneHere()
 		{
-			System.TimeZone jtzh = System.TimeZone.CurrentTimeZone;
-			System.DateTime jdth = System.DateTime.Now;
-			jtzh.ToUniversalTime(jdth);
-			System.TimeSpan jtsdt = jtzh.GetUtcOffset(jdth);
-			_TimeZoneHours = jtsdt.Hours.ToString();
+			System.TimeZone localZone = System.TimeZone.CurrentTimeZone;
+			System.DateTime now = System.DateTime.Now;
+			localZone.ToUniversalTime(now);
+			System.TimeSpan utcOffset = localZone.GetUtcOffset(now);
+			_TimeZoneHours = utcOffset.Hours.ToString();
 			// Minutes are made absolute when the hours are non-zero, as the hours carry the sign;
 			// an offset like -00:30 keeps the minus on the minutes.
-			_TimeZoneMinutes = (jtsdt.Hours != 0 ? Math.Abs(jtsdt.Minutes) : jtsdt.Minutes).ToString("D2");
-			_TimeZoneNameStd = ShortTimeZoneFormat(jtzh.StandardName);
-			_TimeZoneNameDst = ShortTimeZoneFormat(jtzh.DaylightName);
-			if (jtzh.IsDaylightSavingTime(jdth))
+			_TimeZoneMinutes = (utcOffset.Hours != 0 ? Math.Abs(utcOffset.Minutes) : utcOffset.Minutes).ToString("D2");
+			_TimeZoneNameStd = ShortTimeZoneFormat(localZone.StandardName);
+			_TimeZoneNameDst = ShortTimeZoneFormat(localZone.DaylightName);
+			if (localZone.IsDaylightSavingTime(now))
 			{
 				_daylightSavingsObserved = true;
 				_daylightSavingsObservedString = "1";
@@ -62,13 +62,13 @@ namespace JSD100MALib.Model
 			// Builds an abbreviation from the first letter of each word, skipping words that start
 			// with '('; e.g. "Central European Standard Time" gives "CEST". Empty words, from
 			// doubled spaces or an empty name, are skipped.
-			string[] wordsStd = timeZoneName.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] words = timeZoneName.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			string stripped = string.Empty;
-			foreach (string words in wordsStd)
+			foreach (string word in words)
 			{
-				if (words[0] != '(')
+				if (word[0] != '(')
 				{
-					stripped += words[0];
+					stripped += word[0];
 				}
 			}
 			return stripped;
