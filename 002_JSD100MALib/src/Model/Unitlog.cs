@@ -76,7 +76,7 @@ namespace JSD100MALib.Model
 		public void DownLoadAll()
 		{
 			ClearUnitLog();
-			UnitLogRecord dummyRec = new UnitLogRecord();
+			UnitLogRecord dummyRec;
 			this._dlStart = this._dlNumRec = this.GetCurrentRecordNumber();
 			this._dlEnd = this._dlStart + 1;
 			if ( this._dlEnd >= _dlLogSize )
@@ -295,7 +295,7 @@ namespace JSD100MALib.Model
 
 				// Progress is pushed to the UI only when the truncated percentage is a multiple of
 				// 5, which cuts down cross-thread calls.
-				if ((uint)dProgress % UnitLog._progUpdateRate == 00)
+				if ((uint)dProgress % UnitLog._progUpdateRate == 0)
 				{
 					JSDDataSource.Instance.SyncContext.Send(
 						delegate
@@ -365,9 +365,8 @@ namespace JSD100MALib.Model
 			UnitLogRecord recordSrc = new UnitLogRecord();
 			recordSrc.RecordNum = -1;	
 
-			string cr = nRec.ToString();
 			JSDCommand				cmd;
-			string					cmdString = "jsd100.sys.log_read\t"+cr;
+			string					cmdString = "jsd100.sys.log_read\t"+nRec.ToString();
 
 			cmd = new JSDCommand(_auditorium.Connection, cmdString);
 			cmd.ShouldRetryRead = true;
@@ -447,8 +446,7 @@ namespace JSD100MALib.Model
 					dateTz = ConvertToDateTime(_unitLogRecords[i].Time + _unitTimeZoneOffset);
 					dateLocal = date.ToLocalTime();
 
-					String sLogRecord = new string(' ', 256);
-					sLogRecord = _unitLogRecords[i].RecordNum.ToString("D5") + ": "
+					String sLogRecord = _unitLogRecords[i].RecordNum.ToString("D5") + ": "
 						+ date.Month + "/" + date.Day + "/" + date.Year + " " + date.TimeOfDay + " - "
 						+ dateTz.Month + "/" + dateTz.Day + "/" + dateTz.Year + " " + dateTz.TimeOfDay + " - "
 						+ dateLocal.Month + "/" + dateLocal.Day + "/" + dateLocal.Year + " " + dateLocal.TimeOfDay + " : "
