@@ -49,27 +49,27 @@ namespace JSD100MALib.Model {
         ///     to the device.  If a device is not connected, this function will return
         ///     immediately.
         /// </summary>
-        /// <param name="str">The raw device command string</param>
+        /// <param name="command">The raw device command string</param>
         /// <param name="resp">The raw device response in string format</param>
-        public void SendCommand(string str, ref string resp) {
+        public void SendCommand(string command, ref string resp) {
             if (_auditorium.Connection.Connected) {
                 // The read timeout is raised to 10 s for raw console commands and restored
                 // afterwards. If dispatch throws, the restore is skipped.
                 _auditorium.Connection.SetReadTimeout(10000);
-                JSDCommand cmd = new JSDCommand(_auditorium.Connection, str);
+                JSDCommand cmd = new JSDCommand(_auditorium.Connection, command);
                 cmd.ShouldRetryRead = true;
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
                 if (!cmd.WaitForResponse()) {
                     // Any failed wait is reported as a syntax error, whatever the cause.
                     resp = "Syntax Error\r\n";
                 } else {
-                    string ret = "";
-                    foreach (var str2 in cmd.Result) {
-                        ret += str2 + '\t';
+                    string joined = "";
+                    foreach (var field in cmd.Result) {
+                        joined += field + '\t';
                     }
                     // The result fields are joined with tabs. The trailing tab and CR are removed,
                     // then a single CRLF is added.
-                    resp = ret.TrimEnd('\r', '\t');
+                    resp = joined.TrimEnd('\r', '\t');
                     resp += "\r\n";
                 }
                 _auditorium.Connection.RestoreReadTimeout();
