@@ -228,8 +228,8 @@ namespace JSD100MALib.Model
                 {
                     // Keeps only the text after the last backslash. With no backslash, LastIndexOf
                     // gives -1 and the whole name is kept.
-                    int i = _hexFileName.LastIndexOf("\\");
-                    string filename = _hexFileName.Substring(i + 1);
+                    int lastSeparator = _hexFileName.LastIndexOf("\\");
+                    string filename = _hexFileName.Substring(lastSeparator + 1);
                     Dictionary<string, object> postParameters = new Dictionary<string, object>();
                     postParameters.Add(classid, new FormUpload.FileParameter(_fdata, filename, "application/octet-stream"));
                     FormUpload.MultipartFormDataPost(uri, authorization, "JSD-100 GUI", postParameters);
@@ -287,7 +287,7 @@ namespace JSD100MALib.Model
         private void doLoadFirmware()
         {
             string szCmd;
-            bool status, bStatus;
+            bool parsed, accepted;
             double dProgress;
 
             dProgress = 0.0;
@@ -304,12 +304,12 @@ namespace JSD100MALib.Model
                   LogDownloadMessage(JSD100MALib.Properties.Resources.DownloadMsg_DownloadingFile + " - " + _hexFileName);
               }, null);
 
-            double prateCnt = GetProgressRate();
+            double progressPerLine = GetProgressRate();
             // The bootload command expects an empty reply or no reply at all.
             szCmd = "jsd100.sys.bootload\t" + _szDevice;
 
-            bStatus = SendDownloadCmd(szCmd, string.Empty);
-            if (!bStatus)
+            accepted = SendDownloadCmd(szCmd, string.Empty);
+            if (!accepted)
             {
                 JSDDataSource.Instance.SyncContext.Post(
                         o =>
@@ -329,8 +329,8 @@ namespace JSD100MALib.Model
                 _rdIndx = 0;
                 while (_rdIndx < _datalen)
                 {
-                    status = ParseHexFileData();
-                    if (!status)
+                    parsed = ParseHexFileData();
+                    if (!parsed)
                     {
                         JSDDataSource.Instance.SyncContext.Post(
                         o =>
@@ -345,8 +345,8 @@ namespace JSD100MALib.Model
 
                     szCmd = "jsd100.sys.bldata\t" + _szCmdData;
                     // Each record must be answered with "0".
-                    bStatus = SendDownloadCmd(szCmd, "0");
-                    if (!bStatus)
+                    accepted = SendDownloadCmd(szCmd, "0");
+                    if (!accepted)
                     {
                         // A failed reply to the final record is not an error: the connection is
                         // dropped and completion is still reported.
@@ -375,7 +375,7 @@ namespace JSD100MALib.Model
                     // Progress is only pushed when its truncated value is a multiple of 5. With
                     // 1000 lines (0.1 per line), every line while the value is between 5.0 and 5.9
                     // sends an update.
-                    dProgress += prateCnt;
+                    dProgress += progressPerLine;
                     if (((uint)dProgress % _progUpdateRate) == 0)
                     {
                         JSDDataSource.Instance.SyncContext.Send(
