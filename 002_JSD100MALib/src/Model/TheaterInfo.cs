@@ -45,16 +45,16 @@ namespace JSD100MALib.Model
         /// </summary>
         public string ReportTheaterInfoConfiguration()
         {
-            string str = "# Threater Information\r\n";
-            str += string.Format("jsd100.sys.theater_name\t{0}\r\n", _theaterName);
-            str += string.Format("jsd100.sys.theater_number\t{0}\r\n", _theaterNumber);
+            string report = "# Threater Information\r\n";
+            report += string.Format("jsd100.sys.theater_name\t{0}\r\n", _theaterName);
+            report += string.Format("jsd100.sys.theater_number\t{0}\r\n", _theaterNumber);
             // The unit key for ScreenNumber is auditorium, not a screen key.
-            str += string.Format("jsd100.sys.auditorium\t{0}\r\n", _screenNumber);
-            str += string.Format("jsd100.sys.dcs\t{0}\r\n", _digitalServer);
-            str += string.Format("jsd100.sys.projector\t{0}\r\n", _projectorModel);
-            str += string.Format("jsd100.sys.automation\t{0}\r\n", _automationSystem);
-            str += string.Format("jsd100.sys.comments\t{0}\r\n", _comments);
-            return (str);
+            report += string.Format("jsd100.sys.auditorium\t{0}\r\n", _screenNumber);
+            report += string.Format("jsd100.sys.dcs\t{0}\r\n", _digitalServer);
+            report += string.Format("jsd100.sys.projector\t{0}\r\n", _projectorModel);
+            report += string.Format("jsd100.sys.automation\t{0}\r\n", _automationSystem);
+            report += string.Format("jsd100.sys.comments\t{0}\r\n", _comments);
+            return (report);
         }
         /// <summary>
         /// With send true, each field is written as key, tab, value. With send false, only the bare
