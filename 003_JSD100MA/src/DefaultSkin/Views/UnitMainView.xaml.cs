@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using JSD100MA.DefaultSkin.Adoners;
+using JSD100MA.DefaultSkin.Adorners;
 
 namespace JSD100MA.DefaultSkin.Views
 {

@@ -13,7 +13,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 
 
-namespace JSD100MA.DefaultSkin.Adoners
+namespace JSD100MA.DefaultSkin.Adorners
 {
     /// <summary>
     /// Расширяем функционал визуального интерфейса при закрытии аудитории

@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 
 
-namespace JSD100MA.DefaultSkin.Adoners
+namespace JSD100MA.DefaultSkin.Adorners
 {
     /// <summary>
     /// Shows the auditorium's transient status message (StatusMessage with StatusIcon) over the
