@@ -76,8 +76,8 @@ namespace JSD100MA.DefaultSkin.Adorners
             _image = new Image();
             if (_image != null)// Создаем новый элемент Image
             {
-                _image.Width = 36; //Ширина иконки
-                _image.Height = 36; //Высота иконки
+                _image.Width = ImageWidth; //Ширина иконки
+                _image.Height = ImageHeight; //Высота иконки
                 _image.HorizontalAlignment = HorizontalAlignment.Center;
                 _image.VerticalAlignment = VerticalAlignment.Center;
                 _image.Margin = new Thickness(200.0, 500.0, 0.0, 0.0);
