@@ -167,33 +167,33 @@ namespace JSD100MA.DefaultSkin.Adorners
         private void AuditoriumAdorner_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             #region Создание привязок
-            var _visibilityBinding = new Binding("DisplayAuditoriumMessage");// Флаг необходимости отображения адорнера
-            var _messageBinding = new Binding("AuditoriumMessage");// Информационное сообщение
-            var _imageSourceBinding = new Binding("StatusIcon");// Путь к иконке
-            var _buttonVisibilityBinding = new Binding("DisplayButton");// Флаг необходимости отображения кнопки
-            var _buttonTextBinding = new Binding("DisplayButtonText");// Текст кнопки
+            var visibilityBinding = new Binding("DisplayAuditoriumMessage");// Флаг необходимости отображения адорнера
+            var messageBinding = new Binding("AuditoriumMessage");// Информационное сообщение
+            var imageSourceBinding = new Binding("StatusIcon");// Путь к иконке
+            var buttonVisibilityBinding = new Binding("DisplayButton");// Флаг необходимости отображения кнопки
+            var buttonTextBinding = new Binding("DisplayButtonText");// Текст кнопки
 
-            _visibilityBinding.Mode = BindingMode.OneWay;
-            _messageBinding.Mode = BindingMode.OneWay;
-            _imageSourceBinding.Mode = BindingMode.OneWay;
-            _buttonVisibilityBinding.Mode = BindingMode.OneWay;
-            _buttonTextBinding.Mode = BindingMode.OneWay;
+            visibilityBinding.Mode = BindingMode.OneWay;
+            messageBinding.Mode = BindingMode.OneWay;
+            imageSourceBinding.Mode = BindingMode.OneWay;
+            buttonVisibilityBinding.Mode = BindingMode.OneWay;
+            buttonTextBinding.Mode = BindingMode.OneWay;
 
             // All five bindings read from the same object, the new data context; when it becomes
             // null, the bindings have no source and fall back to default values.
-            _visibilityBinding.Source = _messageBinding.Source = _imageSourceBinding.Source = _buttonVisibilityBinding.Source = _buttonTextBinding.Source = e.NewValue;
+            visibilityBinding.Source = messageBinding.Source = imageSourceBinding.Source = buttonVisibilityBinding.Source = buttonTextBinding.Source = e.NewValue;
             // A false flag collapses the whole adorner, so it appears only when the data asks for
             // it.
-            _visibilityBinding.Converter = new BooleanToVisibilityConverter();
-            _buttonVisibilityBinding.Converter = new BooleanToVisibilityConverter();
+            visibilityBinding.Converter = new BooleanToVisibilityConverter();
+            buttonVisibilityBinding.Converter = new BooleanToVisibilityConverter();
             #endregion
 
             #region Установка привязок
-            SetBinding(VisibilityProperty, _visibilityBinding);
-            _message.SetBinding(TextBlock.TextProperty, _messageBinding);
-            _image.SetBinding(Image.SourceProperty, _imageSourceBinding);
-            _button.SetBinding(VisibilityProperty, _buttonVisibilityBinding);
-            _button.SetBinding(ContentControl.ContentProperty, _buttonTextBinding);
+            SetBinding(VisibilityProperty, visibilityBinding);
+            _message.SetBinding(TextBlock.TextProperty, messageBinding);
+            _image.SetBinding(Image.SourceProperty, imageSourceBinding);
+            _button.SetBinding(VisibilityProperty, buttonVisibilityBinding);
+            _button.SetBinding(ContentControl.ContentProperty, buttonTextBinding);
             // The command is reassigned on every context change; the button's bound content
             // supplies its text.
             _button.Command = Commands.AdonerCommand;
