@@ -69,7 +69,6 @@ namespace JSD100MA.DefaultSkin.Controls
         /// </summary>
         private void InputText_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            TextBox tb = Keyboard.FocusedElement as TextBox;
             if (e.Key == Key.Up || e.Key == Key.Down)
             {
                 if (e.Key == Key.Up)

@@ -64,7 +64,6 @@ namespace JSD100MA.DefaultSkin.Controls
 
         private void InputText_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var focusedControl = Keyboard.FocusedElement;
             if (e.Key == Key.Up || e.Key == Key.Down)
             {
                 if (e.Key == Key.Up)

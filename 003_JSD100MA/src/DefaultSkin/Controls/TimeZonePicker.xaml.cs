@@ -203,7 +203,6 @@ namespace JSD100MA.DefaultSkin.Controls
         {
             TimeZone currentTimeZone = TimeZone.CurrentTimeZone;
             DateTime localtime = DateTime.Now;
-            DateTime utctime = currentTimeZone.ToUniversalTime(localtime);
             _currentUtcOffset = currentTimeZone.GetUtcOffset(localtime);
         }
 
