@@ -97,22 +97,22 @@ namespace JSD100MA.DefaultSkin.Controls
                 // Values above the maximum are clamped to it, for example "55" becomes "40". Only
                 // values below zero are replaced by the minimum. Pasted digits too many for an int
                 // give the maximum, other pasted text that is not a number the minimum.
-                Int32 num;
-                if (!Int32.TryParse(this.InputText.Text, out num))
+                Int32 value;
+                if (!Int32.TryParse(this.InputText.Text, out value))
                 {
-                    num = NumericCharChecker(this.InputText.Text) ? _maxValue : _minValue;
+                    value = NumericCharChecker(this.InputText.Text) ? _maxValue : _minValue;
                 }
-                if (num > _maxValue)
+                if (value > _maxValue)
                 {
-                    num = _maxValue;
+                    value = _maxValue;
                 }
-                if (num < 0)
+                if (value < 0)
                 {
-                    num = _minValue;
+                    value = _minValue;
                 }
                 // Writing the text back re-enters this handler once, and that pass finds a value
                 // already in range.
-                this.InputText.Text = num.ToString();
+                this.InputText.Text = value.ToString();
             }
             #endregion
         }
@@ -125,13 +125,13 @@ namespace JSD100MA.DefaultSkin.Controls
         {
             //Have to force the update because no notifications sent
             //if entered text valid
-            Int32 num = Convert.ToInt32(this.InputText.Text);
-            num += incBy;
-            if (num > _maxValue)
+            Int32 value = Convert.ToInt32(this.InputText.Text);
+            value += incBy;
+            if (value > _maxValue)
             {
-                num = _maxValue;
+                value = _maxValue;
             }
-            this.InputText.Text = num.ToString();
+            this.InputText.Text = value.ToString();
         }
 
         /// <summary>
@@ -141,13 +141,13 @@ namespace JSD100MA.DefaultSkin.Controls
         {
             //Have to force the update because no notifications sent
             //if entered text valid
-            Int32 num = Convert.ToInt32(this.InputText.Text);
-            num -= decBy;
-            if (num < _minValue)
+            Int32 value = Convert.ToInt32(this.InputText.Text);
+            value -= decBy;
+            if (value < _minValue)
             {
-                num = this.MinValue;
+                value = this.MinValue;
             }
-            this.InputText.Text = num.ToString();
+            this.InputText.Text = value.ToString();
         }
 
         public int MaxValue
