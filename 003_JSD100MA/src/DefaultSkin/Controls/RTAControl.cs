@@ -554,7 +554,7 @@ namespace JSD100MA.DefaultSkin.Controls
 
         public static readonly DependencyProperty DataOffsetProperty =
             DependencyProperty.Register("DataOffset", typeof(double), typeof(RTAControl),
-            new PropertyMetadata((double)0.0));
+            new PropertyMetadata(0.0));
 
         #endregion
 
@@ -568,7 +568,7 @@ namespace JSD100MA.DefaultSkin.Controls
 
         public static readonly DependencyProperty CurveOffsetProperty =
             DependencyProperty.Register("CurveOffset", typeof(double), typeof(RTAControl),
-            new PropertyMetadata((double)0.0));
+            new PropertyMetadata(0.0));
 
         #endregion
 
@@ -582,7 +582,7 @@ namespace JSD100MA.DefaultSkin.Controls
 
         public static readonly DependencyProperty RTASourceProperty =
             DependencyProperty.Register("RTASource", typeof(string), typeof(RTAControl),
-            new PropertyMetadata((string)"cal"));
+            new PropertyMetadata("cal"));
 
         #endregion
 
