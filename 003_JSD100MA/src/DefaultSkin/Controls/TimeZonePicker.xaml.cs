@@ -118,7 +118,7 @@ namespace JSD100MA.DefaultSkin.Controls
         /// Steps whichever box last took focus; the hour box is the default until the minute box is
         /// focused.
         /// </summary>
-        private void TimeZoneIncreament_Click(object sender, RoutedEventArgs e)
+        private void TimeZoneIncrement_Click(object sender, RoutedEventArgs e)
         {
             if (_minuteSelected)
             {
