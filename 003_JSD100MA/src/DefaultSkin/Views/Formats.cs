@@ -46,22 +46,22 @@ namespace JSD100MA.DefaultSkin.Views {
         
         private void Filter_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e) {
             System.Windows.Controls.TextBox textBox = ((System.Windows.Controls.TextBox)(sender));
-            int temp = textBox.SelectionStart;
+            int caretIndex = textBox.SelectionStart;
             textBox.Text = System.Text.RegularExpressions.Regex.Replace(textBox.Text, "[\t|/]", "");
-            textBox.SelectionStart = temp;
+            textBox.SelectionStart = caretIndex;
             System.Windows.Data.BindingExpression binding = textBox.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty);
             binding.UpdateSource();
         }
         
         private void EQSetInputName_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e) {
             System.Windows.Controls.TextBox textBox = ((System.Windows.Controls.TextBox)(sender));
-            int temp = textBox.SelectionStart;
+            int caretIndex = textBox.SelectionStart;
             textBox.Text = System.Text.RegularExpressions.Regex.Replace(textBox.Text, "[^0-9a-zA-Z., ]", "");
-            textBox.SelectionStart = temp;
+            textBox.SelectionStart = caretIndex;
             this.eqsetselection.Items.Refresh();
         }
         
-        private void BI84InstalledCheckBox_Changed(object sender, System.Windows.RoutedEventArgs e) {
+        private void DI84InstalledCheckBox_Changed(object sender, System.Windows.RoutedEventArgs e) {
             this.audioDecode.Items.Refresh();
         }
         
@@ -151,13 +151,13 @@ namespace JSD100MA.DefaultSkin.Views {
             case 15:
 
                 #line 263 "..\..\..\..\Generated\JSD100MA\Fentetia\DefaultSkin\Views\Formats.xaml"
-                ((System.Windows.Controls.CheckBox)(target)).Checked += new System.Windows.RoutedEventHandler(this.BI84InstalledCheckBox_Changed);
+                ((System.Windows.Controls.CheckBox)(target)).Checked += new System.Windows.RoutedEventHandler(this.DI84InstalledCheckBox_Changed);
 
                 #line default
                 #line hidden
 
                 #line 264 "..\..\..\..\Generated\JSD100MA\Fentetia\DefaultSkin\Views\Formats.xaml"
-                ((System.Windows.Controls.CheckBox)(target)).Unchecked += new System.Windows.RoutedEventHandler(this.BI84InstalledCheckBox_Changed);
+                ((System.Windows.Controls.CheckBox)(target)).Unchecked += new System.Windows.RoutedEventHandler(this.DI84InstalledCheckBox_Changed);
                 
                 #line default
                 #line hidden
