@@ -15,14 +15,14 @@ namespace JSD100MA.DefaultSkin.Views {
     public partial class AdvancedUnitSettings : UserControl {
 
         /// <summary> Dependency property for the sleep timer disable check box </summary>
-        public static readonly DependencyProperty DisableSleepTimeoutChkBoxProperty =
+        public static readonly DependencyProperty SleepTimerDisableProperty =
             DependencyProperty.Register("SleepTimerDisable",    // value
                                         typeof(Boolean?),       // type
                                         typeof(AdvancedUnitSettings),       // class
                                         null);
 
         /// <summary> Dependency property for the sleep timeout hour box </summary>
-        public static readonly DependencyProperty TimeoutHourBoxProperty =
+        public static readonly DependencyProperty SleepTimeoutHourProperty =
             DependencyProperty.Register("SleepTimeoutHour", // value
                                         typeof(String),     // type
                                         typeof(AdvancedUnitSettings),       // class
@@ -30,7 +30,7 @@ namespace JSD100MA.DefaultSkin.Views {
                                         );
 
         /// <summary> Dependency property for the sleep timeout minute box </summary>
-        public static readonly DependencyProperty TimeoutMinuteBoxProperty =
+        public static readonly DependencyProperty SleepTimeoutMinuteProperty =
             DependencyProperty.Register("SleepTimeoutMinute",    // value
                                         typeof(String),     // type
                                         typeof(AdvancedUnitSettings),       // class
@@ -38,7 +38,7 @@ namespace JSD100MA.DefaultSkin.Views {
                                         );
 
         /// <summary> Dependency property for the AES1 Status Collection </summary>
-        public static readonly DependencyProperty AES1StatusColPropertry =
+        public static readonly DependencyProperty AES1StatusColProperty =
             DependencyProperty.Register("AES1StatusCol",    // value
                                         typeof(ObservableCollection<AesStatus>),     // type
                                         typeof(AdvancedUnitSettings),       // class
@@ -46,7 +46,7 @@ namespace JSD100MA.DefaultSkin.Views {
                                         new ObservableCollection<AesStatus>()));
 
         /// <summary> Dependency property for the AES2 Status Collection </summary>
-        public static readonly DependencyProperty AES2StatusColPropertry =
+        public static readonly DependencyProperty AES2StatusColProperty =
             DependencyProperty.Register("AES2StatusCol",    // value
                                         typeof(ObservableCollection<AesStatus>),     // type
                                         typeof(AdvancedUnitSettings),       // class
@@ -54,7 +54,7 @@ namespace JSD100MA.DefaultSkin.Views {
                                         new ObservableCollection<AesStatus>()));
 
         /// <summary> Dependency property for the AES3 Status Collection </summary>
-        public static readonly DependencyProperty AES3StatusColPropertry =
+        public static readonly DependencyProperty AES3StatusColProperty =
             DependencyProperty.Register("AES3StatusCol",    // value
                                         typeof(ObservableCollection<AesStatus>),     // type
                                         typeof(AdvancedUnitSettings),       // class
@@ -62,7 +62,7 @@ namespace JSD100MA.DefaultSkin.Views {
                                         new ObservableCollection<AesStatus>()));
 
         /// <summary> Dependency property for the AES4 Status Collection </summary>
-        public static readonly DependencyProperty AES4StatusColPropertry =
+        public static readonly DependencyProperty AES4StatusColProperty =
             DependencyProperty.Register("AES4StatusCol",    // value
                                         typeof(ObservableCollection<AesStatus>),     // type
                                         typeof(AdvancedUnitSettings),       // class
@@ -71,7 +71,7 @@ namespace JSD100MA.DefaultSkin.Views {
 
 
 		/// <summary> Dependency property for the AES5 Status Collection </summary>
-		public static readonly DependencyProperty AES5StatusColPropertry =
+		public static readonly DependencyProperty AES5StatusColProperty =
 			DependencyProperty.Register("AES5StatusCol",    // value
 										typeof(ObservableCollection<AesStatus>),     // type
 										typeof(AdvancedUnitSettings),       // class
@@ -79,7 +79,7 @@ namespace JSD100MA.DefaultSkin.Views {
 										new ObservableCollection<AesStatus>()));
 
 		/// <summary> Dependency property for the AES6 Status Collection </summary>
-		public static readonly DependencyProperty AES6StatusColPropertry =
+		public static readonly DependencyProperty AES6StatusColProperty =
 			DependencyProperty.Register("AES6StatusCol",    // value
 										typeof(ObservableCollection<AesStatus>),     // type
 										typeof(AdvancedUnitSettings),       // class
@@ -87,7 +87,7 @@ namespace JSD100MA.DefaultSkin.Views {
 										new ObservableCollection<AesStatus>()));
 
 		/// <summary> Dependency property for the AES7 Status Collection </summary>
-		public static readonly DependencyProperty AES7StatusColPropertry =
+		public static readonly DependencyProperty AES7StatusColProperty =
 			DependencyProperty.Register("AES7StatusCol",    // value
 										typeof(ObservableCollection<AesStatus>),     // type
 										typeof(AdvancedUnitSettings),       // class
@@ -95,7 +95,7 @@ namespace JSD100MA.DefaultSkin.Views {
 										new ObservableCollection<AesStatus>()));
 
 		/// <summary> Dependency property for the AES8 Status Collection </summary>
-		public static readonly DependencyProperty AES8StatusColPropertry =
+		public static readonly DependencyProperty AES8StatusColProperty =
 			DependencyProperty.Register("AES8StatusCol",    // value
 										typeof(ObservableCollection<AesStatus>),     // type
 										typeof(AdvancedUnitSettings),       // class
@@ -117,8 +117,8 @@ namespace JSD100MA.DefaultSkin.Views {
         public Boolean? SleepTimerDisable {
             // Nullable so that a three-state check box can bind to it. The registered default is
             // null.
-            get { return (Boolean?)GetValue(DisableSleepTimeoutChkBoxProperty); }
-            set { SetValue(DisableSleepTimeoutChkBoxProperty, value); }
+            get { return (Boolean?)GetValue(SleepTimerDisableProperty); }
+            set { SetValue(SleepTimerDisableProperty, value); }
         }
         /// <summary>
         /// SleepTimeoutHour Property
@@ -126,18 +126,17 @@ namespace JSD100MA.DefaultSkin.Views {
         public String SleepTimeoutHour {
             // Held as text with a default of "00". No range or digit check is made on the value
             // here.
-            get { return (String)GetValue(TimeoutHourBoxProperty); }
-            set { SetValue(TimeoutHourBoxProperty, value); }
+            get { return (String)GetValue(SleepTimeoutHourProperty); }
+            set { SetValue(SleepTimeoutHourProperty, value); }
         }
 
         /// <summary>
-        /// SleepTimeout Property
+        /// SleepTimeoutMinute Property
         /// </summary>
-        public String SleepTimeout {
-            // This property is backed by the property registered as "SleepTimeoutMinute", which
-            // has a default of "00".
-            get { return (String)GetValue(TimeoutMinuteBoxProperty); }
-            set { SetValue(TimeoutMinuteBoxProperty, value); }
+        public String SleepTimeoutMinute {
+            // Held as text with a default of "00", like SleepTimeoutHour.
+            get { return (String)GetValue(SleepTimeoutMinuteProperty); }
+            set { SetValue(SleepTimeoutMinuteProperty, value); }
         }
 
         /// <summary>
@@ -147,8 +146,8 @@ namespace JSD100MA.DefaultSkin.Views {
             // The default collection in PropertyMetadata is a single instance shared by every
             // AdvancedUnitSettings. Assign a new collection per control when the controls must not
             // share contents. The same applies to AES2 through AES8.
-            get { return (ObservableCollection<AesStatus>)GetValue(AES1StatusColPropertry); }
-            set { SetValue(AES1StatusColPropertry, value); }
+            get { return (ObservableCollection<AesStatus>)GetValue(AES1StatusColProperty); }
+            set { SetValue(AES1StatusColProperty, value); }
         }
 
         /// <summary>
@@ -156,24 +155,24 @@ namespace JSD100MA.DefaultSkin.Views {
         /// </summary>
         public ObservableCollection<AesStatus> AES2StatusCol {
             // Follows the AES1 pattern. The default collection is shared across instances.
-            get { return (ObservableCollection<AesStatus>)GetValue(AES2StatusColPropertry); }
-            set { SetValue(AES2StatusColPropertry, value); }
+            get { return (ObservableCollection<AesStatus>)GetValue(AES2StatusColProperty); }
+            set { SetValue(AES2StatusColProperty, value); }
         }
 
         /// <summary>
         /// AES3StatusCol Property
         /// </summary>
         public ObservableCollection<AesStatus> AES3StatusCol {
-            get { return (ObservableCollection<AesStatus>)GetValue(AES3StatusColPropertry); }
-            set { SetValue(AES3StatusColPropertry, value); }
+            get { return (ObservableCollection<AesStatus>)GetValue(AES3StatusColProperty); }
+            set { SetValue(AES3StatusColProperty, value); }
         }
 
         /// <summary>
         /// AES4StatusCol Property
         /// </summary>
         public ObservableCollection<AesStatus> AES4StatusCol {
-            get { return (ObservableCollection<AesStatus>)GetValue(AES4StatusColPropertry); }
-            set { SetValue(AES4StatusColPropertry, value); }
+            get { return (ObservableCollection<AesStatus>)GetValue(AES4StatusColProperty); }
+            set { SetValue(AES4StatusColProperty, value); }
         }
 
 		/// <summary>
@@ -182,32 +181,32 @@ namespace JSD100MA.DefaultSkin.Views {
 		public ObservableCollection<AesStatus> AES5StatusCol {
 			// AES5 through AES8 follow the same pattern as AES1 through AES4, each with its own
 			// shared default collection.
-			get { return (ObservableCollection<AesStatus>)GetValue( AES5StatusColPropertry ); }
-			set { SetValue( AES5StatusColPropertry, value ); }
+			get { return (ObservableCollection<AesStatus>)GetValue( AES5StatusColProperty ); }
+			set { SetValue( AES5StatusColProperty, value ); }
 		}
 
 		/// <summary>
 		/// AES6StatusCol Property
 		/// </summary>
 		public ObservableCollection<AesStatus> AES6StatusCol {
-			get { return (ObservableCollection<AesStatus>)GetValue( AES6StatusColPropertry ); }
-			set { SetValue( AES6StatusColPropertry, value ); }
+			get { return (ObservableCollection<AesStatus>)GetValue( AES6StatusColProperty ); }
+			set { SetValue( AES6StatusColProperty, value ); }
 		}
 
 		/// <summary>
 		/// AES7StatusCol Property
 		/// </summary>
 		public ObservableCollection<AesStatus> AES7StatusCol {
-			get { return (ObservableCollection<AesStatus>)GetValue( AES7StatusColPropertry ); }
-			set { SetValue( AES7StatusColPropertry, value ); }
+			get { return (ObservableCollection<AesStatus>)GetValue( AES7StatusColProperty ); }
+			set { SetValue( AES7StatusColProperty, value ); }
 		}
 
 		/// <summary>
 		/// AES8StatusCol Property
 		/// </summary>
 		public ObservableCollection<AesStatus> AES8StatusCol {
-			get { return (ObservableCollection<AesStatus>)GetValue( AES8StatusColPropertry ); }
-			set { SetValue( AES8StatusColPropertry, value ); }
+			get { return (ObservableCollection<AesStatus>)GetValue( AES8StatusColProperty ); }
+			set { SetValue( AES8StatusColProperty, value ); }
 		}
 
         /// <summary>
