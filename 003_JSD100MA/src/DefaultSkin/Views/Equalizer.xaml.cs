@@ -21,10 +21,9 @@ namespace JSD100MA.DefaultSkin.Views
 		}
 
 		/// <summary>
-		/// Registered under the name "SelectedBand", not the field name; bindings must use that
-		/// name.
+		/// Registered under the name "SelectedBand"; bindings must use that name.
 		/// </summary>
-		public static readonly DependencyProperty SelectedBandsProperty = DependencyProperty.Register("SelectedBand", typeof(Int32), typeof(Equalizer));
+		public static readonly DependencyProperty SelectedBandProperty = DependencyProperty.Register("SelectedBand", typeof(Int32), typeof(Equalizer));
 
 		/// <summary> Depth-first search for the first descendant of the given type </summary>
 		/// <param name="element">The element whose descending visual tree is to be traversed</param>

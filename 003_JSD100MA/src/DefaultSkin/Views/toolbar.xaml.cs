@@ -14,10 +14,9 @@ namespace JSD100MA.DefaultSkin.Views
         }
 
         /// <summary>
-        /// Registered as ChnlConfigBtnText, so XAML and bindings must use that name, not the field
-        /// name.
+        /// Registered as ChnlConfigBtnText, so XAML and bindings must use that name.
         /// </summary>
-        public static readonly DependencyProperty BtnConfigTextProperty =
+        public static readonly DependencyProperty ChnlConfigBtnTextProperty =
             DependencyProperty.Register("ChnlConfigBtnText", typeof(string), typeof(Toolbar));
         /// <summary>
         /// Keep these accessors as bare GetValue/SetValue: XAML and bindings set the property
@@ -25,16 +24,16 @@ namespace JSD100MA.DefaultSkin.Views
         /// </summary>
         public string ChnlConfigBtnText
         {
-            get { return (string)GetValue(BtnConfigTextProperty); }
-            set { SetValue(BtnConfigTextProperty, value); }
+            get { return (string)GetValue(ChnlConfigBtnTextProperty); }
+            set { SetValue(ChnlConfigBtnTextProperty, value); }
         }
 
-        public static readonly DependencyProperty BtnHeadroomTextProperty =
+        public static readonly DependencyProperty HeadroomBtnTextProperty =
             DependencyProperty.Register("HeadroomBtnText", typeof(string), typeof(Toolbar));
         public string HeadroomBtnText
         {
-            get { return (string)GetValue(BtnHeadroomTextProperty); }
-            set { SetValue(BtnHeadroomTextProperty, value); }
+            get { return (string)GetValue(HeadroomBtnTextProperty); }
+            set { SetValue(HeadroomBtnTextProperty, value); }
         }
     }
 }
