@@ -79,10 +79,10 @@ namespace JSD100MA.DefaultSkin.Views
 					{
 						// Directional navigation lands on the list item container, so focus is
 						// passed on to the slider inside it.
-						ListBoxItem EQBandSlider = Keyboard.FocusedElement as ListBoxItem;
-						if (EQBandSlider != null)
+						ListBoxItem bandContainer = Keyboard.FocusedElement as ListBoxItem;
+						if (bandContainer != null)
 						{
-							Slider slider = FindFrameworkChild(EQBandSlider, typeof(Slider)) as Slider;
+							Slider slider = FindFrameworkChild(bandContainer, typeof(Slider)) as Slider;
 							if (slider != null)
 							{
 								slider.Focus();
@@ -110,46 +110,46 @@ namespace JSD100MA.DefaultSkin.Views
 		/// </summary>
 		private void GainSliderValueChange(object sender, RoutedPropertyChangedEventArgs<double> e)
 		{
-			double ch = e.NewValue;
-			double un = Math.Truncate(ch);
-			double dec = ch - un;
-			if (dec != 0.5 && dec != -0.5)
+			double gain = e.NewValue;
+			double wholePart = Math.Truncate(gain);
+			double fraction = gain - wholePart;
+			if (fraction != 0.5 && fraction != -0.5)
 			{
-				if (dec > 0)
+				if (fraction > 0)
 				{
-					if (dec < 0.3)
+					if (fraction < 0.3)
 					{
-						dec = 0;
+						fraction = 0;
 					}
-					else if (dec < 0.8)
+					else if (fraction < 0.8)
 					{
-						dec = 0.5;
+						fraction = 0.5;
 					}
 					else
 					{
-						dec = 1;
+						fraction = 1;
 					}
 				}
 				else
 				{
-					if (dec > -0.3)
+					if (fraction > -0.3)
 					{
-						dec = 0;
+						fraction = 0;
 					}
-					else if (dec > -0.8)
+					else if (fraction > -0.8)
 					{
-						dec = -0.5;
+						fraction = -0.5;
 					}
 					else
 					{
-						dec = -1;
+						fraction = -1;
 					}
 
 				}
 			}
 			// Setting Value raises this handler again, but an already snapped value maps to
 			// itself, so the recursion stops there.
-			channelGain.Value = un + dec;
+			channelGain.Value = wholePart + fraction;
 		}
 
 		private void EQ_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
