@@ -26,8 +26,7 @@ namespace JSD100MA.DefaultSkin.Views
             _auditorium = this.DataContext as Auditorium;
             _config = _auditorium.Config;
             _unitControl = _auditorium.UnitControl;
-            List<ListTextItems> lb_items = LoadListBoxData();
-            this.DestEqSet_LB.ItemsSource = lb_items;
+            this.DestEqSet_LB.ItemsSource = LoadListBoxData();
 
             // The list must already be filled before this index is set, or the stored slot cannot
             // be selected.
@@ -45,9 +44,7 @@ namespace JSD100MA.DefaultSkin.Views
             // set names.
             for (int i = 0; i <= 3; i++)
             {
-                String item = _config.FormatsCol[ 0 ].EQSetNames[i];
-                ListTextItems item0 = new ListTextItems( item ) ;
-                collection.Add(item0);
+                collection.Add(new ListTextItems( _config.FormatsCol[ 0 ].EQSetNames[i] ));
             }
             return collection;
         }

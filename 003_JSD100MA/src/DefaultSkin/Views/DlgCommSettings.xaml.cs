@@ -29,7 +29,6 @@ namespace JSD100MA.DefaultSkin.Views
 
         private void DCS_Loaded(object sender, RoutedEventArgs e)
         {
-            JSDDataSource instanceOfDataSource = JSD100MALib.Model.JSDDataSource.Instance;
             _connection = this.DataContext as Connection;
             // This starts an edit on the connection. It is closed by EndEdit in UpdateCommSettings
             // (OK) or by CancelEdit in CancelUpdate (Cancel).

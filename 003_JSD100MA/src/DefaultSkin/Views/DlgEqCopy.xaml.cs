@@ -74,9 +74,9 @@ namespace JSD100MA.DefaultSkin.Views
             // which indexes _eqCopyDestChannels.
             sourceChannelSelectList.SelectedIndex = (int) _channel.ChannelId;
 //          Load in the list box for the eq sets
-            List<ListTextItems> list = LoadListBoxData();
-            sourceEqSetSelectList.ItemsSource = list;
-            destEqSetSelectList.ItemsSource = list;
+            List<ListTextItems> eqSetItems = LoadListBoxData();
+            sourceEqSetSelectList.ItemsSource = eqSetItems;
+            destEqSetSelectList.ItemsSource = eqSetItems;
             // Source and destination start on the same set, which hides the copy button until the
             // user picks a different set or a destination channel.
             nSelDestSet = nSelSourceSet = ((int) _eq.Set);
@@ -91,8 +91,7 @@ namespace JSD100MA.DefaultSkin.Views
             // Always four sets, named from the first format's set names.
             for (int i = 0; i <= 3; i++)
             { 
-                ListTextItems item = new ListTextItems(_config.FormatsCol[0].EQSetNames[i]);
-                allList.Add(item);
+                allList.Add(new ListTextItems(_config.FormatsCol[0].EQSetNames[i]));
             }
             return allList;
         }

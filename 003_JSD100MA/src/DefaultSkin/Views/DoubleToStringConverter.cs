@@ -17,8 +17,7 @@ namespace JSD100MA.DefaultSkin.Views
             double dValue = (double)value;
             // "F2" rounds to two places using the current thread culture, for example 3.456 gives
             // "3.46". The culture argument is not used.
-            String retVal = dValue.ToString("F2");
-            return retVal;
+            return dValue.ToString("F2");
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

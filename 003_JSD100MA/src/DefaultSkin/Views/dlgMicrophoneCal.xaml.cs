@@ -22,7 +22,6 @@ namespace JSD100MA.DefaultSkin.Views
 
 		void DlgMicrophoneCalLoaded(Object sender, RoutedEventArgs e)
 		{
-			var controller = JSDDataSource.Instance;
 			// Holds the unit control only while the DataContext is a UnitControl; otherwise it is
 			// null.
 			_UnitControl = DataContext as UnitControl;
