@@ -42,7 +42,7 @@ namespace JSD100MA.DefaultSkin.Views
             List<ListTextItems> collection = new List<ListTextItems>();
             // Only four preset slots (0 to 3) are offered, all named from the first format's EQ
             // set names.
-            for (int i = 0; i <= 3; i++)
+            for (int i = 0; i <= (int)EQ.EQSetType.EQSet4; i++)
             {
                 collection.Add(new ListTextItems( _config.FormatsCol[ 0 ].EQSetNames[i] ));
             }

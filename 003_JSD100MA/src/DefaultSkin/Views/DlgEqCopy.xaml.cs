@@ -89,7 +89,7 @@ namespace JSD100MA.DefaultSkin.Views
         {
             List<ListTextItems> allList = new List<ListTextItems>();
             // Always four sets, named from the first format's set names.
-            for (int i = 0; i <= 3; i++)
+            for (int i = 0; i <= (int)EQ.EQSetType.EQSet4; i++)
             { 
                 allList.Add(new ListTextItems(_config.FormatsCol[0].EQSetNames[i]));
             }
