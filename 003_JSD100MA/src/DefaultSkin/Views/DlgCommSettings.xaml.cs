@@ -235,8 +235,8 @@ namespace JSD100MA.DefaultSkin.Views
             if (usbDeviceList.SelectedItem == null)
                 return;
 
-            UsbDevice nd = usbDeviceList.SelectedItem as UsbDevice;
-            AdvancedCommDialog acDlg = new AdvancedCommDialog(nd);
+            UsbDevice usbDevice = usbDeviceList.SelectedItem as UsbDevice;
+            AdvancedCommDialog acDlg = new AdvancedCommDialog(usbDevice);
             acDlg.Owner = Application.Current.MainWindow;
             acDlg.ShowDialog();
         }
@@ -245,8 +245,8 @@ namespace JSD100MA.DefaultSkin.Views
         {
             if (usbDeviceList.SelectedItem != null)
             {
-                UsbDevice nd = usbDeviceList.SelectedItem as UsbDevice;
-                JSDDataSource.Instance.UsbDeviceList.Remove(nd);
+                UsbDevice usbDevice = usbDeviceList.SelectedItem as UsbDevice;
+                JSDDataSource.Instance.UsbDeviceList.Remove(usbDevice);
             }
         }
         #endregion

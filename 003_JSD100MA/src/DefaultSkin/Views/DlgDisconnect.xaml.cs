@@ -30,19 +30,19 @@ namespace JSD100MA.DefaultSkin.Views
         /// </summary>
         private void yes_Click(object sender, RoutedEventArgs e)
         {
-            Auditorium aem = this.DataContext as Auditorium;
+            Auditorium auditorium = this.DataContext as Auditorium;
 
             // The SD backup must finish before the settings are saved, so BackupWaitToComplete
             // blocks between the two calls. The second argument of SaveUnitSettings tells whether
             // an SD backup was taken.
             if (SaveToSD_CheckBox.IsChecked == true)
             {
-                aem.Config.BackupToSDCard();
-                aem.Config.BackupWaitToComplete();
-                aem.Config.SaveUnitSettings(true, true);
+                auditorium.Config.BackupToSDCard();
+                auditorium.Config.BackupWaitToComplete();
+                auditorium.Config.SaveUnitSettings(true, true);
             }
             else
-                aem.Config.SaveUnitSettings(true, false);
+                auditorium.Config.SaveUnitSettings(true, false);
 
             Commands.CloseDialog.Execute(null, this);
         }
@@ -53,10 +53,10 @@ namespace JSD100MA.DefaultSkin.Views
         /// </summary>
         private void no_Click(object sender, RoutedEventArgs e)
         {
-            Auditorium aem = this.DataContext as Auditorium;
-            aem.UnitControl.Bypass = false;
-            aem.Connection.PollStatus = false;
-            aem.Connection.Disconnect();
+            Auditorium auditorium = this.DataContext as Auditorium;
+            auditorium.UnitControl.Bypass = false;
+            auditorium.Connection.PollStatus = false;
+            auditorium.Connection.Disconnect();
             Commands.CloseDialog.Execute(null, this);
         }
 

@@ -20,18 +20,18 @@ namespace JSD100MA.DefaultSkin.Views
             }
             
             Format format = values[1] as Format;
-            // anAlog8 is true for the four analog inputs, and false for every other input type.
-            bool anAlog8 = false;
+            // analogInput is true for the four analog inputs, and false for every other input type.
+            bool analogInput = false;
             switch (format.InputType)
             {
                 case JSD100MALib.Model.Format.Formats.FormatAnalog1:
                 case JSD100MALib.Model.Format.Formats.FormatAnalog2:
                 case JSD100MALib.Model.Format.Formats.FormatAnalog3:
                 case JSD100MALib.Model.Format.Formats.FormatAnalog4:
-                    anAlog8 = true;
+                    analogInput = true;
                     break;
                 default:
-                    anAlog8 = false;
+                    analogInput = false;
                     break;
             }
 
@@ -44,7 +44,7 @@ namespace JSD100MA.DefaultSkin.Views
                 // With an analog input this reads "LRC / Analog 8"; every other input reads
                 // "LRC / AES 8".
                 case JSD100MALib.Model.Format.HIVISources.LRC_CH_8:
-                    if (anAlog8)
+                    if (analogInput)
                     {
                         return "LRC / Analog 8";
                     }
@@ -54,7 +54,7 @@ namespace JSD100MA.DefaultSkin.Views
                     return "LRC / AES 16";
 
                 case JSD100MALib.Model.Format.HIVISources.CH_7_8:
-                    if (anAlog8)
+                    if (analogInput)
                     {
                         return "Analog 7/8";
                     }

@@ -31,9 +31,9 @@ namespace JSD100MA.DefaultSkin.Views
 
             // Any other value, including null, gives an empty string; errors whose ErrorContent is
             // null are skipped.
-            var vec = value as ReadOnlyCollection<ValidationError>;
-            if (vec != null)
-                foreach (var error in vec.Where(e => e.ErrorContent != null))
+            var errors = value as ReadOnlyCollection<ValidationError>;
+            if (errors != null)
+                foreach (var error in errors.Where(e => e.ErrorContent != null))
                     sb.AppendLine(error.ErrorContent.ToString());
 
             return sb.ToString();
