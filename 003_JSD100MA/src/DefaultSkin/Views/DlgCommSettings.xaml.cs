@@ -134,7 +134,7 @@ namespace JSD100MA.DefaultSkin.Views
             EditNetDevice();
         }
 
-        private void editIPAddres_GotFocus(object sender, RoutedEventArgs e)
+        private void editIPAddress_GotFocus(object sender, RoutedEventArgs e)
         {
             TextBox tb = sender as TextBox;
             tb.SelectAll();

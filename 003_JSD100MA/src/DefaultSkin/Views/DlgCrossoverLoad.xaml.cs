@@ -62,7 +62,7 @@ namespace JSD100MA.DefaultSkin.Views
         /// <summary>
         /// OK is enabled only while at least one destination channel is selected.
         /// </summary>
-        private void DetinationChnlList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void DestinationChnlList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (DestinationChnlList.SelectedItems.Count > 0)
             {

@@ -20,7 +20,7 @@ namespace JSD100MA.DefaultSkin.Views
         /// The save-to-SD option is checked again each time the dialog loads, so the user's last
         /// choice is not carried over.
         /// </summary>
-        private void DlgDisconnet_Loaded(object sender, RoutedEventArgs e)
+        private void DlgDisconnect_Loaded(object sender, RoutedEventArgs e)
         {
             SaveToSD_CheckBox.IsChecked = true;
         }

@@ -16,7 +16,7 @@ namespace JSD100MA.DefaultSkin.Views
         /// </summary>
         public enum UnitViewTabs { Summary, Formats, Equalizer, Ouputs1_4, Ouputs5_10, Outputs11_16, Crossovers, Global, Logging, SoftwareUpdate, Diagnostics };
         private StatusMessageAdorner _messageAdorner;
-        private AuditoriumAdorner _aditoriumAdorner;
+        private AuditoriumAdorner _auditoriumAdorner;
         private int selectedTab = -1;
 
         public UnitMainView()
@@ -38,13 +38,13 @@ namespace JSD100MA.DefaultSkin.Views
                 adornerLayer.Add(_messageAdorner);
             }
 
-            if (_aditoriumAdorner == null)
+            if (_auditoriumAdorner == null)
             {
-                _aditoriumAdorner = new AuditoriumAdorner(this);
-                adornerLayer.Add(_aditoriumAdorner);
+                _auditoriumAdorner = new AuditoriumAdorner(this);
+                adornerLayer.Add(_auditoriumAdorner);
             }
 
-            _aditoriumAdorner.DataContext = e.NewValue;
+            _auditoriumAdorner.DataContext = e.NewValue;
             _messageAdorner.DataContext = e.NewValue;
         }
 
