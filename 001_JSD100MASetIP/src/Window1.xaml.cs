@@ -326,12 +326,12 @@ namespace JSD100MASetIP
 
         private void SetName(object sender, RoutedEventArgs e)
         {
-            string sCommand = null;
+            string upperHostName = null;
             string sResult = null;
 
             // Host names are stored upper-cased, and the box is updated to match what is sent.
-            sCommand = HostName.ToUpper();
-            HostName = sCommand;
+            upperHostName = HostName.ToUpper();
+            HostName = upperHostName;
 
             UsbDevice usbDevice = usbDeviceList.SelectedItem as UsbDevice;
 
@@ -340,7 +340,7 @@ namespace JSD100MASetIP
             try
             {
                 string strCommand = "jsd100.sys.netname" + '\t';
-                strCommand = strCommand + sCommand + '\r';
+                strCommand = strCommand + upperHostName + '\r';
                 usbDevice.Send(strCommand);
                 usbDevice.Read(ref sResult);
 
@@ -360,10 +360,10 @@ namespace JSD100MASetIP
 
         private void SetSerial(object sender, RoutedEventArgs e)
         {
-            int locl;
+            int lastOctetStart;
             string newAutoIP;
             string sResult = null;
-            string sCommand = null;
+            string serialReply = null;
 
             UsbDevice usbDevice = usbDeviceList.SelectedItem as UsbDevice;
 
@@ -381,8 +381,8 @@ namespace JSD100MASetIP
                 strCommand = "jsd100.sys.serial_number" + '\r';
                 usbDevice.Send(strCommand);
                 usbDevice.Read(ref sResult);
-                sCommand = sResult.Trim('\r');
-                int iLen = sCommand.Length;
+                serialReply = sResult.Trim('\r');
+                int iLen = serialReply.Length;
                 // Pad the value read back from the unit, not the one that was typed, so the box
                 // shows what the unit actually stored.
                 if (iLen < 6)
@@ -395,14 +395,14 @@ namespace JSD100MASetIP
                         iLen--;
                     }
                     UnitSerialNumber = sSerNmLead;
-                    UnitSerialNumber += sCommand;
+                    UnitSerialNumber += serialReply;
                 }
                 else
                 {
-                    UnitSerialNumber = sCommand;
+                    UnitSerialNumber = serialReply;
                 }
-                locl = _AutoIP.LastIndexOf('.') + 1;
-                newAutoIP = _AutoIP.Remove(locl);
+                lastOctetStart = _AutoIP.LastIndexOf('.') + 1;
+                newAutoIP = _AutoIP.Remove(lastOctetStart);
                 // UnitSerialNumber was padded to at least six characters just above, so taking the
                 // last two characters cannot go out of range.
                 newAutoIP = newAutoIP + '1' + UnitSerialNumber.Substring(UnitSerialNumber.Length - 2);
@@ -447,8 +447,8 @@ namespace JSD100MASetIP
             string sResult3 = null;
             string sResult4 = null;
             string sResult5 = null;
-            string[] sIP;
-            int locl;
+            string[] fields;
+            int lastOctetStart;
             string newAutoIP;
 
             UsbDevice usbDevice = usbDeviceList.SelectedItem as UsbDevice;
@@ -456,22 +456,22 @@ namespace JSD100MASetIP
             string strCommand = "jsd100.sys.ip\r";
             usbDevice.Send(strCommand);
             usbDevice.Read(ref sResult1);
-            string sT = sResult1.Trim('\r');
+            string ipSettings = sResult1.Trim('\r');
             // The reply holds tab-separated fields: IP, mask and gateway, then a carriage return.
             // If the reply has fewer than three fields, indexing throws and the remaining fields
             // are not read.
-            sIP = sT.Split('\t');
-            IPAddress = sIP[0];
-            SubMask = sIP[1];
-            Gateway = sIP[2];
+            fields = ipSettings.Split('\t');
+            IPAddress = fields[0];
+            SubMask = fields[1];
+            Gateway = fields[2];
 
             strCommand = "jsd100.sys.dns\r";
             usbDevice.Send(strCommand);
             usbDevice.Read(ref sResult2);
-            string sS = sResult2.Trim('\r');
-            sIP = sS.Split('\t');
-            Dns1 = sIP[0];
-            Dns2 = sIP[1];
+            string dnsServers = sResult2.Trim('\r');
+            fields = dnsServers.Split('\t');
+            Dns1 = fields[0];
+            Dns2 = fields[1];
 
             strCommand = "jsd100.sys.ntp\r";
             usbDevice.Send(strCommand);
@@ -489,11 +489,11 @@ namespace JSD100MASetIP
             usbDevice.Send(strCommand);
             usbDevice.Read(ref sResult5);
 
-            string sU = sResult5.Trim('\r');
+            string serialReply = sResult5.Trim('\r');
             // The unit answers "12345" (or "012345") while no serial has been assigned. In that
             // case serial entry is unlocked even without the "ultra" argument, and the not-set
             // warning replaces the host name hint.
-            if (sU == "12345" || sU == "012345")
+            if (serialReply == "12345" || serialReply == "012345")
             {
                 SetSerialNumber.Visibility = Visibility.Visible;
                 UnitSerialNumberBox.IsReadOnly = false;
@@ -509,7 +509,7 @@ namespace JSD100MASetIP
             // Left-pad the serial with zeros to six characters, so "157" becomes "000157". Longer
             // values are kept as they are. SetSerial repeats this rule and the two must stay in
             // step.
-            int iLen = sU.Length;
+            int iLen = serialReply.Length;
             if (iLen < 6)
             {
                 iLen = 6 - iLen;
@@ -520,14 +520,14 @@ namespace JSD100MASetIP
                     iLen--;
                 }
                 UnitSerialNumber = sSerNmLead;
-                UnitSerialNumber += sU;
+                UnitSerialNumber += serialReply;
             }
             else
             {
-                UnitSerialNumber = sU;
+                UnitSerialNumber = serialReply;
             }
-            locl = _AutoIP.LastIndexOf('.') + 1;
-            newAutoIP = _AutoIP.Remove(locl);
+            lastOctetStart = _AutoIP.LastIndexOf('.') + 1;
+            newAutoIP = _AutoIP.Remove(lastOctetStart);
             newAutoIP = newAutoIP + '1' + UnitSerialNumber.Substring(UnitSerialNumber.Length - 2);
             _AutoIP = newAutoIP;
         }
