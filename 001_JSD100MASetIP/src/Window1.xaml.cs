@@ -731,9 +731,9 @@ namespace JSD100MASetIP
                 else
                 {
                     unixTime = System.Convert.ToDouble(sResult);
-                    DateTime expDate = new System.DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(unixTime);
+                    DateTime unitTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(unixTime);
                     TestResultTxtBlk.Foreground = Brushes.Blue;
-                    TestResultTxtBlk.Text = "UTC: " + expDate.ToString("G", null);
+                    TestResultTxtBlk.Text = "UTC: " + unitTime.ToString("G", null);
                 }
             }
             finally
@@ -786,7 +786,7 @@ namespace JSD100MASetIP
         private void DIStatus(object sender, RoutedEventArgs e)
         {
             string sResult = null;
-            string strResult = null;
+            string statusText = null;
 
             UsbDevice usbDevice = usbDeviceList.SelectedItem as UsbDevice;
             usbDevice.ReadTimeout = cUsbReadtimeout;
@@ -804,25 +804,25 @@ namespace JSD100MASetIP
                 // An empty reply would throw here.
                 if (sResult[0] == '1')
                 {
-                    strResult = "\tDI80 Installed";
+                    statusText = "\tDI80 Installed";
                 }
                 else
                 {
-                    strResult = "\tNo DI80";
+                    statusText = "\tNo DI80";
                 }
                 strCommand = "jsd100.sys.di84\r";
                 usbDevice.Send(strCommand);
                 usbDevice.Read(ref sResult);
                 if (sResult[0] == '1')
                 {
-                    strResult += "\r\tDI84 Installed";
+                    statusText += "\r\tDI84 Installed";
                 }
                 else
                 {
-                    strResult += "\r\tNo DI84";
+                    statusText += "\r\tNo DI84";
                 }
                 TestResultTxtBlk.Foreground = Brushes.Blue;
-                TestResultTxtBlk.Text = strResult;
+                TestResultTxtBlk.Text = statusText;
             }
             finally
             {
