@@ -793,7 +793,7 @@ DataContext = _auditorium.UnitControl
             }
         }
 
-        public void SWUpdateDownload_Execute()
+        public void SWUpdateDownload_Executed()
         {
             _auditorium.Download.LoadFirmware();
         }

@@ -624,9 +624,7 @@ namespace JSD100MA.UI
 
         private void SWUpdateDownload_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            // The controller method is named with Execute, not Executed, unlike every other
-            // command; keep this spelling when renaming or searching for the handler.
-            _controller.SWUpdateDownload_Execute();
+            _controller.SWUpdateDownload_Executed();
         }
         #endregion
 
