@@ -789,7 +789,7 @@ namespace JSD100MALib.Model
         /// "Main - Aud 3". Setting it changes only the theater part and does not mark the object
         /// modified.
         /// </summary>
-        public string ThreaterAuditoriumName
+        public string TheaterAuditoriumName
         {
             get
             {
@@ -803,7 +803,7 @@ namespace JSD100MALib.Model
                 if (value != _theaterName)
                 {
                     _theaterName = value;
-                    this.RaisePropertyChanged("ThreaterAuditoriumName");
+                    this.RaisePropertyChanged("TheaterAuditoriumName");
                 }
             }
         }

@@ -2122,7 +2122,7 @@ namespace JSD100MALib.Model
 		/// Copies the selected channel's crossover to the channels before LSS, leaving out the
 		/// channel itself and LFE.
 		/// </summary>
-		public void CrossoverCoypyAll()
+		public void CrossoverCopyAll()
 		{
 			Channel selectedChannel = this.SelectedChannel;
 			Channel.Channels channelId = selectedChannel.ChannelId;

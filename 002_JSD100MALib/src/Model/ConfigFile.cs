@@ -1261,7 +1261,7 @@ namespace JSD100MALib.Model
                 
                 this.WriteFileData(this._auditorium.Config.ReportConfiguration());
 
-                this.WriteFileData(this._auditorium.Config.FormatsCol.ReportFomatsConfiguration());
+                this.WriteFileData(this._auditorium.Config.FormatsCol.ReportFormatsConfiguration());
 
                 this.WriteFileData(this._auditorium.Config.ChannelsCol.ReportChannelsConfiguration());
 

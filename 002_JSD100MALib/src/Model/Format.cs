@@ -220,7 +220,7 @@ namespace JSD100MALib.Model
         private BSSources _bsSource;
 
 
-        static private ObservableCollection<LcRcSources> _LcRcSoures;
+        static private ObservableCollection<LcRcSources> _LcRcSources;
         private LcRcSources _LcRcSource;
 
         static private ObservableCollection<HIVISources> _hiviSources;
@@ -284,10 +284,10 @@ namespace JSD100MALib.Model
             }
 
             // For build 12 and higher update
-            _LcRcSoures = new ObservableCollection<LcRcSources>();
-            _LcRcSoures.Add(LcRcSources.CH_7_8);
-            _LcRcSoures.Add(LcRcSources.L_R_C);
-            _LcRcSoures.Add(LcRcSources.Silent);
+            _LcRcSources = new ObservableCollection<LcRcSources>();
+            _LcRcSources.Add(LcRcSources.CH_7_8);
+            _LcRcSources.Add(LcRcSources.L_R_C);
+            _LcRcSources.Add(LcRcSources.Silent);
 
             _bsSources = new ObservableCollection<BSSources>();
             // LS_RS is listed first although it is last in the enum.
@@ -1406,7 +1406,7 @@ namespace JSD100MALib.Model
         // For build 12 and higher update
         public ObservableCollection<LcRcSources> LcRcSourceCol
         {
-            get { return _LcRcSoures; }
+            get { return _LcRcSources; }
         }
 
         public LcRcSources LcRcSource

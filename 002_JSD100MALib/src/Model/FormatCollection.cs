@@ -37,7 +37,7 @@ namespace JSD100MALib.Model
         /// Create a string holding the format configuration report
         /// </summary>
         /// <returns>Format Configuration report string</returns>
-        public string ReportFomatsConfiguration()
+        public string ReportFormatsConfiguration()
         {
             // The report starts with a heading line, followed by each format's section in
             // collection order.

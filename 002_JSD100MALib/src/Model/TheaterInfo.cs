@@ -75,7 +75,7 @@ namespace JSD100MALib.Model
                 _theaterName = cmd.Result[0].Trim();
                 // The theater name is mirrored to the auditorium both here and in the setter; keep
                 // both paths in step.
-                _auditorium.ThreaterAuditoriumName = _theaterName;
+                _auditorium.TheaterAuditoriumName = _theaterName;
                 RaisePropertyChanged("TheaterName");
             }
 
@@ -151,7 +151,7 @@ namespace JSD100MALib.Model
                     // cut to its first MaxTheaterName characters: for example, 70 characters keep
                     // the first 64. The comparison above uses the uncut value.
                     _theaterName = (value.Length > Const.MaxTheaterName) ? value.Remove(Const.MaxTheaterName) : value;
-                    _auditorium.ThreaterAuditoriumName = _theaterName;
+                    _auditorium.TheaterAuditoriumName = _theaterName;
                     RaisePropertyChanged("TheaterName");
                     // The unit is written at once only when updates are not deferred and the link
                     // is up. Otherwise the change stays local until ExchangeDeviceParams(true).
