@@ -254,7 +254,7 @@ namespace JSD100MA
         /// <summary>
         /// Handles the config buttons for the adorners
         /// </summary>
-        public static readonly RoutedCommand AdonerCommand = new RoutedCommand();
+        public static readonly RoutedCommand AdornerCommand = new RoutedCommand();
         
         /// <summary>
         /// the command to close a dialog

@@ -1064,7 +1064,7 @@ DataContext = _auditorium.UnitControl
 
         #region Adorner Routing
 
-        public bool AdonerCommand_CanExecute
+        public bool AdornerCommand_CanExecute
         {
             get
             {
@@ -1075,7 +1075,7 @@ DataContext = _auditorium.UnitControl
             }
         }
 
-        public void AdonerCommand_Executed()
+        public void AdornerCommand_Executed()
         {
             _auditorium.AdornerCommand();
         }

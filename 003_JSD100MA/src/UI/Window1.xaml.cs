@@ -630,17 +630,17 @@ namespace JSD100MA.UI
 
         #region update and help
         /// <summary>
-        /// AdonerCommand is named as it stands in the controller; this pair only forwards to it
+        /// AdornerCommand is named as it stands in the controller; this pair only forwards to it
         /// like the others.
         /// </summary>
-        private void AdonerCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        private void AdornerCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _controller.AdonerCommand_CanExecute;
+            e.CanExecute = _controller.AdornerCommand_CanExecute;
         }
 
-        private void AdonerCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        private void AdornerCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            _controller.AdonerCommand_Executed();
+            _controller.AdornerCommand_Executed();
         }
         #endregion
         #endregion

@@ -196,7 +196,7 @@ namespace JSD100MA.DefaultSkin.Adorners
             _button.SetBinding(ContentControl.ContentProperty, buttonTextBinding);
             // The command is reassigned on every context change; the button's bound content
             // supplies its text.
-            _button.Command = Commands.AdonerCommand;
+            _button.Command = Commands.AdornerCommand;
             #endregion
         }
 
